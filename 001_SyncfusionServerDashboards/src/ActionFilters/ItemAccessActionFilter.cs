@@ -1,0 +1,553 @@
+namespace Syncfusion.Server.Dashboards.ActionFilters
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Reflection;
+    using System.Security.Principal;
+    using System.Web;
+    using System.Web.Mvc;
+    using System.Web.Routing;
+    using Base;
+    using Base.Item;
+    using Base.Logger;
+    using Models;
+    using Collaboration = Base.Collaboration;
+    using DataClasses = Base.DataClasses;
+
+    /// <summary>
+    /// Item Access Action Filter.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Method)]
+    public sealed class ItemAccessActionFilter : ActionFilterAttribute
+    {
+        /// <summary>
+        /// The execute controller.
+        /// </summary>
+        private ActionExecutingContext _filterContext;
+
+        /// <summary>
+        /// The on action executing.
+        /// </summary>
+        /// <param name="filterContext">
+        /// The filter context.
+        /// </param>
+        public override void OnActionExecuting(ActionExecutingContext filterContext)
+        {
+            // Read outside the try block so the catch handler can still use it to choose between
+            // the dashboards list and the widgets list.
+            var itemType = filterContext.HttpContext.Request.RequestContext.RouteData.Values["itemtype"];
+            try
+            {
+                var itemManagement = new ItemManagement(GlobalAppSettings.QueryBuilder, GlobalAppSettings.DataProvider);
+
+                string id;
+                if (filterContext.HttpContext.Request.RequestContext.RouteData.Values["id"] != null)
+                {
+                    id = filterContext.HttpContext.Request.RequestContext.RouteData.Values["id"].ToString();
+                }
+                else
+                {
+                    id = filterContext.HttpContext.Request["id"];
+                }
+
+                var comment = filterContext.HttpContext.Request["comment"];
+                var tab = filterContext.HttpContext.Request["tab"] != null ? filterContext.HttpContext.Request["tab"].ToString() : string.Empty;
+
+                // These are system views, not real categories. Matching ignores case, and a match
+                // is routed with "view" instead of "category".
+                var predefinedSystemFolders = new[] { "favorites", "recent", "categories", "public", "all" };
+
+                // A comment value that is not an integer makes int.Parse throw. That exception is
+                // handled by the outer catch.
+                if (comment != null)
+                {
+                    // get item types using comment id
+                    var commentsResponse = new Collaboration.CommentManagement().GetItemTypeByCommentId(int.Parse(comment));
+                    var categoryId = itemManagement.GetItemDetailsFromItemId(commentsResponse.ItemId).CategoryId;
+
+                    if (categoryId != null)
+                    {
+                        if (commentsResponse.ItemType == DataClasses.ItemType.Dashboard || commentsResponse.ItemType == DataClasses.ItemType.Widget)
+                        {
+                            // Only dashboards and widgets in a category are checked here. An
+                            // inactive one shows the comment-not-found page. The code below still
+                            // runs after this and may set a different result.
+                            if (!itemManagement.GetItemDetailsFromItemId(commentsResponse.ItemId).IsActive)
+                            {
+                                filterContext.Result = new ViewResult { ViewName = "../Home/CommentNotFound" };
+                            }
+                        }
+                    }
+                }
+
+                var existingViewId = new Guid();
+                // AbsolutePath drops the query string. Every path test below lowercases it first.
+                var currentRequestUrl = new System.Uri(HttpContext.Current.Request.Url.ToString()).AbsolutePath;
+                // A view URL carries no category, so the category is forced to null there.
+                var category = currentRequestUrl.ToLower().Contains("/dashboards/view") ? null : filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"];
+                var itemName = currentRequestUrl.ToLower().Contains("/dashboards") ? filterContext.HttpContext.Request.RequestContext.RouteData.Values["dashboard"] : filterContext.HttpContext.Request.RequestContext.RouteData.Values["name"];
+                // A URL that has a category but no item type is treated as a dashboard.
+                if (itemType == null && category != null)
+                {
+                    itemType = "dashboard";
+                    // Encodes the text with the system default code page and decodes those bytes
+                    // as UTF-8. A name that reached the route as single-byte characters is read
+                    // back as the UTF-8 text it stood for.
+                    var bytes = System.Text.Encoding.Default.GetBytes(category.ToString());
+                    category = System.Text.Encoding.UTF8.GetString(bytes);
+                }
+
+                // Redirect to the list page when the Id is missing or invalid in a view URL such as /dashboards/view.
+                if (category == null && currentRequestUrl.ToLower().Contains("/dashboards/view"))
+                {
+                    // Invalid Id in the URL
+                    if (string.IsNullOrWhiteSpace(id) || !Guid.TryParse(id, out existingViewId))
+                    {
+                        // Passing true ends the response right away, so nothing after this runs
+                        // for the request. The Replace removes every "/view" in the full URL and
+                        // keeps the query. For example, /dashboards/view?id=abc becomes
+                        // /dashboards?id=abc.
+                        HttpContext.Current.Response.Redirect(filterContext.HttpContext.Request.Url.ToString().Replace("/view", string.Empty), true);
+                    }
+                }
+
+                // Do the redirection if Id is null or invalid
+                if (string.IsNullOrWhiteSpace(id) || !Guid.TryParse(id, out existingViewId))
+                {
+                    // handle if item name is null
+                    if (itemName == null)
+                    {
+                        // if item type is passed, we need to redirect to pane based on the type...
+                        if (itemType != null)
+                        {
+                            if (itemType.ToString().ToLower() == DataClasses.ItemType.DataSource.ToString().ToLower())
+                            {
+                                filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "DataSources" }, { "action", "DataSources" } });
+                                return;
+                            }
+
+                            if (itemType.ToString().ToLower() == DataClasses.ItemType.Dashboard.ToString().ToLower())
+                            {
+                                if (predefinedSystemFolders.Contains(category.ToString(), StringComparer.OrdinalIgnoreCase))
+                                {
+                                    filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "dashboards" }, { "action", "dashboards" }, { "view", category } });
+                                    return;
+                                }
+
+                                filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "dashboards" }, { "action", "dashboards" }, { "category", category } });
+                                return;
+                            }
+
+                            if (itemType.ToString().ToLower() == DataClasses.ItemType.Widget.ToString().ToLower())
+                            {
+                                filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "widgets" }, { "action", "widgets" } });
+                                return;
+                            }
+
+                            // An unknown item type returns with no result set, so the action runs
+                            // without any further checks.
+                            return;
+                        }
+
+                        // redirection based on the url segments...
+                        if (filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"] != null || currentRequestUrl.ToLower() == "/dashboards/view")
+                        {
+                            filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "dashboards" }, { "action", "dashboards" } });
+                            return;
+                        }
+
+                        filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "widgets" }, { "action", "widgets" } });
+                        return;
+                    }
+                }
+
+                {
+                    var itemDetails = itemManagement;
+                    var sgtCategoryname = filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"];
+                    string tempitemname = string.Empty;
+                    string tempcategoryname = string.Empty;
+                    // The re-decoding applies only when StorageType is 1. The temp copies keep the
+                    // names as they came in, so the lookups further down can retry with them when
+                    // the re-decoded names find nothing.
+                    if (GlobalAppSettings.SystemSettings.StorageType == 1)
+                    {
+                        if (itemName != null)
+                        {
+                            tempitemname = itemName.ToString();
+                            var bytes = System.Text.Encoding.Default.GetBytes(itemName.ToString());
+                            itemName = System.Text.Encoding.UTF8.GetString(bytes);
+                        }
+
+                        if (sgtCategoryname != null)
+                        {
+                            tempcategoryname = sgtCategoryname.ToString();
+                            var bytes = System.Text.Encoding.Default.GetBytes(sgtCategoryname.ToString());
+                            sgtCategoryname = System.Text.Encoding.UTF8.GetString(bytes);
+                        }
+                    }
+
+                    var itemDetail = new DataClasses.ItemDetail();
+
+                    // if id is not null, get the item details with id.
+                    if (existingViewId != Guid.Empty)
+                    {
+                        itemDetail = itemDetails.GetItemDetailsFromItemId(existingViewId, true);
+                    }
+                    else if (itemName != null && sgtCategoryname != null)
+                    {
+                        itemDetail = itemDetails.GetItemIdWithName(itemName.ToString(), sgtCategoryname.ToString(), true);
+                        if (itemDetail == null)
+                        {
+                            // Retries with the names as received, before re-decoding. When
+                            // StorageType is not 1 these are empty strings.
+                            itemDetail = itemDetails.GetItemIdWithName(tempitemname, tempcategoryname, true);
+                        }
+                    }
+                    else if (itemName != null && itemType != null)
+                    {
+                        itemDetail = itemDetails.GetItemDetailsFromItemName(itemName.ToString(), (DataClasses.ItemType)Enum.Parse(typeof(DataClasses.ItemType), itemType.ToString(), true));
+                    }
+                    else if (itemName != null)
+                    {
+                        itemType = DataClasses.ItemType.Widget;
+                        try
+                        {
+                            itemDetail = itemDetails.GetItemDetailsFromItemName(itemName.ToString(), DataClasses.ItemType.Widget);
+                        }
+                        catch
+                        {
+                            // When the re-decoded widget name throws, the lookup is retried once
+                            // with the name as it came in.
+                            itemDetail = itemDetails.GetItemDetailsFromItemName(tempitemname, DataClasses.ItemType.Widget);
+                        }
+                    }
+
+                    // This is the item-not-found path, reached by a null result or a result with
+                    // an empty Id. It always returns. The result becomes a view, a redirect, or
+                    // nothing, and it depends on what the lookups below find.
+                    if ((itemDetail?.Id == Guid.Empty) || (itemDetail == null))
+                    {
+                        // This lookup runs before the try block on purpose. Its result is what the
+                        // catch handler uses to pick between the "deleted" page and the "moved and
+                        // renamed" page.
+                        var itemOldDetails = itemDetails.GetItemIdWithName(itemName.ToString(), category.ToString(), false);
+
+                        try
+                        {
+                            var itemNewdetails = itemDetails.GetItemIdWithName(itemName.ToString(), category.ToString(), true);
+                            if (itemNewdetails == null)
+                            {
+                                List<DataClasses.ItemDetail> itemOldListDetails = itemDetails.GetItemDetailsListFromItemName(itemName.ToString());
+
+                                var defaultCategory = itemDetails.GetItemIdFromItemName(category.ToString(), DataClasses.ItemType.Category);
+
+                                // Asks the model whether the user can reach an item of this name
+                                // in another category. A false Status shows the denied page.
+                                // Otherwise the user is sent to the item under the category name
+                                // that was returned.
+                                var listItemDetails = new Models.ItemModel().GetMovedItemOfUser(itemName.ToString(), itemOldListDetails, defaultCategory, Convert.ToInt32((filterContext.HttpContext.User as ServerPrincipal).UserId));
+
+                                if (!listItemDetails.Status)
+                                {
+                                    filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };
+                                }
+                                else
+                                {
+                                    filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "FileRender" }, { "action", "Index" }, { "category", listItemDetails.CategoryName }, { "dashboard", itemName } });
+                                }
+
+                                return;
+                            }
+
+                            if (!itemNewdetails.IsActive)
+                            {
+                                filterContext.Result = new ViewResult { ViewName = "../FileRender/DashboardNotFound" };
+                                return;
+                            }
+
+                            // A request that carries a comment id is left without a result, so the
+                            // action goes on to run. Without a comment id, the user is sent to the
+                            // dashboards list.
+                            if (string.IsNullOrWhiteSpace(comment))
+                            {
+                                filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "dashboards" }, { "action", "dashboards" } });
+                            }
+                        }
+                        catch (Exception exception)
+                        {
+                            if (itemOldDetails != null)
+                            {
+                                LogExtension.LogError("Item is Deleted.", exception, MethodBase.GetCurrentMethod());
+                                filterContext.Result = new ViewResult { ViewName = "../FileRender/DashboardNotFound" };
+                            }
+                            else
+                            {
+                                LogExtension.LogError("Item is Moved and Renamed.", exception, MethodBase.GetCurrentMethod());
+                                filterContext.Result = new ViewResult { ViewName = "../Items/ItemRenameAndMoved" };
+                            }
+                        }
+
+                        return;
+                    }
+
+                    // public item...
+                    if (itemDetail.IsPublic)
+                    {
+                        if (GlobalAppSettings.SystemSettings.IsMarkItemsPublic)
+                        {
+                            // A viewid means the request opens a saved view of the item. The tab
+                            // action parameter is then set to the name of the child dashboard of
+                            // the viewed item.
+                            if (!string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.QueryString["viewid"]))
+                            {
+                                var viewid = filterContext.HttpContext.Request.QueryString["viewid"];
+                                // An anonymous user counts as user 0 when saved views are looked
+                                // up.
+                                int userId = filterContext.HttpContext.User is ServerPrincipal ? Convert.ToInt32((filterContext.HttpContext.User as ServerPrincipal)?.UserId) : 0;
+                                var viewItem = new DataClasses.ItemView();
+                                if (!string.IsNullOrWhiteSpace(viewid))
+                                {
+                                    // A viewid that is not a Guid makes the Guid constructor
+                                    // throw, and the outer catch handles it.
+                                    viewItem = itemManagement.GetItemViewByViewId(new Guid(viewid));
+                                    filterContext.ActionParameters["tab"] = itemManagement.GetChildDashboardDetail(new Guid(viewItem.ItemId.ToString()))?.Name;
+                                }
+
+                                // When the view belongs to the user for this item, the normal
+                                // redirect is built. Otherwise the user is sent to the plain item
+                                // page with an empty version and without the viewid.
+                                if (itemManagement.GetItemViewByItemId(viewItem.ItemId, userId).Any(a => a.ViewId == new Guid(viewid)))
+                                {
+                                    _filterContext = this.UpdateQueryParameters(filterContext, itemDetail, id, tab);
+                                }
+                                else if (filterContext.HttpContext.Request.QueryString != null && filterContext.HttpContext.Request.QueryString.Count > 0 && !string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.QueryString["viewid"]))
+                                {
+                                    string version = string.Empty;
+
+                                    filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "FileRender" }, { "action", "Index" }, { "category", itemDetail.CategoryName }, { "dashboard", itemDetail.Name }, { "version", version } });
+                                    _filterContext = filterContext;
+                                }
+                            }
+                            else
+                            {
+                                if (id != null)
+                                {
+                                    _filterContext = UpdateQueryParameters(filterContext, itemDetail, id, tab);
+                                }
+
+                                // This overwrites the value that UpdateQueryParameters returned,
+                                // but both refer to the same context object.
+                                _filterContext = filterContext;
+                            }
+                        }
+                        else
+                        {
+                            // Check permission with permission setting..
+                            if (filterContext.HttpContext.Request.IsAuthenticated &&
+                                filterContext.HttpContext.User != null &&
+                                filterContext.HttpContext.User.Identity != null &&
+                                filterContext.HttpContext.User.Identity.IsAuthenticated)
+                            {
+                                // A public item still needs read permission for the signed-in user
+                                // when items are not marked public globally.
+                                if (!itemManagement.GetItemsForPermission(Convert.ToInt32((filterContext.HttpContext.User as ServerPrincipal).UserId), itemDetail.ItemType, itemDetail.Id).Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
+                                {
+                                    filterContext.Result = new ViewResult { ViewName = "../Home/PublicDashboardViewDenied" };
+                                }
+                                else
+                                {
+                                    _filterContext = UpdateQueryParameters(filterContext, itemDetail, id, tab);
+                                    _filterContext = filterContext;
+                                }
+                            }
+                            else
+                            {
+                                // Anonymous users are sent to login. The current path and query
+                                // are passed as the return URL.
+                                filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary(new { controller = "Accounts", action = "login", ReturnUrl = filterContext.HttpContext.Request.Url.PathAndQuery }));
+                            }
+                        }
+                    }
+                    else
+                    {
+                        // Check permission with permission setting..
+                        if (filterContext.HttpContext.Request.IsAuthenticated &&
+                            filterContext.HttpContext.User != null &&
+                            filterContext.HttpContext.User.Identity != null &&
+                            filterContext.HttpContext.User.Identity.IsAuthenticated)
+                        {
+                            // Fetches every item of this type that the user has permission data
+                            // for. The read check below searches this list by item Id.
+                            DataClasses.EntityData<DataClasses.ItemDetail> data = itemManagement.GetItemsForPermission(Convert.ToInt32((filterContext.HttpContext.User as ServerPrincipal).UserId), itemDetail.ItemType, null, true);
+                            if (!string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.QueryString["viewid"]))
+                            {
+                                var viewid = filterContext.HttpContext.Request.QueryString["viewid"];
+                                var viewItem = new DataClasses.ItemView();
+                                if (!string.IsNullOrWhiteSpace(viewid))
+                                {
+                                    viewItem = itemManagement.GetItemViewByViewId(new Guid(viewid));
+                                    filterContext.ActionParameters["tab"] = itemManagement.GetChildDashboardDetail(new Guid(viewItem.ItemId.ToString()))?.Name;
+                                }
+
+                                // A saved view owned by the user still needs read permission on
+                                // the item itself.
+                                if (itemManagement.GetItemViewByItemId(viewItem.ItemId, Convert.ToInt32((filterContext.HttpContext.User as ServerPrincipal).UserId)).Any(a => a.ViewId == new Guid(viewid)))
+                                {
+                                    if (data.Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
+                                    {
+                                        _filterContext = UpdateQueryParameters(filterContext, itemDetail, id, tab);
+                                    }
+                                    else
+                                    {
+                                        filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };
+                                    }
+                                }
+                                else if (!data.Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
+                                {
+                                    filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };
+                                }
+                                else if (filterContext.HttpContext.Request.QueryString != null && filterContext.HttpContext.Request.QueryString.Count > 0 && !string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.QueryString["viewid"]))
+                                {
+                                    string version = string.Empty;
+
+                                    filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "FileRender" }, { "action", "Index" }, { "category", itemDetail.CategoryName }, { "dashboard", itemDetail.Name }, { "version", version } });
+                                    _filterContext = filterContext;
+                                }
+                            }
+                            else if (!data.Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
+                            {
+                                filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };
+                            }
+                            else
+                            {
+                                _filterContext = UpdateQueryParameters(filterContext, itemDetail, id, tab);
+                            }
+                        }
+                        else
+                        {
+                            filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary(new { controller = "Accounts", action = "login", ReturnUrl = filterContext.HttpContext.Request.Url.PathAndQuery }));
+                        }
+                    }
+
+                    return;
+                }
+            }
+            catch (Exception exception)
+            {
+                LogExtension.LogError("exception occured in item access action filter", exception, MethodBase.GetCurrentMethod());
+                // Any exception in the checks above ends here. The comparison is case-sensitive
+                // against the enum name, so only the exact text "Dashboard" sends the user to the
+                // dashboards list. Every other value, including null, goes to the widgets list.
+                filterContext.Result = Convert.ToString(itemType) == DataClasses.ItemType.Dashboard.ToString() ?
+                    (ActionResult)new RedirectToRouteResult(new RouteValueDictionary { { "controller", "dashboards" }, { "action", "dashboards" } })
+                    : new RedirectToRouteResult(new RouteValueDictionary { { "controller", "widgets" }, { "action", "widgets" } });
+            }
+
+            // The base filter is given the stored context, which the branches above assign.
+            base.OnActionExecuting(_filterContext);
+        }
+
+        /// <summary>
+        /// The update query parameters.
+        /// </summary>
+        /// <param name="filterContext">
+        /// The filter context.
+        /// </param>
+        /// <param name="itemDetail">
+        /// The item detail.
+        /// </param>
+        /// <param name="id">
+        /// The item Unique id.
+        /// </param>
+        /// <param name="tab">
+        /// The tab name.
+        /// </param>
+        /// <returns>
+        /// Action Executing context.
+        /// </returns>
+        private ActionExecutingContext UpdateQueryParameters(ActionExecutingContext filterContext, DataClasses.ItemDetail itemDetail, string id, string tab)
+        {
+            var version = string.Empty;
+            var tabGuid = Guid.Empty;
+            var itemDetails = new ItemManagement(GlobalAppSettings.QueryBuilder, GlobalAppSettings.DataProvider);
+            var tabName = string.Empty;
+            if (!string.IsNullOrWhiteSpace(tab))
+            {
+                // A tab given as a Guid is resolved to its child dashboard name. Any other tab
+                // text is used unchanged.
+                tabName = Guid.TryParse(tab, out tabGuid) ? itemDetails.GetChildDashboardDetail(null, tabGuid).Name : tab;
+            }
+
+            // This route is used for items that have no category name, and it renders them through
+            // the widgets action.
+            var routeValues1 = new RouteValueDictionary
+                               {
+                                   { "controller", "FileRender" },
+                                   { "action", "widgets" },
+                                   { "name", itemDetail.Name },
+                                   { "version", version }
+                               };
+            // This route is used for items that do have a category name.
+            var routeValues = new RouteValueDictionary
+                              {
+                                  { "controller", "FileRender" },
+                                  { "action", "Index" },
+                                  { "category", itemDetail.CategoryName },
+                                  { "dashboard", itemDetail.Name },
+                                  { "version", version },
+                                  { "tab", tabName }
+                              };
+            if (filterContext.HttpContext.Request.Url != null && !string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.Url.Query))
+            {
+                // Substring(1) drops the leading "?". Parts without "=" are ignored.
+                var strings = filterContext.HttpContext.Request.Url.Query.Substring(1).Split('&').ToList();
+                List<string> keyValue = new List<string>();
+
+                foreach (var splittedresult in strings)
+                {
+                    if (splittedresult.IndexOf('=') != -1)
+                    {
+                        // Only the first two pieces are used. For example, "a=b=c" gives key "a"
+                        // and value "b".
+                        keyValue = splittedresult.Split('=').ToList();
+                        // id, version and tab are left out because the routes already set them.
+                        // Pairs with an empty key or an empty value are skipped. A key that is
+                        // already in a dictionary, such as a repeated key or "controller", makes
+                        // Add throw.
+                        if ((keyValue[0].ToLower() != "id") && (keyValue[0].ToLower() != "version") && (keyValue[0].ToLower() != "tab") && !string.IsNullOrEmpty(keyValue[0]) && !string.IsNullOrEmpty(keyValue[1]))
+                        {
+                            routeValues1.Add(keyValue[0], keyValue[1]);
+                            routeValues.Add(keyValue[0], keyValue[1]);
+                        }
+
+                        if ((keyValue[0].ToLower() == "version") && !string.IsNullOrEmpty(keyValue[1]))
+                        {
+                            // Holds the version with a leading slash. For example, version=2 gives
+                            // "/2".
+                            version = "/" + keyValue[1];
+                        }
+                    }
+                }
+            }
+
+            // A redirect is set only when an id was given. Otherwise the result is left as it was,
+            // and the requested action runs.
+            if (!string.IsNullOrWhiteSpace(id))
+            {
+                if (itemDetail.CategoryName == null)
+                {
+                    filterContext.Result = new RedirectToRouteResult(routeValues1);
+                }
+                else
+                {
+                    filterContext.Result = new RedirectToRouteResult(routeValues);
+                }
+            }
+
+            _filterContext = filterContext;
+
+            return _filterContext;
+        }
+    }
+}
