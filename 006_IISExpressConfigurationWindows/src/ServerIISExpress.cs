@@ -275,9 +275,10 @@ namespace IISExpressConfigurationWindows
         /// <returns>Return whether the given port number is valid or not.</returns>
         public bool isPortNoValid(string customPortNumber)
         {
-            // Sets the static portnumberValidationMessage only when the port is rejected, so
-            // callers must read it only after a false return.
+            // Sets the static portnumberValidationMessage when the port is rejected and clears it
+            // when the port passes.
             lblPortValidation.Visible = false;
+            portnumberValidationMessage = string.Empty;
 
             //// Check whether the port number is a valid number.
             bool IsValidPortNumber = true;

@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using IISExpressConfigurationWindows;
+using Xunit;
+
+namespace IISExpressConfigurationWindows.Tests
+{
+    public class ServerIISExpressTests
+    {
+        private static T Field<T>(ServerIISExpress form, string name)
+        {
+            return (T)typeof(ServerIISExpress).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+        }
+
+        private static void Submit(ServerIISExpress form, string port, string domain)
+        {
+            Field<TextBox>(form, "txtWebsitePort").Text = port;
+            Field<TextBox>(form, "txtDomainname").Text = domain;
+            typeof(ServerIISExpress).GetMethod("Submit_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
+        }
+
+        [Fact]
+        public void OpensWithTitleAndProposedPort()
+        {
+            using (var form = new ServerIISExpress())
+            {
+                Assert.Equal("Syncfusion Dashboard Server IIS Express Windows", form.Text);
+                int port = int.Parse(Field<TextBox>(form, "txtWebsitePort").Text);
+                Assert.InRange(port, 49152, 65534);
+                Assert.NotNull(form.Icon);
+            }
+        }
+
+        [Fact]
+        public void SubmitLaunchesTheConsoleWithPortAndDomain()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "iisx-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string previous = Environment.CurrentDirectory;
+            try
+            {
+                string console = Path.Combine(folder, "StartDashboardServerIISExpress.exe");
+                File.WriteAllText(console, "#!/bin/sh\necho \"$@\" > \"" + folder + "/args.txt\"\n");
+                System.Diagnostics.Process.Start("chmod", "+x " + console).WaitForExit();
+                Environment.CurrentDirectory = folder;
+                using (var form = new ServerIISExpress())
+                {
+                    Submit(form, "50123", "example.test");
+                }
+
+                Assert.Equal("Install 50123 example.test", File.ReadAllText(Path.Combine(folder, "args.txt")).Trim());
+            }
+            finally
+            {
+                Environment.CurrentDirectory = previous;
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Theory]
+        [InlineData("", "The website port number is empty.")]
+        [InlineData("80a", "The given port number is not valid.")]
+        [InlineData("65535", "The port number value exceeds the limit.")]
+        public void SubmitShowsThePortMessage(string port, string message)
+        {
+            using (var form = new ServerIISExpress())
+            {
+                Submit(form, port, "localhost");
+                Assert.StartsWith(message, Field<Label>(form, "lblPortValidation").Text);
+                Assert.Equal(string.Empty, Field<Label>(form, "lblDomainNameValidation").Text);
+            }
+        }
+
+        [Fact]
+        public void SubmitShowsTheDomainMessage()
+        {
+            using (var form = new ServerIISExpress())
+            {
+                Submit(form, string.Empty, "localhost");
+                Submit(form, "50124", "not a domain");
+                Assert.StartsWith("Please enter a valid domain name.", Field<Label>(form, "lblDomainNameValidation").Text);
+                Assert.Equal(string.Empty, Field<Label>(form, "lblPortValidation").Text);
+            }
+        }
+
+        [Fact]
+        public void PortHeldByAListenerIsRejected()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                string port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+                using (var form = new ServerIISExpress())
+                {
+                    Assert.False(form.isPortNoValid(port));
+                    Assert.StartsWith("The given port number is assigned to another site.", ServerIISExpress.portnumberValidationMessage);
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+    }
+}
