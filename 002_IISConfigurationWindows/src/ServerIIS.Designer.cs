@@ -150,6 +150,7 @@ namespace IISConfigurationWindows
             this.bgworker.WorkerReportsProgress = true;
             this.bgworker.WorkerSupportsCancellation = true;
             this.bgworker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.bgworker_DoWork);
+            this.bgworker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.bgworker_RunWorkerCompleted);
             // 
             // BusyIndicater
             // 
