@@ -1,0 +1,18 @@
+namespace Syncfusion.Server.Base.Encryption
+{
+    /// <summary>
+    /// The AES key length of <see cref="TokenCryptography" />. A value must be decrypted with the
+    /// key length it was encrypted with; the database connection string always uses Bit128.
+    /// </summary>
+    public enum EncryptionKeyLength
+    {
+        /// <summary>
+        /// The default key length (256 bits).
+        /// </summary>
+        Default = 0,
+
+        Bit128 = 128,
+
+        Bit256 = 256
+    }
+}
