@@ -36,6 +36,31 @@ namespace IISExpressConfigurationWindows.Tests
         }
 
         [Fact]
+        public void SubmitIsEnabledOnlyWithPortAndDomain()
+        {
+            using (var form = new ServerIISExpress())
+            {
+                Field<TextBox>(form, "txtDomainname").Text = string.Empty;
+                Assert.False(Field<Button>(form, "btnSubmit").Enabled);
+                Field<TextBox>(form, "txtDomainname").Text = "localhost";
+                Assert.True(Field<Button>(form, "btnSubmit").Enabled);
+            }
+        }
+
+        [Fact]
+        public void CancelClosesTheWindow()
+        {
+            var form = new ServerIISExpress();
+            bool stillOpen = false;
+            var fallback = new Timer { Interval = 5000 };
+            fallback.Tick += (sender, e) => { stillOpen = true; form.Close(); };
+            form.Shown += (sender, e) => { fallback.Start(); Field<Button>(form, "btnCancel").PerformClick(); };
+            Application.Run(form);
+            fallback.Dispose();
+            Assert.False(stillOpen);
+        }
+
+        [Fact]
         public void SubmitLaunchesTheConsoleWithPortAndDomain()
         {
             string folder = Path.Combine(Path.GetTempPath(), "iisx-" + Guid.NewGuid().ToString("N"));
