@@ -51,7 +51,7 @@ namespace Syncfusion.Server.Base
         {
             if (isDefault)
             {
-                return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["SystemConfigurationPath"] ?? string.Empty);
+                return AppDomain.CurrentDomain.BaseDirectory + ConfigurationManager.AppSettings["SystemConfigurationPath"];
             }
 
             string folder = this.GetAppDataFolderPath() + "Configuration" + Path.DirectorySeparatorChar;
