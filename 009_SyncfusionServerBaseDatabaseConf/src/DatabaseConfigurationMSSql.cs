@@ -99,9 +99,9 @@ namespace Syncfusion.Server.Base.Database.Configuration
             object server = constructConnectionString["Data Source"];
             object initialCatalog = constructConnectionString["Initial Catalog"];
             object username = constructConnectionString["User ID"];
-            // The server and database fields are filled in only for DatabaseType.MSSql. For any
+            // The server and database fields are filled in only for DatabaseType.MSSQLServer. For any
             // other type the form opens with them blank.
-            if (serverTypee == DatabaseType.MSSql)
+            if (serverTypee == DatabaseType.MSSQLServer)
             {
                 string server1 = "MSSQL";
                 this.serverLabel.Text = "Connect to " + server1 + " Database";
@@ -162,7 +162,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 throw new ArgumentNullException("connectionString", "InvalidConnectionString");
             }
 
-            if (dbSupport == DatabaseType.MSSql)
+            if (dbSupport == DatabaseType.MSSQLServer)
             {
                 using (SqlConnection connection = new SqlConnection(connectionString))
                 {
@@ -311,7 +311,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
 
                 // Only a connection string that has just opened successfully is encrypted and
                 // written. The plain-text string is never stored in the settings.
-                this.systemSetting.SqlConfiguration.ConnectionString = TokenCryptography.DoEncryption(connectionString, EncryptionKeyLength.Bits128);
+                this.systemSetting.SqlConfiguration.ConnectionString = TokenCryptography.DoEncryption(connectionString, EncryptionKeyLength.Bit128);
                 this.systemSetting.SqlConfiguration.ServerType = setting.SqlConfiguration.ServerType;
                 this.systemSetting.SqlConfiguration.AuthenticationType = setting.SqlConfiguration.AuthenticationType;
                 this.systemSetting.SqlConfiguration.DatabaseName = setting.SqlConfiguration.DatabaseName;

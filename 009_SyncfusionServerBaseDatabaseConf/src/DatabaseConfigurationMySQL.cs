@@ -195,10 +195,10 @@ namespace Syncfusion.Server.Base.Database.Configuration
                         {
                             con.Open();
                             LogExtension.LogInfo("MySQL server connected successfully", MethodBase.GetCurrentMethod(), string.Empty);
-                            string serverName = OdbcHelper.GetDsnProperties(con, OdbcHelper.SQL_INFO.DBMS_NAME);
-                            // A DSN that opens but whose driver reports a DBMS other than MySQL is
-                            // rejected. The name is lowercased, so "MySQL" and "MYSQL" both pass.
-                            if (serverName.ToLower() == "mysql")
+                            string serverName = OdbcHelper.GetDsnProperties(con, OdbcHelper.SQL_INFO.SQL_DBMS_NAME);
+                            // A DSN that opens but whose driver reports a DBMS other than MySQL (or
+                            // MariaDB, its drop-in server) is rejected. The name is lowercased.
+                            if (serverName.ToLower() == "mysql" || serverName.ToLower() == "mariadb")
                             {
                                 return string.Empty;
                             }
@@ -308,7 +308,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 {
                     // Only the connection string changes. storedSettings refers to this same
                     // object, so the next three assignments leave their values as they were.
-                    this.systemSetting.SqlConfiguration.ConnectionString = TokenCryptography.DoEncryption(connectionString, EncryptionKeyLength.Bit_128);
+                    this.systemSetting.SqlConfiguration.ConnectionString = TokenCryptography.DoEncryption(connectionString, EncryptionKeyLength.Bit128);
                     this.systemSetting.SqlConfiguration.ServerType = storedSettings.SqlConfiguration.ServerType;
                     this.systemSetting.SqlConfiguration.AuthenticationType = storedSettings.SqlConfiguration.AuthenticationType;
                     this.systemSetting.SqlConfiguration.DatabaseName = storedSettings.SqlConfiguration.DatabaseName;

@@ -128,7 +128,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     username1 = connectClient["UID"];
                 if (connectClient.ContainsKey("PWD"))
                     password1 = connectClient["PWD"];
-                if (server == DatabaseType.ORACLE)
+                if (server == DatabaseType.Oracle)
                 {
                     string ServerName = "Oracle";
                     serverLabel.Text = "Connect to " + ServerName + " Database";
@@ -194,10 +194,10 @@ namespace Syncfusion.Server.Base.Database.Configuration
             string query2 = "SELECT * FROM user_tables";
             switch (serverType)
             {
-                case DatabaseType.MSSql:
-                case DatabaseType.MYSQL:
+                case DatabaseType.MSSQLServer:
+                case DatabaseType.MySQL:
                     break;
-                case DatabaseType.ORACLE:
+                case DatabaseType.Oracle:
                     {
                         using (OdbcConnection conn = new OdbcConnection(connectionStringMaster))
                         {
@@ -291,7 +291,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             if (!string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password) && !string.IsNullOrEmpty(clientPassword))
             {
                
-                    if (server == DatabaseType.ORACLE)
+                    if (server == DatabaseType.Oracle)
                     {
 
                         // Both passwords are wrapped in quotes so that characters such as ';'
@@ -323,7 +323,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 {
                     // The settings file is overwritten only after IsValidConnection returns an
                     // empty string, so credentials that fail are never stored.
-                    systemSetting.SqlConfiguration.ConnectionString = TokenCryptography.DoEncryption(constring, EncryptionKeyLength.Length64);
+                    systemSetting.SqlConfiguration.ConnectionString = TokenCryptography.DoEncryption(constring, EncryptionKeyLength.Bit128);
                     systemSetting.SqlConfiguration.ServerType = this.systemSetting.SqlConfiguration.ServerType;
                     systemSetting.SqlConfiguration.AuthenticationType = this.systemSetting.SqlConfiguration.AuthenticationType;
                     _systemSettingsSerializer.Serialize(systemSetting, RootPath + ServerSetup.Configuration);

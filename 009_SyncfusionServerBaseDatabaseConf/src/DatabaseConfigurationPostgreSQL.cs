@@ -91,7 +91,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             {
                 string ServerLabelText = "PostgreSQL";
                 serverLabel.Text = "Connect to " + ServerLabelText + " Database";
-                if (authenticationLevel == AuthenticationType.WindowsAuth)
+                if (authenticationLevel == AuthenticationType.Windows)
                 {
                     servername.Text = serverName.ToString();
                     // Setting SelectedIndex raises AuthenticationType_SelectedIndexChanged, which
@@ -210,7 +210,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             var sqlLogin = configService.AuthenticationType;
             // Password sign-in with an empty user name is rejected before any connection attempt,
             // and nothing is saved.
-            if (sqlLogin == AuthenticationType.SqlServerAuth && string.IsNullOrEmpty(configService.UserName))
+            if (sqlLogin == AuthenticationType.SqlServer && string.IsNullOrEmpty(configService.UserName))
             {
                 string serverName = servername.Text;
                 bw.ReportProgress(Value);
@@ -224,7 +224,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             else
             {
                 DatabaseType serverType = settingsInformation.SqlConfiguration.ServerType;
-                if (sqlLogin == AuthenticationType.WindowsAuth)
+                if (sqlLogin == AuthenticationType.Windows)
                 {
                     string serverName = configService.ServerName;
                     string databaseNameText = configService.DatabaseName;
@@ -283,14 +283,14 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 // failed test returns early, so the settings file is left unchanged.
                 systemSetting.SqlConfiguration.ConnectionString = TokenCryptography.DoEncryption(
                     connectionString,
-                    EncryptionKeyLength.bit1024);
+                    EncryptionKeyLength.Bit128);
                 systemSetting.SqlConfiguration.ServerType = settingsInformation.SqlConfiguration.ServerType;
                 systemSetting.SqlConfiguration.AuthenticationType = settingsInformation.SqlConfiguration.AuthenticationType;
                 systemSetting.SqlConfiguration.DatabaseName = settingsInformation.SqlConfiguration.DatabaseName;
                 // The file path is RootPath joined directly to ServerSetup.Configuration, with no
                 // separator added between them.
                 _systemSettingsSerializer.Serialize(systemSetting, RootPath + ServerSetup.Configuration);
-                if (sqlLogin == AuthenticationType.WindowsAuth)
+                if (sqlLogin == AuthenticationType.Windows)
                 {
                     bw.ReportProgress(Value);
                     LogExtension.LogInfo("Background Worker - Report Progress called", MethodInfo.GetCurrentMethod(),
@@ -358,11 +358,11 @@ namespace Syncfusion.Server.Base.Database.Configuration
             AuthenticationType sqlLogin;
             if (authenticationType.SelectedIndex == 1)
             {
-                sqlLogin = AuthenticationType.WindowsAuth;
+                sqlLogin = AuthenticationType.Windows;
             }
             else
             {
-                sqlLogin = AuthenticationType.SqlServerAuth;
+                sqlLogin = AuthenticationType.SqlServer;
             }
             LogExtension.LogInfo("Background Worker will be called next", MethodInfo.GetCurrentMethod(), "");
             //if background worker is not running, run as async.

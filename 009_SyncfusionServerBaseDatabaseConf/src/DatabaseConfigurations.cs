@@ -56,7 +56,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 var serverType = systemSettings.SqlConfiguration.ServerType;
 
                 // SQL CE credentials cannot be changed, so the tool stops before showing any form.
-                if (serverType == DatabaseType.MSSQCE)
+                if (serverType == DatabaseType.MSSQLCE)
                 {
                     MessageBox.Show("Unable to change the credentials for MS SQL CE database.", "ERROR",
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -64,7 +64,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 }
                     if (systemSettings != null)
                     {
-                        string decrypted = cryptography.Decrypt(systemSettings.SqlConfiguration.ConnectionString, EncryptionKeyLength.Length64);
+                        string decrypted = cryptography.Decrypt(systemSettings.SqlConfiguration.ConnectionString, EncryptionKeyLength.Bit128);
 
                         Connection.ConnectionString = decrypted;
                         serverConnectionString = decrypted;
@@ -74,23 +74,23 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     Application.SetCompatibleTextRenderingDefault(false);
                     switch (serverType)
                     {
-                        case DatabaseType.MSSql:
+                        case DatabaseType.MSSQLServer:
                             Application.Run(new DatabaseConfigurationMSSql(serverConnectionString, systemSettings, rootDirectory));
                             break;
-                        case DatabaseType.MYSQL:
+                        case DatabaseType.MySQL:
                             Application.Run(new DatabaseConfigurationMySQL(serverConnectionString, systemSettings, rootDirectory));
                             break;
-                        case DatabaseType.ORACLE:
+                        case DatabaseType.Oracle:
 
                             // The stored Oracle string has the shape "master:<admin
                             // string>current:<client string>"; index 0 is the admin part and index
                             // 1 the client part. A string without both markers has fewer than two
                             // pieces, and index 1 throws.
-                            connectionStringMaster = cryptography.Decrypt(systemSettings.SqlConfiguration.ConnectionString, EncryptionKeyLength.Length64).Split(new[] { "master:", "current:" }, StringSplitOptions.RemoveEmptyEntries)[0];
-                            connectionStringClient = cryptography.Decrypt(systemSettings.SqlConfiguration.ConnectionString, EncryptionKeyLength.Length64).Split(new[] { "master:", "current:" }, StringSplitOptions.RemoveEmptyEntries)[1];
+                            connectionStringMaster = cryptography.Decrypt(systemSettings.SqlConfiguration.ConnectionString, EncryptionKeyLength.Bit128).Split(new[] { "master:", "current:" }, StringSplitOptions.RemoveEmptyEntries)[0];
+                            connectionStringClient = cryptography.Decrypt(systemSettings.SqlConfiguration.ConnectionString, EncryptionKeyLength.Bit128).Split(new[] { "master:", "current:" }, StringSplitOptions.RemoveEmptyEntries)[1];
                             Application.Run(new DatabaseConfigurationOracle(serverConnectionString, connectionStringMaster, connectionStringClient, systemSettings, rootDirectory));
                             break;
-                        case DatabaseType.POSTGRESQL:
+                        case DatabaseType.PostgreSQL:
                             Application.Run(new DatabaseConfigurationPostgreSQL(serverConnectionString, systemSettings, rootDirectory));
                             break;                        
                     }
