@@ -248,7 +248,7 @@ namespace Syncfusion.Server.Base.Database.Backup
                                     {
                                         // Also sets the shared Connection.ConnectionString, which
                                         // other code using Connection will see.
-                                        string connstring = encryptorDecryptor.Decrypt(systemSetting.SqlConfiguration.ConnectionString, EncryptionKeyLength.AES128);
+                                        string connstring = encryptorDecryptor.Decrypt(systemSetting.SqlConfiguration.ConnectionString, EncryptionKeyLength.Bit128);
                                         Connection.ConnectionString = connstring;
                                         constring = connstring;
                                     }
