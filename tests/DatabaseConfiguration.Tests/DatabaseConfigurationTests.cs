@@ -16,8 +16,8 @@ namespace Syncfusion.Server.Base.Database.Configuration.Tests
 {
     /// <summary>
     /// Saves through each form's Save handler and background worker, against what .ci/run sets up:
-    /// PostgreSQL and MariaDB (DSN DbconfMariaDB) on this machine with the user dbconf_user, and the
-    /// DSN DbconfOracle whose driver is missing; no SQL Server listens here.
+    /// PostgreSQL and MariaDB on this machine with the user dbconf_user, the DSNs DbconfMariaDB and
+    /// DbconfPostgreSQL to them, and the DSN DbconfOracle whose driver is missing; no SQL Server listens here.
     /// </summary>
     public class DatabaseConfigurationTests : IDisposable
     {
@@ -185,6 +185,17 @@ namespace Syncfusion.Server.Base.Database.Configuration.Tests
             Fill(form, "password", "wrong");
 
             Assert.Contains("Access denied for user 'dbconf_user'", Save(form));
+            Assert.False(File.Exists(this.ConfigFile));
+        }
+
+        [Fact]
+        public void MySQLSaveRefusesTheDsnOfAnotherDatabase()
+        {
+            var form = new DatabaseConfigurationMySQL("DSN=DbconfPostgreSQL;Uid=dbconf_user;password=old;", Settings(DatabaseType.MySQL), this.folder);
+            Assert.Equal("DbconfPostgreSQL", Field(form, "dSNName").Text);
+            Fill(form, "password", "dbconf_pass");
+
+            Assert.Equal("This is not a valid MySQL DataBase DSN. Please select a valid DSN.", Save(form));
             Assert.False(File.Exists(this.ConfigFile));
         }
 
