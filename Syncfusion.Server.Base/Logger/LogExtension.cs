@@ -15,7 +15,7 @@ namespace Syncfusion.Server.Base.Logger
     {
         private static readonly object Sync = new object();
 
-        private static bool configured;
+        private static string logFolder;
 
         public static void LogInfo(string message, MethodBase methodBase, string details = null)
         {
@@ -37,21 +37,23 @@ namespace Syncfusion.Server.Base.Logger
         {
             lock (Sync)
             {
-                if (!configured)
+                string folder = new GlobalAppSettings().GetAppDataFolderPath() + "Logs";
+                if (folder != logFolder)
                 {
                     var layout = new PatternLayout("%date %-5level %logger - %message%newline%exception");
                     layout.ActivateOptions();
                     Assembly entry = Assembly.GetEntryAssembly();
                     var appender = new FileAppender
                     {
-                        File = Path.Combine(new GlobalAppSettings().GetAppDataFolderPath() + "Logs", (entry == null ? "Dashboards" : entry.GetName().Name) + ".log"),
+                        File = Path.Combine(folder, (entry == null ? "Dashboards" : entry.GetName().Name) + ".log"),
                         AppendToFile = true,
                         LockingModel = new FileAppender.MinimalLock(),
                         Layout = layout
                     };
                     appender.ActivateOptions();
+                    LogManager.ResetConfiguration();
                     BasicConfigurator.Configure(appender);
-                    configured = true;
+                    logFolder = folder;
                 }
             }
 

@@ -28,6 +28,8 @@ namespace DatabaseBackup.Tests
 
         public void Dispose()
         {
+            // Closing the log first, or its closing would make the folder again.
+            log4net.LogManager.ResetConfiguration();
             Directory.Delete(this.root, true);
         }
 
@@ -77,6 +79,9 @@ namespace DatabaseBackup.Tests
                 Assert.Contains("item.txt", entries);
                 Assert.Contains("Configuration/" + ServerSetup.Configuration, entries);
             }
+
+            string log = Assert.Single(Directory.GetFiles(Path.Combine(this.appData, "Logs")));
+            Assert.Contains("Creating backup of MySQL database", File.ReadAllText(log));
         }
 
         [Fact]
