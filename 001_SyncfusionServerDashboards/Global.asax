@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="Syncfusion.Server.Dashboards.MvcApplication" Language="C#" %>

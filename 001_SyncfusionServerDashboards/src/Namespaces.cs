@@ -1,0 +1,21 @@
+// Namespaces that the account files import and from which they use nothing yet; the issues that
+// bring in the other controllers fill them.
+namespace Syncfusion.Server.ActiveDirectory.Base
+{
+}
+
+namespace Syncfusion.Server.Base.Collaboration
+{
+}
+
+namespace Syncfusion.Server.Base.Notification
+{
+}
+
+namespace Syncfusion.Server.Base.Dashboards.Scheduler
+{
+}
+
+namespace Syncfusion.Server.Dashboards.Managers
+{
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Syncfusion.Server.Base
+{
+    /// <summary>
+    /// An error that an API call reports.
+    /// </summary>
+    public class ApiException : Exception
+    {
+        public ServerErrorCodes ErrorCode { get; set; }
+
+        public string ErrorMessage { get; set; }
+    }
+
+    public enum ServerErrorCodes
+    {
+    }
+}

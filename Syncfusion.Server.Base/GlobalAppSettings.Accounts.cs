@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Net;
+using System.Net.Mail;
+using System.Text.RegularExpressions;
+using System.Web;
+using Syncfusion.Server.Base.Data;
+using Syncfusion.Server.Base.DataClasses;
+using Syncfusion.Server.Base.Encryption;
+
+namespace Syncfusion.Server.Base
+{
+    /// <summary>
+    /// The database, the settings kept in it, the e-mail and the session time zone.
+    /// </summary>
+    public partial class GlobalAppSettings
+    {
+        private const string SystemSettingsTable = "SyncDS_SystemSettings";
+        private const int AdministratorGroupId = 1;
+
+        public static IQueryBuilder QueryBuilder { get; set; }
+
+        public static IDataProvider DataProvider { get; set; }
+
+        /// <summary>The rows of the system settings table.</summary>
+        public Result GetSystemSettings()
+        {
+            return DataProvider.ExecuteReaderQuery(QueryBuilder.SelectAllRecordsFromTable(SystemSettingsTable, null), null);
+        }
+
+        /// <summary>Whether the user is in the System Administrator group.</summary>
+        public bool IsAdmin(int userId)
+        {
+            var result = DataProvider.ExecuteScalarQuery(
+                "SELECT COUNT(*) FROM \"SyncDS_UserGroup\" WHERE \"UserId\" = @UserId AND \"GroupId\" = @GroupId",
+                new Dictionary<string, object> { { "UserId", userId }, { "GroupId", AdministratorGroupId } });
+            return Convert.ToInt32(result.ReturnValue) > 0;
+        }
+
+        public bool IsEmail(string value)
+        {
+            return value != null && Regex.IsMatch(value, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+        }
+
+        /// <summary>Keeps in the session the user's time zone, else the server's.</summary>
+        public void SetTimeZone(int userId)
+        {
+            var timeZone = userId > 0 ? new UserManagement().GetUserPreferenceDetails(userId).TimeZone : null;
+            HttpContext.Current.Session["TimeZone"] = timeZone ?? SystemSettings.TimeZone ?? TimeZoneInfo.Local.Id;
+        }
+
+        public string GetEmailTemplatesPath(EmailTemplatePath template)
+        {
+            return AppDomain.CurrentDomain.BaseDirectory + "EmailTemplates" + System.IO.Path.DirectorySeparatorChar + template + ".html";
+        }
+
+        /// <summary>Sends an HTML mail through the SMTP server of the settings.</summary>
+        public void SendCustomMail(string toAddress, string body, string subject)
+        {
+            var settings = SystemSettings;
+            using (var client = new SmtpClient(settings.MailSettingsHost, settings.MailSettingsPort) { EnableSsl = settings.MailSettingsIsSecureAuthentication })
+            using (var message = new MailMessage(new MailAddress(settings.MailSettingsAddress, settings.MailSettingsSenderName), new MailAddress(toAddress)) { Subject = subject, Body = body, IsBodyHtml = true })
+            {
+                if (!string.IsNullOrEmpty(settings.MailSettingsUserName))
+                {
+                    client.Credentials = new NetworkCredential(settings.MailSettingsUserName, new TokenCryptography().Decrypt(settings.MailSettingsPassword, EncryptionKeyLength.Bit128));
+                }
+                client.Send(message);
+            }
+        }
+
+        /// <summary>
+        /// Opens the PostgreSQL database of the configuration and puts the values of its system
+        /// settings table into <see cref="SystemSettings" /> (each key is the property's name).
+        /// </summary>
+        private static void LoadDatabaseSettings(string connectionString)
+        {
+            QueryBuilder = new PostgreSqlQueryBuilder();
+            DataProvider = new PostgreSqlDataProvider(connectionString);
+            foreach (var row in new GlobalAppSettings().GetSystemSettings().DataTable.AsEnumerable())
+            {
+                var property = typeof(SystemSettings).GetProperty(row.Field<string>("Key"));
+                var value = row.Field<string>("Value");
+                if (property != null && property.CanWrite && value != null)
+                {
+                    property.SetValue(SystemSettings, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value) : Convert.ChangeType(value, property.PropertyType));
+                }
+            }
+        }
+    }
+}
