@@ -21,14 +21,25 @@ namespace Syncfusion.Server.Dashboards
             RouteConfig.RegisterRoutes(RouteTable.Routes);
         }
 
-        protected void Application_PostAuthenticateRequest(object sender, EventArgs e)
+        public override void Init()
         {
-            var identity = Context.User == null ? null : Context.User.Identity as FormsIdentity;
+            base.Init();
+            ((FormsAuthenticationModule)Modules["FormsAuthentication"]).Authenticate += OnAuthenticate;
+        }
+
+        /// <summary>The forms-authentication cookie's user becomes the request's ServerPrincipal.</summary>
+        private void OnAuthenticate(object sender, FormsAuthenticationEventArgs e)
+        {
+            var cookie = e.Context.Request.Cookies[FormsAuthentication.FormsCookieName];
+            var ticket = cookie == null || string.IsNullOrEmpty(cookie.Value) ? null : FormsAuthentication.Decrypt(cookie.Value);
             int userId;
-            if (identity != null && identity.IsAuthenticated && int.TryParse(identity.Name, out userId))
+            if (ticket != null && !ticket.Expired && int.TryParse(ticket.Name, out userId))
             {
                 var user = new UserManagement().FindUserByUserId(userId);
-                Context.User = user == null ? null : new ServerPrincipal(identity, user.UserId, user.UserName);
+                if (user != null)
+                {
+                    e.User = new ServerPrincipal(new FormsIdentity(ticket), user.UserId, user.UserName);
+                }
             }
         }
     }

@@ -41,7 +41,7 @@ namespace Syncfusion.Server.Base
 
         public bool IsEmail(string value)
         {
-            return value != null && Regex.IsMatch(value, @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+            return value != null && Regex.IsMatch(value, @"^[^@\s]+@[^@\s]+$");
         }
 
         /// <summary>Keeps in the session the user's time zone, else the server's.</summary>
@@ -72,21 +72,33 @@ namespace Syncfusion.Server.Base
         }
 
         /// <summary>
-        /// Opens the PostgreSQL database of the configuration and puts the values of its system
-        /// settings table into <see cref="SystemSettings" /> (each key is the property's name).
+        /// With a PostgreSQL database in the configuration, opens it and puts the values of its
+        /// system settings table into <see cref="SystemSettings" /> (each key is the property's name).
         /// </summary>
-        private static void LoadDatabaseSettings(string connectionString)
+        private static void LoadDatabaseSettings()
         {
-            QueryBuilder = new PostgreSqlQueryBuilder();
-            DataProvider = new PostgreSqlDataProvider(connectionString);
-            foreach (var row in new GlobalAppSettings().GetSystemSettings().DataTable.AsEnumerable())
+            var sql = SystemSettings == null ? null : SystemSettings.SqlConfiguration;
+            if (sql == null || sql.ServerType != DatabaseType.PostgreSQL || string.IsNullOrWhiteSpace(sql.ConnectionString))
             {
-                var property = typeof(SystemSettings).GetProperty(row.Field<string>("Key"));
-                var value = row.Field<string>("Value");
-                if (property != null && property.CanWrite && value != null)
+                return;
+            }
+            QueryBuilder = new PostgreSqlQueryBuilder();
+            DataProvider = new PostgreSqlDataProvider(new TokenCryptography().Decrypt(sql.ConnectionString, EncryptionKeyLength.Bit128));
+            try
+            {
+                foreach (var row in new GlobalAppSettings().GetSystemSettings().DataTable.AsEnumerable())
                 {
-                    property.SetValue(SystemSettings, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value) : Convert.ChangeType(value, property.PropertyType));
+                    var property = typeof(SystemSettings).GetProperty(row.Field<string>("Key"));
+                    var value = row.Field<string>("Value");
+                    if (property != null && property.CanWrite && value != null)
+                    {
+                        property.SetValue(SystemSettings, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value) : Convert.ChangeType(value, property.PropertyType));
+                    }
                 }
+            }
+            catch (Exception exception)
+            {
+                Logger.LogExtension.LogError("The system settings could not be read from the database", exception, System.Reflection.MethodBase.GetCurrentMethod());
             }
         }
     }

@@ -70,6 +70,7 @@ namespace Syncfusion.Server.Base
         public void InitializeSystemSettings(string configFilePath)
         {
             SystemSettings = new SystemSettingsSerializer().Deserialize(configFilePath);
+            LoadDatabaseSettings();
         }
 
         /// <summary>

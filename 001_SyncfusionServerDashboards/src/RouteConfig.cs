@@ -642,10 +642,8 @@ namespace Syncfusion.Server.Dashboards
                 defaults: new { controller = "Files", action = "Download"});
             // Fallback for anything the named routes above do not match. It must stay last because
             // routes are tried in registration order and this pattern takes any
-            // controller/action/id path. No default is given for id, so a URL needs all three
-            // segments to match it. The dashboards/dashboards defaults only fill the route values;
-            // they do not let it match shorter paths.
-            routes.Add(new LowercaseRoute("{controller}/{action}/{id}", new RouteValueDictionary(new { controller = "dashboards", action = "dashboards", view = string.Empty }), new MvcRouteHandler()));
+            // controller/action/id path; id is optional, so controller/action paths match too.
+            routes.Add(new LowercaseRoute("{controller}/{action}/{id}", new RouteValueDictionary(new { controller = "dashboards", action = "dashboards", view = string.Empty, id = UrlParameter.Optional }), new MvcRouteHandler()));
         }
     }
 }

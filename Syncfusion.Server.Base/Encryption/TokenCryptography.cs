@@ -51,14 +51,15 @@ namespace Syncfusion.Server.Base.Encryption
         }
 
         /// <summary>
-        /// Encrypts a value with a key of the caller's (256-bit key derived from it).
+        /// Encrypts a value bound to a key text (the client's address at sign-in): Decrypt with the
+        /// default length gives "value;key".
         /// </summary>
         /// <param name="value">The plain text.</param>
         /// <param name="key">The key text.</param>
         /// <returns>The encrypted text.</returns>
         public string Encrypt(string value, string key)
         {
-            return Encrypt(value, DeriveKey(key, EncryptionKeyLength.Bit256));
+            return DoEncryption(value + ";" + key);
         }
 
         private static string Encrypt(string value, byte[] key)

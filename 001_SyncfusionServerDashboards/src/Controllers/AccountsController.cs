@@ -375,7 +375,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 switch (apiResponse.StatusText.ToLower())
                 {
-                    case "validuser":
+                    case "valid":
                         var user = !new GlobalAppSettings().IsEmail(userName) ? _userManagement.FindUserByUserName(userName) : _userManagement.FindUserByEmail(userName);
                         FormsAuthentication.SetAuthCookie(user.UserId.ToString(), remember != null && (remember.ToLower().Trim() == "true"));
                         AccountModel.UpdateSession(user);
