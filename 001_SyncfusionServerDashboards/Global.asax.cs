@@ -2,6 +2,7 @@ namespace Syncfusion.Server.Dashboards
 {
     using System;
     using System.Configuration;
+    using System.IO;
     using System.Web;
     using System.Web.Routing;
     using System.Web.Security;
@@ -16,7 +17,7 @@ namespace Syncfusion.Server.Dashboards
         protected void Application_Start()
         {
             var settings = new GlobalAppSettings();
-            settings.InitializeDatabaseColumns(AppDomain.CurrentDomain.BaseDirectory + ConfigurationManager.AppSettings["SystemConfigurationPath"] + ServerSetup.DBSchema);
+            settings.InitializeDatabaseColumns(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["SystemConfigurationPath"] + ServerSetup.DBSchema));
             settings.InitializeSystemSettings(settings.GetConfigFilePath(false, false) + ServerSetup.Configuration);
             RouteConfig.RegisterRoutes(RouteTable.Routes);
         }

@@ -53,7 +53,7 @@ namespace Syncfusion.Server.Base
 
         public string GetEmailTemplatesPath(EmailTemplatePath template)
         {
-            return AppDomain.CurrentDomain.BaseDirectory + "EmailTemplates" + System.IO.Path.DirectorySeparatorChar + template + ".html";
+            return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EmailTemplates", template + ".html");
         }
 
         /// <summary>Sends an HTML mail through the SMTP server of the settings.</summary>

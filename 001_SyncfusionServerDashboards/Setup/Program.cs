@@ -57,7 +57,7 @@ namespace Syncfusion.Server.Dashboards.Setup
             }
             server.Database = values["database"];
             var provider = new PostgreSqlDataProvider(server.ConnectionString);
-            provider.ExecuteNonQuery(File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "Schema.sql"), null);
+            provider.ExecuteNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schema.sql")), null);
 
             var builder = new PostgreSqlQueryBuilder();
             foreach (var key in Defaults.Keys.Where(k => char.IsUpper(k[0])))

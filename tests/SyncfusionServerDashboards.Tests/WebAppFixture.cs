@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Npgsql;
+using Syncfusion.Server.Base;
+using Syncfusion.Server.Base.Encryption;
+using Xunit;
+
+namespace Syncfusion.Server.Dashboards.Tests
+{
+    [CollectionDefinition("web app")]
+    public class WebAppCollection : ICollectionFixture<WebAppFixture>
+    {
+    }
+
+    /// <summary>
+    /// A fresh database made by the setup command and the web app started as the README starts
+    /// it (FastCGI server behind nginx, API service stand-in), with a local SMTP server for its mails.
+    /// </summary>
+    public sealed class WebAppFixture : IDisposable
+    {
+        public const string Database = "dashboards_webtests";
+        public const string Password = "Admin123";
+
+        public WebAppFixture()
+        {
+            AppData = Path.Combine(Path.GetTempPath(), "dashboards-webtests-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable(GlobalAppSettings.AppDataFolderVariable, AppData);
+            Smtp = new SmtpServer();
+            using (var connection = new NpgsqlConnection("Host=127.0.0.1;Username=dashboards;Password=dashboards;Database=postgres"))
+            {
+                connection.Open();
+                new NpgsqlCommand("DROP DATABASE IF EXISTS " + Database, connection).ExecuteNonQuery();
+            }
+            Assert.Equal(0, Setup.Program.Main(new[] { "user=dashboards", "password=dashboards", "database=" + Database, "admin-password=" + Password, "MailSettingsPort=" + Smtp.Port }));
+            var settings = new GlobalAppSettings();
+            settings.InitializeDatabaseColumns(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configuration", ServerSetup.DBSchema));
+            settings.InitializeSystemSettings(settings.GetConfigFilePath() + ServerSetup.Configuration);
+
+            var root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Dashboards.slnx")))
+            {
+                root = Path.GetDirectoryName(root.TrimEnd('/'));
+            }
+            AppFolder = Path.Combine(root, "001_SyncfusionServerDashboards");
+            BaseUrl = "http://127.0.0.1:" + FreePort();
+            var start = new ProcessStartInfo("bash", Path.Combine(AppFolder, "host", "start.sh")) { UseShellExecute = false };
+            start.EnvironmentVariables["WEB_PORT"] = new Uri(BaseUrl).Port.ToString();
+            start.EnvironmentVariables["FASTCGI_PORT"] = FreePort().ToString();
+            Process.Start(start).WaitForExit();
+            for (var i = 0; i < 120 && Get("/login").StatusCode != HttpStatusCode.OK; i++)
+            {
+                Thread.Sleep(1000);
+            }
+        }
+
+        public string AppData { get; }
+
+        public string AppFolder { get; }
+
+        public string BaseUrl { get; }
+
+        public SmtpServer Smtp { get; }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>A browser of the app: its own cookies, redirects not followed.</summary>
+        public HttpClient Browser()
+        {
+            return new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromMinutes(2) };
+        }
+
+        public HttpResponseMessage Get(string path, HttpClient browser = null)
+        {
+            try
+            {
+                return (browser ?? Browser()).GetAsync(path).Result;
+            }
+            catch (AggregateException)
+            {
+                return new HttpResponseMessage(HttpStatusCode.ServiceUnavailable);
+            }
+        }
+
+        public static HttpResponseMessage Post(HttpClient browser, string path, params string[] fields)
+        {
+            var values = fields.Select(f => f.Split(new[] { '=' }, 2)).Select(p => new KeyValuePair<string, string>(p[0], p[1]));
+            return browser.PostAsync(path, new FormUrlEncodedContent(values)).Result;
+        }
+
+        public Uri Location(HttpResponseMessage response)
+        {
+            return new Uri(new Uri(BaseUrl), response.Headers.Location);
+        }
+
+        public static string Text(HttpResponseMessage response)
+        {
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>Adds a user with the password Admin123; returns its id.</summary>
+        public int AddUser(string userName, int status = 1, int directoryType = 0, string activationCode = null, Guid? azureId = null, bool withEmail = true)
+        {
+            var values = new Dictionary<string, object>
+            {
+                { "UserName", userName }, { "DisplayName", userName }, { "Email", withEmail ? userName + "@example.com" : null },
+                { "Password", Convert.ToBase64String(new Cryptography().Encryption(Password)) }, { "Status", status },
+                { "DirectoryTypeId", directoryType }, { "ActivationCode", activationCode }, { "AzureADObjectId", azureId },
+                { "ActivationExpirationDate", DateTime.UtcNow.AddDays(1) }
+            };
+            GlobalAppSettings.DataProvider.ExecuteNonQuery(GlobalAppSettings.QueryBuilder.AddToTable("SyncDS_User", values.Keys), values);
+            return new UserManagement().GetUserId(userName);
+        }
+
+        /// <summary>A browser signed in as the user.</summary>
+        public HttpClient SignedIn(string userName, string password = Password)
+        {
+            var browser = Browser();
+            Assert.Equal(HttpStatusCode.Redirect, Post(browser, "/login", "userName=" + userName, "password=" + password).StatusCode);
+            return browser;
+        }
+
+        public void Dispose()
+        {
+            foreach (var pidFile in Directory.GetFiles(Path.Combine(AppData, "run"), "*.pid"))
+            {
+                try
+                {
+                    Process.GetProcessById(int.Parse(File.ReadAllText(pidFile).Trim())).Kill();
+                }
+                catch (ArgumentException)
+                {
+                }
+            }
+            Smtp.Dispose();
+        }
+    }
+
+    /// <summary>A local SMTP server that keeps each mail it receives.</summary>
+    public sealed class SmtpServer : IDisposable
+    {
+        private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
+
+        public SmtpServer()
+        {
+            _listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+        public List<string> Mails { get; } = new List<string>();
+
+        private void Serve()
+        {
+            try
+            {
+                while (true)
+                {
+                    using (var client = _listener.AcceptTcpClient())
+                    using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+                    using (var writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { AutoFlush = true, NewLine = "\r\n" })
+                    {
+                        writer.WriteLine("220 localhost");
+                        string line;
+                        while ((line = reader.ReadLine()) != null && !line.StartsWith("QUIT"))
+                        {
+                            if (line.StartsWith("DATA"))
+                            {
+                                writer.WriteLine("354 go on");
+                                var mail = new StringBuilder();
+                                while ((line = reader.ReadLine()) != ".")
+                                {
+                                    mail.AppendLine(line);
+                                }
+                                lock (Mails)
+                                {
+                                    Mails.Add(mail.ToString());
+                                }
+                            }
+                            writer.WriteLine("250 OK");
+                        }
+                        writer.WriteLine("221 bye");
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public void Dispose()
+        {
+            _listener.Stop();
+        }
+    }
+}
