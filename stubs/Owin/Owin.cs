@@ -139,7 +139,7 @@ namespace Microsoft.Owin.Security
     /// </summary>
     public class AzureADSignInModule : IHttpModule
     {
-        public const string ObjectIdentifierClaim = "http://schemas.microsoft.com/identity/claims/objectidentifier";
+        private const string ObjectIdentifierClaim = "http://schemas.microsoft.com/identity/claims/objectidentifier";
 
         public void Init(HttpApplication application)
         {
@@ -157,7 +157,7 @@ namespace Microsoft.Owin.Security
         }
 
         /// <summary>The sign-in page: a form for the account's object identifier; its POST signs in.</summary>
-        public static void SignInPage(HttpContextBase context)
+        private static void SignInPage(HttpContextBase context)
         {
             if (!context.Request.Path.EndsWith("/azure-ad-sign-in", StringComparison.OrdinalIgnoreCase))
             {
