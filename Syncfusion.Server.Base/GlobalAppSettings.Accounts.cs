@@ -86,13 +86,21 @@ namespace Syncfusion.Server.Base
             DataProvider = new PostgreSqlDataProvider(new TokenCryptography().Decrypt(sql.ConnectionString, EncryptionKeyLength.Bit128));
             try
             {
+                LicenseSettings = new LicenseSettings();
                 foreach (var row in new GlobalAppSettings().GetSystemSettings().DataTable.AsEnumerable())
                 {
                     var property = typeof(SystemSettings).GetProperty(row.Field<string>("Key"));
                     var value = row.Field<string>("Value");
-                    if (property != null && property.CanWrite && value != null)
+                    if (row.Field<string>("Key") == SystemSettingKey.LicenseSettings.ToString() && !string.IsNullOrEmpty(value))
                     {
-                        property.SetValue(SystemSettings, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value) : Convert.ChangeType(value, property.PropertyType));
+                        LicenseSettings = (LicenseSettings)SettingXml.Deserialize(typeof(LicenseSettings), value);
+                    }
+                    else if (property != null && property.CanWrite && value != null)
+                    {
+                        // Enums are kept as their number, classes (the notification settings) as XML.
+                        property.SetValue(SystemSettings, property.PropertyType.IsEnum ? Enum.Parse(property.PropertyType, value)
+                            : property.PropertyType != typeof(string) && property.PropertyType.IsClass ? (value.Length == 0 ? null : SettingXml.Deserialize(property.PropertyType, value))
+                            : Convert.ChangeType(value, property.PropertyType));
                     }
                 }
             }

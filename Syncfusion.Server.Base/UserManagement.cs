@@ -22,7 +22,7 @@ namespace Syncfusion.Server.Base
     /// <summary>
     /// The users, their preferences and sign-in tokens, in the server's database.
     /// </summary>
-    public class UserManagement : IUserManagement
+    public partial class UserManagement : IUserManagement
     {
         private const string UserTable = "SyncDS_User";
         private const string UserPreferenceTable = "SyncDS_UserPreference";
@@ -92,13 +92,19 @@ namespace Syncfusion.Server.Base
             return new GlobalAppSettings().IsEmail(email);
         }
 
-        /// <summary>The LDAP server of the directory users, or null when none is set.</summary>
+        /// <summary>The LDAP server of the directory users and its account, or null when none is set.</summary>
         public ActiveDirectoryDetail GetActiveDirectoryDetails()
         {
             var settings = new GlobalAppSettings().GetSystemSettings().DataTable.AsEnumerable()
                 .ToDictionary(r => r.Field<string>("Key"), r => r.Field<string>("Value"));
+            Func<SystemSettingKey, string> value = key => settings.ContainsKey(key.ToString()) ? settings[key.ToString()] : null;
             return settings.ContainsKey("LdapUrl") && settings.ContainsKey("PortNo")
-                ? new ActiveDirectoryDetail { LdapUrl = settings["LdapUrl"], PortNo = Convert.ToInt32(settings["PortNo"]) }
+                ? new ActiveDirectoryDetail
+                {
+                    LdapUrl = settings["LdapUrl"], PortNo = Convert.ToInt32(settings["PortNo"]),
+                    UserName = value(SystemSettingKey.ActiveDirectoryUserName), Password = Decrypt(value(SystemSettingKey.ActiveDirectoryPassword)),
+                    DistinguishedName = value(SystemSettingKey.DistinguishedName), EnableSsl = value(SystemSettingKey.EnableSsl) == bool.TrueString
+                }
                 : null;
         }
 

@@ -49,3 +49,14 @@ CREATE TABLE "SyncDS_SystemSettings" (
 
 -- Group 1: its members are the administrators.
 INSERT INTO "SyncDS_Group" ("Name") VALUES ('System Administrator');
+
+-- Administration settings: the values the settings pages read and save, beside the ones the setup
+-- command writes. The notification settings are XML, written when first saved.
+INSERT INTO "SyncDS_SystemSettings" ("Key", "Value") VALUES
+    ('LoginLogo', ''), ('MainScreenLogo', ''), ('FavIcon', ''), ('WelcomeNoteText', ''),
+    ('DateFormat', 'MM/dd/yyyy'), ('TimeFormat', 'False'), ('InstallationFolder', 'Dashboards'),
+    ('CopyrightInformation', ''), ('IsEnableCopyrightInfo', 'False'), ('IsEnablePoweredBySyncfusion', 'False'),
+    ('IsSecureConnection', 'False'), ('ActivationType', '0'), ('IsMarkItemsPublic', 'False'),
+    ('MailSettingsUserName', ''), ('MailSettingsPassword', ''), ('MailSettingsAuthType', '0'),
+    ('MailSettingsIsSecureAuthentication', 'False'), ('DefaultNotificationSettings', NULL), ('NotificationAdministration', NULL)
+ON CONFLICT ("Key") DO NOTHING;

@@ -12,10 +12,6 @@ namespace Syncfusion.Server.Base.Notification
 {
 }
 
-namespace Syncfusion.Server.Base.Dashboards.Scheduler
-{
-}
-
 namespace Syncfusion.Server.Dashboards.Managers
 {
 }

@@ -22,6 +22,8 @@ namespace Syncfusion.Server.Base.DataClasses
         public bool Success { get; set; }
 
         public object Value { get; set; }
+
+        public string Message { get; set; }
     }
 
     /// <summary>

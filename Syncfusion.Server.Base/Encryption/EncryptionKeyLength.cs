@@ -13,6 +13,11 @@ namespace Syncfusion.Server.Base.Encryption
 
         Bit128 = 128,
 
+        /// <summary>
+        /// Another name of Bit128 (the SMTP password is encrypted with it).
+        /// </summary>
+        Key128Bits = Bit128,
+
         Bit256 = 256
     }
 }

@@ -1,8 +1,9 @@
 // Stand-in for the dashboard server's API service, a separate program of the product that is not
-// in this code base. It serves only the endpoint the web app's account jobs call,
-// POST /api/validate-token, and does its work on the web app's own database: the token must be
-// one of the user tokens kept there, and the request must carry the web app's machine key,
-// encrypted as the web app does. It answers with the token's user.
+// in this code base. It serves only the endpoints the web app calls: POST /api/validate-token,
+// which does its work on the web app's own database (the token must be one of the user tokens
+// kept there, and the request must carry the web app's machine key, encrypted as the web app
+// does; it answers with the token's user), and POST /api/refresh-system-settings, which reloads
+// its settings from the configuration and the database after the web app saved them.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -62,6 +63,10 @@ namespace Syncfusion.Server.Dashboards.ApiService
             {
                 Reply(context, 200, serializer.Serialize(ValidateToken(serializer.Deserialize<TokenRequest>(body))));
             }
+            else if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath == "/api/refresh-system-settings")
+            {
+                Reply(context, 200, serializer.Serialize(RefreshSystemSettings()));
+            }
             else
             {
                 Reply(context, 404, "{}");
@@ -88,6 +93,15 @@ namespace Syncfusion.Server.Dashboards.ApiService
                 Syncfusion.Server.Base.Logger.LogExtension.LogError("Token validation failed", exception, System.Reflection.MethodBase.GetCurrentMethod());
                 return new ApiTokenResponse();
             }
+        }
+
+        /// <summary>Reloads the settings from the configuration and the database, as the web app does after saving them.</summary>
+        public static bool RefreshSystemSettings()
+        {
+            var settings = new GlobalAppSettings();
+            settings.InitializeSystemSettings(settings.GetConfigFilePath() + ServerSetup.Configuration);
+            Console.WriteLine("System settings refreshed");
+            return GlobalAppSettings.SystemSettings != null;
         }
 
         private static void Reply(HttpListenerContext context, int status, string json)

@@ -47,6 +47,12 @@ namespace i18n
             return _culture != null && _tag.Length > 0;
         }
 
+        /// <summary>The language's own name, each word capitalised ("Français (France)").</summary>
+        public string NativeNameTitleCase
+        {
+            get { return _culture == null ? _tag : _culture.TextInfo.ToTitleCase(_culture.NativeName); }
+        }
+
         public CultureInfo GetCultureInfo()
         {
             return _culture;
@@ -119,7 +125,7 @@ namespace i18n
 
     /// <summary>
     /// Registered in Web.config: takes the language from the URL prefix (the request then goes on
-    /// without it), and removes the nugget markers from HTML pages.
+    /// without it), and removes the nugget markers from HTML pages and JSON answers.
     /// </summary>
     public class LocalizingModule : IHttpModule
     {
@@ -139,7 +145,7 @@ namespace i18n
             application.PostRequestHandlerExecute += (sender, e) =>
             {
                 var response = ((HttpApplication)sender).Response;
-                if (response.ContentType == "text/html")
+                if (response.ContentType == "text/html" || response.ContentType == "application/json")
                 {
                     response.Filter = new Domain.NuggetFilter(response.Filter, response.ContentEncoding);
                 }
@@ -183,6 +189,19 @@ namespace i18n.Domain
 
 namespace i18n.Helpers
 {
+    public static class LanguageHelpers
+    {
+        /// <summary>
+        /// The languages the app has, by tag: with no translations, only its own language (en-US).
+        /// </summary>
+        public static System.Collections.Concurrent.ConcurrentDictionary<string, LanguageTag> GetAppLanguages()
+        {
+            var languages = new System.Collections.Concurrent.ConcurrentDictionary<string, LanguageTag>();
+            languages["en-US"] = LanguageTag.GetCachedInstance("en-US");
+            return languages;
+        }
+    }
+
     public static class Extensions
     {
         public static bool IsSet(this string value)

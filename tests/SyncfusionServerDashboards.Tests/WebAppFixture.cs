@@ -150,7 +150,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         }
     }
 
-    /// <summary>A local SMTP server that keeps each mail it receives.</summary>
+    /// <summary>A local SMTP server that keeps each mail it receives and each AUTH PLAIN line.</summary>
     public sealed class SmtpServer : IDisposable
     {
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
@@ -164,6 +164,8 @@ namespace Syncfusion.Server.Dashboards.Tests
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
         public List<string> Mails { get; } = new List<string>();
+
+        public List<string> Logins { get; } = new List<string>();
 
         private void Serve()
         {
@@ -192,7 +194,17 @@ namespace Syncfusion.Server.Dashboards.Tests
                                     Mails.Add(mail.ToString());
                                 }
                             }
-                            writer.WriteLine("250 OK");
+                            if (line.StartsWith("EHLO"))
+                            {
+                                writer.WriteLine("250-localhost");
+                            }
+                            if (line.StartsWith("AUTH"))
+                            {
+                                Logins.Add(line);
+                                writer.WriteLine("235 OK");
+                                continue;
+                            }
+                            writer.WriteLine(line.StartsWith("EHLO") ? "250 AUTH PLAIN" : "250 OK");
                         }
                         writer.WriteLine("221 bye");
                     }

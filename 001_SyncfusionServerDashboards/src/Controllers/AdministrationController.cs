@@ -86,7 +86,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// </summary>
         /// <param name="systemSettingsData">The system settings data.</param>
         [HttpPost]
-        public static void UpdateKerberosSettings(string systemSettingsData)
+        public void UpdateKerberosSettings(string systemSettingsData)
         {
             // The update is persisted first, then this process reloads settings from the
             // configuration file, then the separate API is asked to refresh. Reversing these steps

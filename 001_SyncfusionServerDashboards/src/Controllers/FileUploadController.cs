@@ -9,7 +9,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
 			 // Handler reads the upload from the current request; nothing is returned to the
 			 // caller.
-			 new Models.FileUpload().ProcessRequest(HttpContext.Current);
+			 new Models.FileUpload().ProcessRequest(System.Web.HttpContext.Current);
         }           
 	}
 }

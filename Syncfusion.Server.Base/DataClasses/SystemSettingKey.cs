@@ -1,0 +1,61 @@
+namespace Syncfusion.Server.Base.DataClasses
+{
+    /// <summary>
+    /// The keys of the system settings table; a key that is a <see cref="SystemSettings" />
+    /// property's name is loaded into that property.
+    /// </summary>
+    public enum SystemSettingKey
+    {
+        OrganizationName,
+        LoginLogo,
+        MainScreenLogo,
+        FavIcon,
+        WelcomeNoteText,
+        Language,
+        TimeZone,
+        DateFormat,
+        TimeFormat,
+        BaseUrl,
+        ActivationExpirationDays,
+        ActivationType,
+        InstallationFolder,
+        CopyrightInformation,
+        IsEnableCopyrightInfo,
+        IsEnablePoweredBySyncfusion,
+        IsSecureConnection,
+        IsMarkItemsPublic,
+        MailSettingsAddress,
+        MailSettingsUserName,
+        MailSettingsPassword,
+        MailSettingsHost,
+        MailSettingsSenderName,
+        MailSettingsPort,
+        MailSettingsAuthType,
+        MailSettingsIsSecureAuthentication,
+        MachineName,
+        HostDomain,
+        DefaultNotificationSettings,
+        NotificationAdministration,
+        SAMLSettings,
+        LicenseSettings,
+        IsSyncAce,
+        SchedulerType,
+        ScheduleXml,
+        IsSyncAzureWithActiveDirectory,
+        AzureSchedulerType,
+        AzureScheduleXml,
+        IsSyncDb,
+        DatabaseSchedulerType,
+        DatabaseScheduleXML,
+        LdapUrl,
+        PortNo,
+        ActiveDirectoryUserName,
+        ActiveDirectoryPassword,
+        DistinguishedName,
+        EnableSsl,
+        AzureADTenantName,
+        AzureADClientId,
+        AzureADClientKey,
+        DatabaseSettings
+    }
+}
