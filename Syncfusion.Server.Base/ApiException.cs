@@ -14,5 +14,6 @@ namespace Syncfusion.Server.Base
 
     public enum ServerErrorCodes
     {
+        Cannot_complete_this_action = 1
     }
 }

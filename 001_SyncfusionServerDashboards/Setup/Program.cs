@@ -73,6 +73,10 @@ namespace Syncfusion.Server.Dashboards.Setup
             provider.ExecuteNonQuery(builder.AddToTable("SyncDS_User", user.Keys), user);
             provider.ExecuteNonQuery("INSERT INTO \"SyncDS_UserGroup\" (\"GroupId\", \"UserId\") SELECT 1, \"Id\" FROM \"SyncDS_User\" WHERE \"UserName\" = @UserName", user);
 
+            // The category that uploads go to: the category manager is not in this code base.
+            var category = new Dictionary<string, object> { { "Id", Guid.NewGuid() }, { "Name", "Default" }, { "ItemTypeId", (int)ItemType.Category }, { "UserName", values["admin"] } };
+            provider.ExecuteNonQuery("INSERT INTO \"SyncDS_Item\" (\"Id\", \"Name\", \"ItemTypeId\", \"CreatedById\", \"ModifiedById\") SELECT @Id, @Name, @ItemTypeId, \"Id\", \"Id\" FROM \"SyncDS_User\" WHERE \"UserName\" = @UserName", category);
+
             var settings = new GlobalAppSettings();
             var configuration = new SystemSettingsSerializer().Deserialize(settings.GetConfigFilePath(false, true) + ServerSetup.Configuration) ?? new SystemSettings();
             configuration.OrganizationName = values["OrganizationName"];

@@ -49,3 +49,83 @@ CREATE TABLE "SyncDS_SystemSettings" (
 
 -- Group 1: its members are the administrators.
 INSERT INTO "SyncDS_Group" ("Name") VALUES ('System Administrator');
+
+-- Items: dashboards, widgets, data sources and categories (issue 9's jobs; later issues add to it).
+-- An item's files are kept under the app data folder's Items/<Id>/<VersionNumber>/.
+CREATE TABLE "SyncDS_Item" (
+    "Id" UUID PRIMARY KEY,
+    "Name" VARCHAR(255) NOT NULL,
+    "ItemTypeId" INT NOT NULL,                       -- ItemType: 1 category, 2 dashboard, 4 data source, 5 widget, ...
+    "ParentId" UUID REFERENCES "SyncDS_Item" ("Id"), -- a dashboard's category; a tab's multi-tab dashboard
+    "Description" TEXT,
+    "Extension" VARCHAR(20),
+    "IsPublic" BOOLEAN NOT NULL DEFAULT FALSE,
+    "IsActive" BOOLEAN NOT NULL DEFAULT TRUE,
+    "CreatedById" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "ModifiedById" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "CreatedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'),
+    "ModifiedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'));
+
+CREATE TABLE "SyncDS_ItemVersion" (
+    "Id" SERIAL PRIMARY KEY,
+    "ItemId" UUID NOT NULL REFERENCES "SyncDS_Item" ("Id"),
+    "VersionNumber" INT NOT NULL,
+    "FileName" VARCHAR(300) NOT NULL,                -- the item's name and extension at that version
+    "Comment" TEXT,
+    "CreatedById" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "CreatedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'),
+    UNIQUE ("ItemId", "VersionNumber"));
+
+CREATE TABLE "SyncDS_FavoriteItem" (
+    "Id" SERIAL PRIMARY KEY,
+    "UserId" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "ItemId" UUID NOT NULL REFERENCES "SyncDS_Item" ("Id"),
+    UNIQUE ("UserId", "ItemId"));
+
+-- A dashboard's data source (by its name in the dashboard file) mapped to a shared data source item.
+CREATE TABLE "SyncDS_DashboardDataSource" (
+    "Id" SERIAL PRIMARY KEY,
+    "ItemId" UUID NOT NULL REFERENCES "SyncDS_Item" ("Id"),
+    "Name" VARCHAR(255) NOT NULL,
+    "DataSourceId" UUID NOT NULL REFERENCES "SyncDS_Item" ("Id"),
+    UNIQUE ("ItemId", "Name"));
+
+-- Permissions. An entity (PermissionEntity) names the type of the items it grants on; a user's or
+-- group's row grants access modes (PermissionAccess flags: 1 read, 2 write, 4 delete, 8 download,
+-- 16 add) on one item, on the items of one category or multi-tab dashboard (ItemId is that
+-- parent), or, with no ItemId, on every item of the entity's type. EntityType 1: item level.
+CREATE TABLE "SyncDS_PermissionEntity" (
+    "Id" INT PRIMARY KEY,
+    "Name" VARCHAR(255) NOT NULL,
+    "EntityType" INT NOT NULL,
+    "ItemTypeId" INT);
+
+CREATE TABLE "SyncDS_PermissionAccess" (
+    "Id" SERIAL PRIMARY KEY,
+    "PermissionEntityId" INT NOT NULL REFERENCES "SyncDS_PermissionEntity" ("Id"),
+    "AccessId" INT NOT NULL,
+    "Name" VARCHAR(255) NOT NULL);
+
+CREATE TABLE "SyncDS_UserPermission" (
+    "Id" SERIAL PRIMARY KEY,
+    "UserId" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "PermissionEntityId" INT NOT NULL REFERENCES "SyncDS_PermissionEntity" ("Id"),
+    "PermissionAccess" INT NOT NULL,
+    "ItemId" UUID);
+
+CREATE TABLE "SyncDS_GroupPermission" (
+    "Id" SERIAL PRIMARY KEY,
+    "GroupId" INT NOT NULL REFERENCES "SyncDS_Group" ("Id"),
+    "PermissionEntityId" INT NOT NULL REFERENCES "SyncDS_PermissionEntity" ("Id"),
+    "PermissionAccess" INT NOT NULL,
+    "ItemId" UUID);
+
+INSERT INTO "SyncDS_PermissionEntity" ("Id", "Name", "EntityType", "ItemTypeId") VALUES
+    (1, 'Dashboard', 1, 2), (2, 'Data Source', 1, 4), (3, 'Widget', 1, 5), (4, 'Item View', 1, NULL),
+    (5, 'Report', 1, 3), (6, 'Report Category', 1, 1), (7, 'Cube', 1, 6), (8, 'KPI', 1, 7), (9, 'KPI Category', 1, 8);
+
+INSERT INTO "SyncDS_PermissionAccess" ("PermissionEntityId", "AccessId", "Name")
+    SELECT e."Id", a."AccessId", a."Name" FROM "SyncDS_PermissionEntity" e,
+    (VALUES (1, 'Read'), (3, 'Read, Write'), (7, 'Read, Write, Delete'), (9, 'Read, Download'),
+            (11, 'Read, Write, Download'), (15, 'Read, Write, Delete, Download'), (16, 'Add')) AS a ("AccessId", "Name")
+    ORDER BY e."Id", a."AccessId";
