@@ -20,6 +20,8 @@ namespace Syncfusion.Server.Dashboards
             settings.InitializeDatabaseColumns(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["SystemConfigurationPath"] + ServerSetup.DBSchema));
             settings.InitializeSystemSettings(settings.GetConfigFilePath(false, false) + ServerSetup.Configuration);
             RouteConfig.RegisterRoutes(RouteTable.Routes);
+            System.Web.Mvc.ViewEngines.Engines.Clear();
+            System.Web.Mvc.ViewEngines.Engines.Add(new CaseInsensitiveRazorViewEngine());
         }
 
         public override void Init()

@@ -254,7 +254,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             }
             catch (ApiException e)
             {
-                if (e.ErrorCode == ErrorCode.Cannot_complete_this_action)
+                if (e.ErrorCode == ServerErrorCodes.Cannot_complete_this_action)
                 {
                     Items.CheckDashboardURL();
                 }
