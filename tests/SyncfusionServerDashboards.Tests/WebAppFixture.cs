@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -10,7 +12,9 @@ using System.Text;
 using System.Threading;
 using Npgsql;
 using Syncfusion.Server.Base;
+using Syncfusion.Server.Base.DataClasses;
 using Syncfusion.Server.Base.Encryption;
+using Syncfusion.Server.Base.Item;
 using Xunit;
 
 namespace Syncfusion.Server.Dashboards.Tests
@@ -132,6 +136,70 @@ namespace Syncfusion.Server.Dashboards.Tests
             var browser = Browser();
             Assert.Equal(HttpStatusCode.Redirect, Post(browser, "/login", "userName=" + userName, "password=" + password).StatusCode);
             return browser;
+        }
+
+        /// <summary>Runs the SQL on the app's database, the values as the parameters @p0, @p1, ...</summary>
+        public static DataTable Query(string sql, params object[] values)
+        {
+            return GlobalAppSettings.DataProvider.ExecuteReaderQuery(sql, values.Select((v, i) => new { v, i }).ToDictionary(p => "p" + p.i, p => p.v)).DataTable;
+        }
+
+        /// <summary>An archive (a .sydx or .sydw file) of the "path=text" entries.</summary>
+        public static byte[] Zip(params string[] entries)
+        {
+            var bytes = new MemoryStream();
+            using (var archive = new ZipArchive(bytes, ZipArchiveMode.Create))
+            {
+                foreach (var entry in entries.Select(e => e.Split(new[] { '=' }, 2)))
+                {
+                    using (var writer = new StreamWriter(archive.CreateEntry(entry[0]).Open()))
+                    {
+                        writer.Write(entry[1]);
+                    }
+                }
+            }
+            return bytes.ToArray();
+        }
+
+        /// <summary>The id of the active item of the type with the name (Guid.Empty when there is none).</summary>
+        public static Guid ItemId(string name, ItemType type)
+        {
+            var item = new ItemManagement().GetItemDetailsFromItemName(name, type);
+            return item == null ? Guid.Empty : item.Id;
+        }
+
+        /// <summary>The file of the item's version in the app data folder.</summary>
+        public string ItemFile(Guid itemId, int version, string path)
+        {
+            return File.ReadAllText(Path.Combine(AppData, "Items", itemId.ToString(), version.ToString(), path));
+        }
+
+        /// <summary>
+        /// Publishes the file as a dashboard (into the category, by default the setup's), widget or
+        /// data source through the app's add action; returns the add page's answer.
+        /// </summary>
+        public static HttpResponseMessage Publish(HttpClient browser, ItemType type, string name, byte[] file, Guid? categoryId = null, string description = "")
+        {
+            var add = type == ItemType.Dashboard ? new[] { "/dashboards/adddashboard", "fileName", ".sydx" }
+                : type == ItemType.Widget ? new[] { "/widgets/addwidget", "widgetName", ".sydw" } : new[] { "/datasources/adddatasource", "dataSourceName", ".syds" };
+            return PostFile(browser, add[0], "upload" + add[2], file, add[1] + "=" + name, "description=" + description, "categoryId=" + (categoryId ?? ItemId("Default", ItemType.Category)));
+        }
+
+        /// <summary>Posts the multipart form: the "name=value" fields and, when given, the file as "file".</summary>
+        public static HttpResponseMessage PostFile(HttpClient browser, string path, string fileName, byte[] file, params string[] fields)
+        {
+            var form = new MultipartFormDataContent();
+            foreach (var field in fields.Select(f => f.Split(new[] { '=' }, 2)))
+            {
+                form.Add(new StringContent(field[1]), field[0]);
+            }
+            if (file != null)
+            {
+                form.Add(new ByteArrayContent(file), "file", fileName);
+            }
+            var response = browser.PostAsync(path, form).Result;
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            return response;
         }
 
         public void Dispose()
