@@ -78,9 +78,12 @@ namespace Syncfusion.Server.Base
             };
         }
 
+        /// <summary>Saves the settings when the database has the user table and columns of their schema.</summary>
         public bool SaveDatabaseSettings(DbSettings settings)
         {
-            return SaveSetting(SystemSettingKey.DatabaseSettings, SettingXml.Serialize(settings));
+            var connection = new DatabaseConfiguration { DSN = settings.Connection.DSN, UserName = settings.Connection.UserName, Password = Decrypt(settings.Connection.Password) };
+            return new ImportUsersFromDatabase().TestDatabaseConnection(connection, settings.Schema).Success
+                && SaveSetting(SystemSettingKey.DatabaseSettings, SettingXml.Serialize(settings));
         }
 
         private static string Encrypt(string value)

@@ -1,6 +1,8 @@
 #!/usr/bin/env bash
 # Starts the web app (001) on 127.0.0.1: PostgreSQL if it is not running, the API service stand-in
-# (stubs/ApiService, port 9010 as Web.config's ApiServiceUrl), fastcgi-mono-server4 and nginx.
+# (stubs/ApiService, port 9010 as Web.config's ApiServiceUrl), the Azure AD directory stand-in
+# (stubs/AzureADDirectory, port 9020 as Web.config's AzureADAuthenticationEndpoint),
+# fastcgi-mono-server4 and nginx.
 # WEB_PORT (default 8080) and FASTCGI_PORT (default 9000) choose the ports; DASHBOARDS_APPDATA the
 # app data folder. Process ids and logs go to $DASHBOARDS_APPDATA/run/.
 set -euo pipefail
@@ -14,6 +16,8 @@ mkdir -p "$run"
 pg_isready -q -h 127.0.0.1 || service postgresql start
 nohup mono "$root/bin/DashboardsApiService.exe" http://127.0.0.1:9010/ > "$run/api.log" 2>&1 &
 echo $! > "$run/api.pid"
+nohup mono "$root/bin/AzureADDirectory.exe" http://127.0.0.1:9020/ > "$run/azuread.log" 2>&1 &
+echo $! > "$run/azuread.pid"
 nohup fastcgi-mono-server4 /applications=/:"$app" /socket=tcp:127.0.0.1:"$fastcgi" > "$run/fastcgi.log" 2>&1 &
 echo $! > "$run/fastcgi.pid"
 sed -e "s#@PORT@#$port#" -e "s#@FASTCGI@#$fastcgi#" -e "s#@RUN@#$run#" -e "s#@APP@#$app#" "$app/host/nginx.conf" > "$run/nginx.conf"

@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.DirectoryServices;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace Syncfusion.Server.Base.ActiveDirectory
 {
@@ -21,9 +22,16 @@ namespace Syncfusion.Server.Base.ActiveDirectory
     /// </summary>
     public class SecurityFunctions : ISecurityFunctions
     {
+        /// <summary>
+        /// Binds as the directory user: a name that is not a DN is first looked up (anonymously, by
+        /// uid or sAMAccountName under the base DN of the URL, e.g. ldap://host/dc=example,dc=com).
+        /// An empty password is refused, as LDAP servers take it for an anonymous bind.
+        /// </summary>
         public bool UserLogOn(string ldapUrl, string userName, string password, int portNo)
         {
-            var response = TestLdapConnection(ldapUrl, userName, password, portNo);
+            var response = string.IsNullOrEmpty(password)
+                ? new AdResponse { Status = false, Message = "No password" }
+                : TestLdapConnection(ldapUrl, DistinguishedNameOf(ldapUrl, userName, portNo), password, portNo);
             if (!response.Status)
             {
                 Logger.LogExtension.LogInfo("LDAP sign-in failed: " + response.Message, System.Reflection.MethodBase.GetCurrentMethod());
@@ -36,10 +44,12 @@ namespace Syncfusion.Server.Base.ActiveDirectory
         {
             try
             {
-                var host = ldapUrl.Replace("LDAP://", string.Empty).Replace("ldap://", string.Empty).TrimEnd('/');
-                using (var entry = new DirectoryEntry("LDAP://" + host + ":" + portNo, userName, password))
+                using (var entry = new DirectoryEntry(LdapPath(ldapUrl, portNo), userName, password, AuthenticationTypes.None))
                 {
-                    return new AdResponse { Status = entry.NativeObject != null, Message = "[[[Connection successful]]]" };
+                    // Reading the base entry (the root DSE without a base) binds; Mono's
+                    // DirectoryEntry has no NativeObject.
+                    new DirectorySearcher(entry) { SearchScope = SearchScope.Base }.FindOne();
+                    return new AdResponse { Status = true, Message = "[[[Connection successful]]]" };
                 }
             }
             catch (Exception exception)
@@ -66,6 +76,37 @@ namespace Syncfusion.Server.Base.ActiveDirectory
             catch (Exception exception)
             {
                 return new AdResponse { Status = false, Message = exception.Message };
+            }
+        }
+
+        /// <summary>LDAP://host:port/base DN of a URL "[ldap://]host[:port][/base DN]".</summary>
+        private static string LdapPath(string ldapUrl, int portNo)
+        {
+            var address = Regex.Replace(ldapUrl.Trim(), "^ldaps?://", string.Empty, RegexOptions.IgnoreCase);
+            var slash = address.IndexOf('/');
+            var host = (slash < 0 ? address : address.Substring(0, slash)).Split(':')[0];
+            return "LDAP://" + host + ":" + portNo + (slash < 0 ? string.Empty : address.Substring(slash).TrimEnd('/'));
+        }
+
+        /// <summary>The DN of the account with the user name; the name itself when it is a DN or is not found.</summary>
+        private static string DistinguishedNameOf(string ldapUrl, string userName, int portNo)
+        {
+            if (userName.Contains("="))
+            {
+                return userName;
+            }
+            try
+            {
+                using (var entry = new DirectoryEntry(LdapPath(ldapUrl, portNo), string.Empty, string.Empty, AuthenticationTypes.None))
+                {
+                    var name = Regex.Replace(userName, @"[\\*()\0]", m => "\\" + ((int)m.Value[0]).ToString("x2"));
+                    var result = new DirectorySearcher(entry, "(|(uid=" + name + ")(sAMAccountName=" + name + "))").FindOne();
+                    return result == null ? userName : result.Path.Substring(result.Path.IndexOf('/', "LDAP://".Length) + 1);
+                }
+            }
+            catch (Exception)
+            {
+                return userName;
             }
         }
     }
