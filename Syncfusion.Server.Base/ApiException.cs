@@ -10,6 +10,9 @@ namespace Syncfusion.Server.Base
         public ServerErrorCodes ErrorCode { get; set; }
 
         public string ErrorMessage { get; set; }
+
+        /// <summary>Gets or sets where the error was returned from.</summary>
+        public string ReturnedFrom { get; set; }
     }
 
     public enum ServerErrorCodes

@@ -18,6 +18,11 @@ namespace Syncfusion.Server.Base.Encryption
         /// </summary>
         Key128Bits = Bit128,
 
+        /// <summary>
+        /// Another name of Bit128 (the item locations handed to the dashboard viewer are encrypted with it).
+        /// </summary>
+        Big = Bit128,
+
         Bit256 = 256
     }
 }
