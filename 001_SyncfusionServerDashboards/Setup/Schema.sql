@@ -140,3 +140,15 @@ INSERT INTO "SyncDS_PermissionAccess" ("PermissionEntityId", "AccessId", "Name")
     (VALUES (1, 'Read'), (3, 'Read, Write'), (7, 'Read, Write, Delete'), (9, 'Read, Download'),
             (11, 'Read, Write, Download'), (15, 'Read, Write, Delete, Download'), (16, 'Add')) AS a ("AccessId", "Name")
     ORDER BY e."Id", a."AccessId";
+
+-- Homepages (issue 12): a user's homepages. ItemInfo holds the layout and the pinned items as XML,
+-- <HomepageInfo Layout="11"><Column><Item DashboardId=".." TabId=".." /></Column><Column /></HomepageInfo>:
+-- one Column per digit of Layout; an Item has the WidgetId, DashboardId, TabId, WidgetName and
+-- QueryString it was pinned with.
+CREATE TABLE "SyncDS_Homepage" (
+    "Id" UUID PRIMARY KEY,
+    "Name" VARCHAR(255) NOT NULL,
+    "UserId" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "ItemInfo" TEXT NOT NULL,
+    "HomepageType" VARCHAR(50) NOT NULL,             -- the ItemType it was made for: Dashboard or Widget
+    "IsDefaultHomepage" BOOLEAN NOT NULL DEFAULT FALSE);
