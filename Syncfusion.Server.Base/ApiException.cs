@@ -14,6 +14,9 @@ namespace Syncfusion.Server.Base
 
     public enum ServerErrorCodes
     {
-        Cannot_complete_this_action = 1
+        Cannot_complete_this_action = 1,
+
+        /// <summary>An item of that name is in the category already.</summary>
+        DuplicateItemName = 2
     }
 }

@@ -18,7 +18,7 @@ namespace Syncfusion.Server.Base
     public partial class GlobalAppSettings
     {
         private const string SystemSettingsTable = "SyncDS_SystemSettings";
-        private const int AdministratorGroupId = 1;
+        internal const int AdministratorGroupId = 1;
 
         public static IQueryBuilder QueryBuilder { get; set; }
 

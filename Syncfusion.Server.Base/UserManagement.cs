@@ -10,7 +10,7 @@ using Syncfusion.Server.Base.Encryption;
 
 namespace Syncfusion.Server.Base
 {
-    public interface IUserManagement
+    public partial interface IUserManagement
     {
         User FindUserByUserName(string userName);
 

@@ -140,3 +140,44 @@ INSERT INTO "SyncDS_PermissionAccess" ("PermissionEntityId", "AccessId", "Name")
     (VALUES (1, 'Read'), (3, 'Read, Write'), (7, 'Read, Write, Delete'), (9, 'Read, Download'),
             (11, 'Read, Write, Download'), (15, 'Read, Write, Delete, Download'), (16, 'Add')) AS a ("AccessId", "Name")
     ORDER BY e."Id", a."AccessId";
+
+-- Item operations (issue 10): clones, saved views of dashboards, watches and the items' activity logs.
+-- A clone is an item of its own (name, category, rights) that shows its source's versions and files:
+-- CloneItemId is that source.
+ALTER TABLE "SyncDS_Item" ADD COLUMN "CloneItemId" UUID REFERENCES "SyncDS_Item" ("Id");
+
+-- A user's saved view (filter state) of a dashboard, or of one tab (ChildItemId) of a multi-tab
+-- dashboard (ItemId). Its creator sees it; so do the users and groups holding an Item View (4)
+-- permission row whose ItemId is the view's Id, and everyone when it is public.
+CREATE TABLE "SyncDS_ItemView" (
+    "Id" UUID PRIMARY KEY,
+    "ItemId" UUID NOT NULL REFERENCES "SyncDS_Item" ("Id"),
+    "ChildItemId" UUID REFERENCES "SyncDS_Item" ("Id"),
+    "Name" VARCHAR(255) NOT NULL,
+    "QueryString" TEXT,
+    "IsPublic" BOOLEAN NOT NULL DEFAULT FALSE,
+    "IsActive" BOOLEAN NOT NULL DEFAULT TRUE,
+    "CreatedById" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "ModifiedById" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "CreatedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'),
+    "ModifiedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'));
+
+-- Whether a user watches an item (for the notifications of its comments); written by the API
+-- service's /api/items/watch and /api/items/un-watch.
+CREATE TABLE "SyncDS_ItemWatch" (
+    "Id" SERIAL PRIMARY KEY,
+    "ItemId" UUID NOT NULL REFERENCES "SyncDS_Item" ("Id"),
+    "UserId" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "IsWatched" BOOLEAN NOT NULL,
+    "ModifiedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'),
+    UNIQUE ("ItemId", "UserId"));
+
+-- What was done to an item, by whom: ItemLogTypeId is an ItemLogType (1 added, 2 new version,
+-- 3 copied, 4 cloned, 5 moved, 6 deleted, 7 made public, 8 made private, 9 rolled back).
+CREATE TABLE "SyncDS_ItemLog" (
+    "Id" SERIAL PRIMARY KEY,
+    "ItemId" UUID NOT NULL REFERENCES "SyncDS_Item" ("Id"),
+    "ItemLogTypeId" INT NOT NULL,
+    "Detail" TEXT,
+    "UserId" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "CreatedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'));

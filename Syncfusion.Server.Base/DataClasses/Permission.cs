@@ -8,6 +8,9 @@ namespace Syncfusion.Server.Base.DataClasses
     /// </summary>
     public class Permission
     {
+        /// <summary>Gets or sets the row's id (to remove it).</summary>
+        public int PermissionId { get; set; }
+
         public bool IsUserPermission { get; set; }
 
         public int TargetId { get; set; }

@@ -24,6 +24,9 @@ namespace Syncfusion.Server.Base.DataClasses
         public object Value { get; set; }
 
         public string Message { get; set; }
+
+        /// <summary>Gets or sets whether the user may do what was asked.</summary>
+        public bool HasPermission { get; set; }
     }
 
     /// <summary>
@@ -39,6 +42,7 @@ namespace Syncfusion.Server.Base.DataClasses
     public enum EmailTemplatePath
     {
         ForgotPasswordTemplate,
-        ResendForgotPasswordTemplate
+        ResendForgotPasswordTemplate,
+        PermissionAssignedTemplate
     }
 }

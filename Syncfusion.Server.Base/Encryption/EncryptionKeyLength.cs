@@ -18,6 +18,11 @@ namespace Syncfusion.Server.Base.Encryption
         /// </summary>
         Key128Bits = Bit128,
 
-        Bit256 = 256
+        Bit256 = 256,
+
+        /// <summary>
+        /// Another name of Bit256 (the web app's machine key sent with watch requests).
+        /// </summary>
+        High = Bit256
     }
 }

@@ -55,11 +55,12 @@ namespace Syncfusion.Server.Base.Item
         private const string ItemTable = "SyncDS_Item";
         private const string ItemVersionTable = "SyncDS_ItemVersion";
         private const string DashboardDataSourceTable = "SyncDS_DashboardDataSource";
+        private const string ItemViewTable = "SyncDS_ItemView";
         private const string DataSourceExtension = ".syds";
 
         // An item with its parent's name, the user's favourite mark and the file name of its latest version.
         private const string ItemQuery = "SELECT i.*, NULLIF(c.\"Name\", '') AS \"CategoryName\", f.\"Id\" IS NOT NULL AS \"IsFavorite\", "
-            + "(SELECT v.\"FileName\" FROM \"SyncDS_ItemVersion\" v WHERE v.\"ItemId\" = i.\"Id\" ORDER BY v.\"VersionNumber\" DESC LIMIT 1) AS \"FileName\" "
+            + "(SELECT v.\"FileName\" FROM \"SyncDS_ItemVersion\" v WHERE v.\"ItemId\" = COALESCE(i.\"CloneItemId\", i.\"Id\") ORDER BY v.\"VersionNumber\" DESC LIMIT 1) AS \"FileName\" "
             + "FROM \"SyncDS_Item\" i LEFT JOIN \"SyncDS_Item\" c ON c.\"Id\" = i.\"ParentId\" "
             + "LEFT JOIN \"SyncDS_FavoriteItem\" f ON f.\"ItemId\" = i.\"Id\" AND f.\"UserId\" = @UserId WHERE ";
 
@@ -129,10 +130,14 @@ namespace Syncfusion.Server.Base.Item
             return GetItems(userId, itemType, null, null, null, null, null, itemId);
         }
 
-        /// <summary>The item, or null; with activeOnly, null for a deleted item too.</summary>
+        /// <summary>
+        /// The item (or the saved item view of that id, as an item of its dashboard), or null; with
+        /// activeOnly, null for a deleted item too.
+        /// </summary>
         public ItemDetail GetItemDetailsFromItemId(Guid itemId, bool activeOnly = false)
         {
-            return Read(new UserRights(this, 0), "i.\"Id\" = @Id" + (activeOnly ? " AND i.\"IsActive\"" : string.Empty), new Dictionary<string, object> { { "Id", itemId } }).FirstOrDefault();
+            return Read(new UserRights(this, 0), "i.\"Id\" = @Id" + (activeOnly ? " AND i.\"IsActive\"" : string.Empty), new Dictionary<string, object> { { "Id", itemId } }).FirstOrDefault()
+                ?? ItemViewDetail(itemId, activeOnly);
         }
 
         /// <summary>The active item of the type with the name (in the category, when one is given), or null.</summary>
@@ -224,11 +229,22 @@ namespace Syncfusion.Server.Base.Item
             return true;
         }
 
-        /// <summary>Sets the item's columns (keys are column names) to the values.</summary>
+        /// <summary>
+        /// Sets the item's columns (keys are column names; IsPublic may be 0 or 1) to the values; when
+        /// no item has the id, the columns of the saved item view of that id.
+        /// </summary>
         public void UpdateItemFields(Dictionary<string, object> properties, Guid itemId)
         {
             var parameters = new Dictionary<string, object>(properties) { { "Id", itemId } };
-            _dataProvider.ExecuteNonQuery(_queryBuilder.UpdateRowInTable(ItemTable, properties.Keys, new[] { "Id" }), parameters);
+            if (parameters.ContainsKey("IsPublic"))
+            {
+                parameters["IsPublic"] = Convert.ToBoolean(parameters["IsPublic"]);
+            }
+
+            if (Convert.ToInt32(_dataProvider.ExecuteNonQuery(_queryBuilder.UpdateRowInTable(ItemTable, properties.Keys, new[] { "Id" }), parameters).ReturnValue) == 0)
+            {
+                _dataProvider.ExecuteNonQuery(_queryBuilder.UpdateRowInTable(ItemViewTable, properties.Keys, new[] { "Id" }), parameters);
+            }
         }
 
         /// <summary>
@@ -248,18 +264,24 @@ namespace Syncfusion.Server.Base.Item
                 { "Description", itemDetail.Description }, { "Extension", itemDetail.Extension }, { "CreatedById", userId }, { "ModifiedById", userId }
             });
             Insert(ItemVersionTable, new Dictionary<string, object> { { "ItemId", itemId }, { "VersionNumber", 1 }, { "FileName", fileName }, { "CreatedById", userId } });
+            AddItemLog(itemId, ItemLogType.Added, userId, null);
             return itemId;
         }
 
-        /// <summary>Adds a version of the item from the file, kept as <see cref="AddItem" /> keeps it, named by the item's current name and extension.</summary>
+        /// <summary>
+        /// Adds a version of the item (of a clone: of its source) from the file, kept as
+        /// <see cref="AddItem" /> keeps it, named by the item's current name and extension.
+        /// </summary>
         /// <returns>The new version's number.</returns>
         public int AddItemVersion(Guid itemId, Stream fileStream, int userId, string comment)
         {
+            itemId = GetCloneItemId(itemId);
             var item = GetItemDetailsFromItemId(itemId);
             var version = LatestVersion(itemId).Field<int>("VersionNumber") + 1;
             var fileName = FileName(item.Name, item.Extension);
             StoreFile(itemId, version, item.ItemType, fileStream, fileName);
             Insert(ItemVersionTable, new Dictionary<string, object> { { "ItemId", itemId }, { "VersionNumber", version }, { "FileName", fileName }, { "Comment", comment }, { "CreatedById", userId } });
+            AddItemLog(itemId, ItemLogType.NewVersion, userId, version.ToString());
             return version;
         }
 
@@ -336,16 +358,17 @@ namespace Syncfusion.Server.Base.Item
             }
         }
 
+        /// <summary>The item's latest version (a clone's: its source's).</summary>
         private DataRow LatestVersion(Guid itemId)
         {
             return _dataProvider.ExecuteReaderQuery(
                 "SELECT \"VersionNumber\", \"FileName\" FROM \"SyncDS_ItemVersion\" WHERE \"ItemId\" = @ItemId ORDER BY \"VersionNumber\" DESC LIMIT 1",
-                new Dictionary<string, object> { { "ItemId", itemId } }).DataTable.AsEnumerable().First();
+                new Dictionary<string, object> { { "ItemId", GetCloneItemId(itemId) } }).DataTable.AsEnumerable().First();
         }
 
         private string LatestFolder(Guid itemId)
         {
-            return VersionFolder(itemId, LatestVersion(itemId).Field<int>("VersionNumber"));
+            return VersionFolder(GetCloneItemId(itemId), LatestVersion(itemId).Field<int>("VersionNumber"));
         }
 
         /// <summary>Puts the file of each mapped shared data source over the dashboard's data source files of that name.</summary>
@@ -471,7 +494,13 @@ namespace Syncfusion.Server.Base.Item
                     return PermissionAccess.AllAccess;
                 }
 
-                return _grants.Where(g =>
+                return Of(_grants, item);
+            }
+
+            /// <summary>The access modes that the permission rows (ItemId, PermissionAccess, the entity's ItemTypeId) grant on the item.</summary>
+            public static PermissionAccess Of(IEnumerable<DataRow> grants, ItemDetail item)
+            {
+                return grants.Where(g =>
                 {
                     var grantItem = g.Field<Guid?>("ItemId");
                     return grantItem == null ? g.Field<int?>("ItemTypeId") == (int)item.ItemType : grantItem == item.Id || grantItem == item.CategoryId;

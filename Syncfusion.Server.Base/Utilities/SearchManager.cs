@@ -12,13 +12,14 @@ namespace Syncfusion.Server.Base.Utilities
     }
 
     /// <summary>
-    /// The active users and groups, for the pickers.
+    /// The active users and groups, for the pickers: a user by user name (the key) and display
+    /// name, a group by id (the key) and name.
     /// </summary>
     public class SearchManager
     {
         public List<SearchObject> GetAllActiveUsers()
         {
-            return Query("SELECT \"Id\", \"UserName\" AS \"Name\" FROM \"SyncDS_User\" WHERE \"Status\" = 1 AND NOT \"IsDeleted\" ORDER BY \"UserName\"");
+            return Query("SELECT \"UserName\" AS \"Id\", COALESCE(\"DisplayName\", \"UserName\") AS \"Name\" FROM \"SyncDS_User\" WHERE \"Status\" = 1 AND NOT \"IsDeleted\" ORDER BY \"UserName\"");
         }
 
         public List<SearchObject> GetAllActiveGroups()
@@ -26,7 +27,7 @@ namespace Syncfusion.Server.Base.Utilities
             return Query("SELECT \"Id\", \"Name\" FROM \"SyncDS_Group\" WHERE \"IsActive\" ORDER BY \"Name\"");
         }
 
-        /// <summary>The active users and groups: "Users" and "Groups", each id with its name.</summary>
+        /// <summary>The active users and groups: "Users" and "Groups", each key with its name.</summary>
         public Dictionary<string, List<SearchObject>> GetAllActiveGroupsAndUsers()
         {
             return new Dictionary<string, List<SearchObject>> { { "Users", GetAllActiveUsers() }, { "Groups", GetAllActiveGroups() } };

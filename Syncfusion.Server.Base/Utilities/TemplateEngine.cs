@@ -20,6 +20,21 @@ namespace Syncfusion.Server.Base.Utilities
         public int UserId { get; set; }
 
         public string ResetPasswordCode { get; set; }
+
+        public string FirstName { get; set; }
+
+        public string LastName { get; set; }
+
+        /// <summary>Gets or sets the name of the item (or saved view) the mail is about.</summary>
+        public string ItemName { get; set; }
+
+        /// <summary>Gets or sets the address of the item's page.</summary>
+        public string ItemUrl { get; set; }
+
+        public string Subject { get; set; }
+
+        /// <summary>Gets or sets the template file the mail is built from.</summary>
+        public string TemplatePath { get; set; }
     }
 
     /// <summary>
