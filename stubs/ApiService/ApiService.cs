@@ -3,7 +3,9 @@
 // which does its work on the web app's own database (the token must be one of the user tokens
 // kept there, and the request must carry the web app's machine key, encrypted as the web app
 // does; it answers with the token's user), and POST /api/refresh-system-settings, which reloads
-// its settings from the configuration and the database after the web app saved them.
+// its settings from the configuration and the database after the web app saved them; and
+// POST /api/items/watch and /api/items/un-watch, which record in the web app's database whether the
+// user (by name and password, with the machine key) watches an item.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -67,6 +69,10 @@ namespace Syncfusion.Server.Dashboards.ApiService
             {
                 Reply(context, 200, serializer.Serialize(RefreshSystemSettings()));
             }
+            else if (context.Request.HttpMethod == "POST" && (context.Request.Url.AbsolutePath == "/api/items/watch" || context.Request.Url.AbsolutePath == "/api/items/un-watch"))
+            {
+                Reply(context, 200, serializer.Serialize(WatchItem(serializer.Deserialize<ItemWatchRequest>(body), context.Request.Url.AbsolutePath == "/api/items/watch")));
+            }
             else
             {
                 Reply(context, 404, "{}");
@@ -92,6 +98,33 @@ namespace Syncfusion.Server.Dashboards.ApiService
             {
                 Syncfusion.Server.Base.Logger.LogExtension.LogError("Token validation failed", exception, System.Reflection.MethodBase.GetCurrentMethod());
                 return new ApiTokenResponse();
+            }
+        }
+
+        /// <summary>
+        /// Records in the item watch table that the user (by name and password) watches the item, or
+        /// no longer does, when the machine key is the web app's.
+        /// </summary>
+        public static ItemWatchResponse WatchItem(ItemWatchRequest request, bool isWatch)
+        {
+            try
+            {
+                var machineKey = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(new TokenCryptography().Decrypt(request.EncryptedString, EncryptionKeyLength.Bit256));
+                var user = new UserManagement().FindUserByUserName(request.UserName);
+                if (!machineKey.ContainsKey("validationKey") || user == null || user.Password != request.Password)
+                {
+                    return new ItemWatchResponse();
+                }
+                GlobalAppSettings.DataProvider.ExecuteNonQuery(
+                    "INSERT INTO \"SyncDS_ItemWatch\" (\"ItemId\", \"UserId\", \"IsWatched\", \"ModifiedDate\") VALUES (@ItemId, @UserId, @IsWatched, @ModifiedDate) "
+                    + "ON CONFLICT (\"ItemId\", \"UserId\") DO UPDATE SET \"IsWatched\" = EXCLUDED.\"IsWatched\", \"ModifiedDate\" = EXCLUDED.\"ModifiedDate\"",
+                    new Dictionary<string, object> { { "ItemId", request.ItemId }, { "UserId", user.UserId }, { "IsWatched", isWatch }, { "ModifiedDate", request.CurrentDate } });
+                return new ItemWatchResponse { Status = true };
+            }
+            catch (Exception exception)
+            {
+                Syncfusion.Server.Base.Logger.LogExtension.LogError("Watch request failed", exception, System.Reflection.MethodBase.GetCurrentMethod());
+                return new ItemWatchResponse();
             }
         }
 

@@ -595,7 +595,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         [HttpPost]
         public JsonResult IsDataSourceExist(string fileName)
         {
-            return Json(new { resutl = Items.IsItemNameExistAlready(fileName, ItemType.OdataConnection) });
+            return Json(new { resutl = Items.IsItemNameExistAlready(fileName, ItemType.DataSource) });
         }
 
         /// <summary>
@@ -772,7 +772,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 Int16 currentUserId = Convert.ToInt16((HttpContext.User as ServerPrincipal).UserId);
                 itemDetail = ItemManagement.GetItemDetailsFromItemId(Guid.Parse(itemId), true);
-                var canUserDownload = ItemManagement.GetItems(currentUserId, itemDetail.ItemType, null, null, string.Empty, 0, 10, null, false, false, true, false).Result.ToList().Where(a => a.Id == itemDetail.Id).FirstOrDefault().CanDownload;
+                var canUserDownload = ItemManagement.GetItems(currentUserId, itemDetail.ItemType, null, null, string.Empty, 0, 10, itemDetail.Id, false, false, true, false).Result.ToList().Where(a => a.Id == itemDetail.Id).FirstOrDefault().CanDownload;
                 ViewBag.CanDownload = canUserDownload;
                 ViewBag.ItemName = itemDetail.Name.Length > 48 ? (itemDetail.Name.Substring(0, 48) + "...") : itemDetail.Name;
                 ViewBag.CategoryName = itemDetail.CategoryName;

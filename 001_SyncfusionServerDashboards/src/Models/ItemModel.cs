@@ -14,11 +14,12 @@ namespace Syncfusion.Server.Dashboards.Models
     /// <summary>
     /// Publishes and changes the repository's items for the pages, through <see cref="Base.Item.ItemManagement" />.
     /// </summary>
-    public class ItemModel
+    public partial class ItemModel
     {
         private const string FileStreamKey = "fileStream";
         private const string SourceChangedKey = "isSourceChanged";
         private const string VersionCommentKey = "versionComment";
+        private const string DataSourceChangedKey = "isDataSourceChanged";
 
         public ItemModel()
         {
@@ -36,7 +37,7 @@ namespace Syncfusion.Server.Dashboards.Models
         /// <summary>
         /// Sets the item's columns from the values (keys are column names; a category id may be
         /// text), and with "isSourceChanged" true adds the "fileStream" file as a new version with
-        /// the "versionComment", made by the ModifiedById user.
+        /// the "versionComment", made by the ModifiedById user ("isDataSourceChanged" is no column).
         /// </summary>
         /// <returns>The status; false with the exception when the change failed.</returns>
         public Result UpdateItem(Dictionary<string, object> values, Guid itemId, ItemType itemType)
@@ -44,7 +45,7 @@ namespace Syncfusion.Server.Dashboards.Models
             try
             {
                 var columns = GlobalAppSettings.DBColumns.DB_Item;
-                var fields = values.Where(v => v.Key != FileStreamKey && v.Key != SourceChangedKey && v.Key != VersionCommentKey).ToDictionary(v => v.Key, v => v.Value);
+                var fields = values.Where(v => v.Key != FileStreamKey && v.Key != SourceChangedKey && v.Key != VersionCommentKey && v.Key != DataSourceChangedKey).ToDictionary(v => v.Key, v => v.Value);
                 if (fields.ContainsKey(columns.ParentId))
                 {
                     fields[columns.ParentId] = Guid.Parse(fields[columns.ParentId].ToString());
