@@ -23,6 +23,11 @@ namespace Syncfusion.Server.Base.Encryption
         /// </summary>
         Big = Bit128,
 
+        /// <summary>
+        /// Another name of Bit128 (the item locations handed to the embedded dashboard viewer, the same viewer).
+        /// </summary>
+        Steps128 = Bit128,
+
         Bit256 = 256,
 
         /// <summary>

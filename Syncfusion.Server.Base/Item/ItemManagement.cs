@@ -140,11 +140,11 @@ namespace Syncfusion.Server.Base.Item
                 ?? ItemViewDetail(itemId, activeOnly);
         }
 
-        /// <summary>The active item of the type with the name (in the category, when one is given), or null.</summary>
+        /// <summary>The active item of the type with the name, whatever its case (the pages' URLs are lower case), in the category when one is given; or null.</summary>
         public ItemDetail GetItemDetailsFromItemName(string name, ItemType itemType, Guid? categoryId = null)
         {
             var parameters = new Dictionary<string, object> { { "Name", name }, { "ItemTypeId", (int)itemType } };
-            var where = "i.\"Name\" = @Name AND i.\"ItemTypeId\" = @ItemTypeId AND i.\"IsActive\"" + TopLevel;
+            var where = "LOWER(i.\"Name\") = LOWER(@Name) AND i.\"ItemTypeId\" = @ItemTypeId AND i.\"IsActive\"" + TopLevel;
             if (categoryId.HasValue)
             {
                 where += " AND i.\"ParentId\" = @ParentId";

@@ -1,0 +1,16 @@
+using System;
+
+namespace Syncfusion.Server.Base.DataClasses
+{
+    /// <summary>
+    /// The API service's (or the comment store's) answer about a comment.
+    /// </summary>
+    public class CommentResponse
+    {
+        /// <summary>Gets or sets the item the comment is on: the dashboard (or tab) or the widget item.</summary>
+        public Guid ItemId { get; set; }
+
+        /// <summary>Gets or sets what the comment is on: a dashboard, or a widget (of the dashboard, or the widget item).</summary>
+        public ItemType ItemType { get; set; }
+    }
+}
