@@ -193,3 +193,20 @@ CREATE TABLE "SyncDS_ItemLog" (
     "Detail" TEXT,
     "UserId" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
     "CreatedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'));
+
+-- Viewing items (issue 11): the comments, written by the API service's comment operations.
+-- A comment is on the item ItemId (a dashboard or tab, or a widget item), or on one of that
+-- dashboard's widgets (WidgetId); ItemTypeId tells which (2 dashboard, 5 widget). A reply has its
+-- parent comment (ParentId); a deleted comment is kept inactive.
+CREATE TABLE "SyncDS_Comment" (
+    "Id" SERIAL PRIMARY KEY,
+    "Comment" TEXT NOT NULL,
+    "ItemId" UUID NOT NULL REFERENCES "SyncDS_Item" ("Id"),
+    "WidgetId" UUID,
+    "ItemTypeId" INT NOT NULL,
+    "ParentId" INT REFERENCES "SyncDS_Comment" ("Id"),
+    "CreatedById" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "ModifiedById" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "CreatedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'),
+    "ModifiedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'),
+    "IsActive" BOOLEAN NOT NULL DEFAULT TRUE);

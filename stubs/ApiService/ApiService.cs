@@ -5,18 +5,28 @@
 // does; it answers with the token's user), and POST /api/refresh-system-settings, which reloads
 // its settings from the configuration and the database after the web app saved them; and
 // POST /api/items/watch and /api/items/un-watch, which record in the web app's database whether the
-// user (by name and password, with the machine key) watches an item.
+// user (by name and password, with the machine key) watches an item; POST /api/items/views/add, edit,
+// delete, get-by-id and get-by-item-id, which keep a user's saved views of a dashboard (by name and
+// password; an anonymous caller may list and read the public views of a public dashboard); POST
+// /api/get-user-key, which gives a user an access token (kept among the user tokens, so that
+// /api/validate-token knows it) when the request carries the web app's machine key, which this
+// program's configuration holds too; and POST /api/comments/get-item-type-by-id, which tells what a
+// comment is on.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
+using System.Web.Configuration;
 using System.Web.Script.Serialization;
 using Syncfusion.Server.Base;
+using Syncfusion.Server.Base.Collaboration;
 using Syncfusion.Server.Base.DataClasses;
 using Syncfusion.Server.Base.Encryption;
+using Syncfusion.Server.Base.Item;
 
 namespace Syncfusion.Server.Dashboards.ApiService
 {
@@ -73,6 +83,18 @@ namespace Syncfusion.Server.Dashboards.ApiService
             {
                 Reply(context, 200, serializer.Serialize(WatchItem(serializer.Deserialize<ItemWatchRequest>(body), context.Request.Url.AbsolutePath == "/api/items/watch")));
             }
+            else if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath.StartsWith("/api/items/views/"))
+            {
+                Reply(context, 200, serializer.Serialize(ItemViews(context.Request.Url.AbsolutePath.Substring("/api/items/views/".Length), serializer.Deserialize<ItemRequest>(body))));
+            }
+            else if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath == "/api/get-user-key")
+            {
+                Reply(context, 200, serializer.Serialize(GetUserKey(serializer.Deserialize<UserToken>(body), context.Request.RemoteEndPoint.Address.ToString())));
+            }
+            else if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath == "/api/comments/get-item-type-by-id")
+            {
+                Reply(context, 200, serializer.Serialize(new CommentManagement().GetItemTypeByCommentId(serializer.Deserialize<CommentRequest>(body).CommentId)));
+            }
             else
             {
                 Reply(context, 404, "{}");
@@ -126,6 +148,94 @@ namespace Syncfusion.Server.Dashboards.ApiService
                 Syncfusion.Server.Base.Logger.LogExtension.LogError("Watch request failed", exception, System.Reflection.MethodBase.GetCurrentMethod());
                 return new ItemWatchResponse();
             }
+        }
+
+        /// <summary>
+        /// A saved view operation (add, edit, delete, get-by-id, get-by-item-id) on the dashboard (or
+        /// its tab, ChildItemId) for the user of the name and password, or for an anonymous caller (no
+        /// name): the caller must be able to read the dashboard (anyone, when it is public), only a
+        /// user may save views, and only the view's creator may change or delete it.
+        /// </summary>
+        public static ItemResponse ItemViews(string operation, ItemRequest request)
+        {
+            try
+            {
+                var user = string.IsNullOrEmpty(request.UserName) ? null : new UserManagement().FindUserByUserName(request.UserName);
+                if (!string.IsNullOrEmpty(request.UserName) && (user == null || user.Password != request.Password))
+                {
+                    return new ItemResponse { StatusMessage = "Invalid user name or password." };
+                }
+                var userId = user == null ? 0 : user.UserId;
+                var items = new ItemManagement();
+                var dashboard = items.GetItemDetailsFromItemId(request.ItemId, true);
+                if (dashboard == null || (!dashboard.IsPublic && (userId == 0 || !items.GetItemsForPermission(userId, ItemType.Dashboard, request.ItemId).Result.Any(i => i.CanRead))))
+                {
+                    return new ItemResponse { StatusMessage = "The dashboard can't be read." };
+                }
+                var viewsOf = request.ChildItemId == Guid.Empty ? request.ItemId : request.ChildItemId;
+                var views = items.GetItemViewByItemId(viewsOf, userId);
+                var view = views.FirstOrDefault(v => v.ViewId == request.ItemViewId);
+                var values = new Dictionary<string, object> { { "Id", request.ItemViewId }, { "UserId", userId }, { "QueryString", request.QueryString }, { "Now", DateTime.UtcNow } };
+                switch (operation)
+                {
+                    case "get-by-item-id":
+                        return new ItemResponse { Status = true, ResponseContent = views };
+                    case "get-by-id":
+                        return view == null ? new ItemResponse { StatusMessage = "No such view." } : new ItemResponse { Status = true, ResponseContent = view };
+                    case "add":
+                        if (userId == 0)
+                        {
+                            break;
+                        }
+                        values["Id"] = Guid.NewGuid();
+                        values.Add("ItemId", request.ItemId);
+                        values.Add("ChildItemId", request.ChildItemId == Guid.Empty ? (object)null : request.ChildItemId);
+                        values.Add("Name", request.ItemViewName);
+                        GlobalAppSettings.DataProvider.ExecuteNonQuery(
+                            "INSERT INTO \"SyncDS_ItemView\" (\"Id\", \"ItemId\", \"ChildItemId\", \"Name\", \"QueryString\", \"CreatedById\", \"ModifiedById\") "
+                            + "VALUES (@Id, @ItemId, @ChildItemId, @Name, @QueryString, @UserId, @UserId)", values);
+                        return new ItemResponse { Status = true, ResponseContent = values["Id"].ToString() };
+                    case "edit":
+                    case "delete":
+                        if (view == null || view.CreatedById != userId || userId == 0)
+                        {
+                            break;
+                        }
+                        GlobalAppSettings.DataProvider.ExecuteNonQuery(operation == "edit"
+                            ? "UPDATE \"SyncDS_ItemView\" SET \"QueryString\" = @QueryString, \"ModifiedById\" = @UserId, \"ModifiedDate\" = @Now WHERE \"Id\" = @Id"
+                            : "UPDATE \"SyncDS_ItemView\" SET \"IsActive\" = FALSE, \"ModifiedById\" = @UserId, \"ModifiedDate\" = @Now WHERE \"Id\" = @Id", values);
+                        return new ItemResponse { Status = true, ResponseContent = view.ViewId.ToString() };
+                }
+                return new ItemResponse { StatusMessage = "Not allowed." };
+            }
+            catch (Exception exception)
+            {
+                Syncfusion.Server.Base.Logger.LogExtension.LogError("Item view request failed", exception, System.Reflection.MethodBase.GetCurrentMethod());
+                return new ItemResponse { StatusMessage = exception.Message };
+            }
+        }
+
+        /// <summary>
+        /// A new access token of the active user, kept among the user tokens, as a JSON object's
+        /// access_token; null when the request's machine key is not the web app's (this program's).
+        /// </summary>
+        public static ApiServiceResponse GetUserKey(UserToken request, string ipAddress)
+        {
+            var machineKey = (MachineKeySection)ConfigurationManager.GetSection("system.web/machineKey");
+            int userId;
+            var user = int.TryParse(request.UserId, out userId) ? new UserManagement().FindUserByUserId(userId) : null;
+            if (request.ValidationKey != machineKey.ValidationKey || request.DecryptionKey != machineKey.DecryptionKey || user == null || user.Status != UserStatus.Active)
+            {
+                return null;
+            }
+            var bytes = new byte[32];
+            using (var random = RandomNumberGenerator.Create())
+            {
+                random.GetBytes(bytes);
+            }
+            var token = Convert.ToBase64String(bytes);
+            new UserManagement().AddUserToken(userId, ipAddress, token);
+            return new ApiServiceResponse { Token = new JavaScriptSerializer().Serialize(new Dictionary<string, string> { { "access_token", token }, { "token_type", "bearer" } }) };
         }
 
         /// <summary>Reloads the settings from the configuration and the database, as the web app does after saving them.</summary>

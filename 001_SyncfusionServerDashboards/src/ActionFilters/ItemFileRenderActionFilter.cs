@@ -3,6 +3,7 @@ using Syncfusion.Server.Base.Collaboration;
 using Syncfusion.Server.Base.DataClasses;
 using Syncfusion.Server.Base.Item;
 using Syncfusion.Server.Base.Logger;
+using Syncfusion.Server.Base.Resources.Storage;
 using System;
 using System.Linq;
 using System.Reflection;
@@ -61,7 +62,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                     var categoryId = itemManagement.GetItemDetailsFromItemId(itemDetails.ItemId, false).CategoryId;
                     if (categoryId != null)
                     {
-                        if (itemDetails.ItemType == ItemType.Dashboard || itemDetails.ItemType == ItemType.ExternalWidget)
+                        if (itemDetails.ItemType == ItemType.Dashboard || itemDetails.ItemType == ItemType.Widget)
                         {
                             if (!itemManagement.GetItemDetailsFromItemId(itemDetails.ItemId, false).IsActive)
                             {
@@ -122,7 +123,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                                 });
                                 return;
                             }
-                            else if (itemType.ToString().ToLower() == ItemType.ExternalWidget.ToString().ToLower())
+                            else if (itemType.ToString().ToLower() == ItemType.Widget.ToString().ToLower())
                             {
                                 filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary {
                                     { "controller", "widgets" },
@@ -152,10 +153,10 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 var currentCategory = filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"];
                 var oldName = string.Empty;
                 var oldCategory = string.Empty;
-                // With Amazon storage, the name and category are re-read as UTF-8. The original
+                // With Azure Blob storage, the name and category are re-read as UTF-8. The original
                 // strings are kept so the lookup can retry with them if the converted text matches
                 // nothing.
-                if (GlobalAppSettings.SystemSettings.StorageType == (int)Storage.Amazon)
+                if (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob)
                 {
                     if (itemName != null)
                     {
@@ -193,16 +194,16 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 }
                 else if (itemName != null)
                 {
-                    itemType = ItemType.ExternalWidget;
+                    itemType = ItemType.Widget;
                     try
                     {
                         // If the lookup with the converted name throws, it is retried with the
                         // original name.
-                        itemDetail = itemManagement.GetItemDetailsFromItemName(itemName.ToString(), (ItemType)(ItemType.ExternalWidget));
+                        itemDetail = itemManagement.GetItemDetailsFromItemName(itemName.ToString(), (ItemType)(ItemType.Widget));
                     }
                     catch
                     {
-                        itemDetail = itemManagement.GetItemDetailsFromItemName(oldName, (ItemType)(ItemType.ExternalWidget));
+                        itemDetail = itemManagement.GetItemDetailsFromItemName(oldName, (ItemType)(ItemType.Widget));
                     }
                 }
                 // An item that is not found goes back to the dashboard list. Comment links are the

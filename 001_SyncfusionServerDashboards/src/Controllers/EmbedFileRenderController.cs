@@ -6,6 +6,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
     using Base.Encryption;
     using Base.Item;
     using Base.Logger;
+    using Base.Resources.Storage;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using System;
@@ -64,7 +65,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 var categoryName = category;
                 if (
                     GlobalAppSettings.SystemSettings.StorageType ==
-                    GlobalAppSettings.StorageType.AzureCloudStorage && id == null)
+                    (int)StorageType.AzureBlob && id == null)
                 {
                     // Re-reads the route values as UTF-8 when they came through in the system
                     // default encoding. Only done for Azure storage without an id; the original
@@ -185,7 +186,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     int.TryParse(version, out reportVersion);
                 }
 
-                string path = GlobalAppSettings.SystemSettings.StorageType == GlobalAppSettings.StorageType.AzureCloudStorage ?
+                string path = GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob ?
                     GlobalAppSettings.AzureBlob.AzureBlobStorageUri + "/" + GlobalAppSettings.AzureBlob.AzureBlobStorageContainerName + "/"
                     + _itemManagement.GetItemLocation(dashboardDetail.Id, ItemType.Dashboard, reportVersion) : _itemManagement.GetItemLocation(dashboardDetail.Id, ItemType.Dashboard, reportVersion);
                 // The view gets only the encrypted path, never the raw storage location.
@@ -381,7 +382,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 var itemId = new Guid();
                 if (
                     GlobalAppSettings.SystemSettings.StorageType ==
-                    GlobalAppSettings.StorageType.AzureCloudStorage)
+                    (int)StorageType.AzureBlob)
                 {
                     // Same UTF-8 re-decoding as for dashboards, but it runs before the null check.
                     // A null name with Azure storage throws here, so the id-only path does not
@@ -422,7 +423,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     int.TryParse(version, out reportVersion);
                 }
 
-                string path = GlobalAppSettings.SystemSettings.StorageType == GlobalAppSettings.StorageType.AzureCloudStorage ?
+                string path = GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob ?
                        GlobalAppSettings.AzureBlob.AzureBlobStorageUri + "/" + GlobalAppSettings.AzureBlob.AzureBlobStorageContainerName + "/"
                        + _itemManagement.GetItemLocation(itemId, ItemType.Widget, reportVersion) : _itemManagement.GetItemLocation(itemId, ItemType.Widget, reportVersion);
                 ViewBag.ItemLocation = TokenCryptography.DoEncryption(path, EncryptionKeyLength.Steps128);

@@ -130,7 +130,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                             FileSystem.File.Delete(downloadFolderTemp);
                     }
                 }
-                else if (itemDetail.ItemType == ItemType.DataBinding)
+                else if (itemDetail.ItemType == ItemType.DataSource)
                 {
                     byte[] fileDataByte;
                     if (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob)
