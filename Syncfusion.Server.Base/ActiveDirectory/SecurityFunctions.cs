@@ -44,11 +44,13 @@ namespace Syncfusion.Server.Base.ActiveDirectory
         {
             try
             {
+                // Reading the base entry (the root DSE without a base) binds; Mono's DirectoryEntry
+                // has no NativeObject. The searcher holds its own connection: disposing it closes
+                // that, which Mono's finalizer of an open connection can crash the process doing.
                 using (var entry = new DirectoryEntry(LdapPath(ldapUrl, portNo), userName, password, AuthenticationTypes.None))
+                using (var searcher = new DirectorySearcher(entry) { SearchScope = SearchScope.Base })
                 {
-                    // Reading the base entry (the root DSE without a base) binds; Mono's
-                    // DirectoryEntry has no NativeObject.
-                    new DirectorySearcher(entry) { SearchScope = SearchScope.Base }.FindOne();
+                    searcher.FindOne();
                     return new AdResponse { Status = true, Message = "[[[Connection successful]]]" };
                 }
             }
@@ -97,10 +99,11 @@ namespace Syncfusion.Server.Base.ActiveDirectory
             }
             try
             {
+                var name = Regex.Replace(userName, @"[\\*()\0]", m => "\\" + ((int)m.Value[0]).ToString("x2"));
                 using (var entry = new DirectoryEntry(LdapPath(ldapUrl, portNo), string.Empty, string.Empty, AuthenticationTypes.None))
+                using (var searcher = new DirectorySearcher(entry, "(|(uid=" + name + ")(sAMAccountName=" + name + "))"))
                 {
-                    var name = Regex.Replace(userName, @"[\\*()\0]", m => "\\" + ((int)m.Value[0]).ToString("x2"));
-                    var result = new DirectorySearcher(entry, "(|(uid=" + name + ")(sAMAccountName=" + name + "))").FindOne();
+                    var result = searcher.FindOne();
                     return result == null ? userName : result.Path.Substring(result.Path.IndexOf('/', "LDAP://".Length) + 1);
                 }
             }
