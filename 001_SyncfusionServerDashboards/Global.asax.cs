@@ -9,7 +9,8 @@ namespace Syncfusion.Server.Dashboards
     using Syncfusion.Server.Base;
 
     /// <summary>
-    /// The web app's start: loads the schema columns and the system settings as the tools do,
+    /// The web app's start: loads the schema columns, the system settings and the Azure Blob
+    /// storage settings (when configured) as the tools do,
     /// registers the routes, and makes the sign-in cookie a <see cref="ServerPrincipal"/>.
     /// </summary>
     public class MvcApplication : HttpApplication
@@ -19,6 +20,7 @@ namespace Syncfusion.Server.Dashboards
             var settings = new GlobalAppSettings();
             settings.InitializeDatabaseColumns(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["SystemConfigurationPath"] + ServerSetup.DBSchema));
             settings.InitializeSystemSettings(settings.GetConfigFilePath(false, false) + ServerSetup.Configuration);
+            settings.CheckAndGetAzureStorageSettings();
             RouteConfig.RegisterRoutes(RouteTable.Routes);
             System.Web.Mvc.ViewEngines.Engines.Clear();
             System.Web.Mvc.ViewEngines.Engines.Add(new CaseInsensitiveRazorViewEngine());

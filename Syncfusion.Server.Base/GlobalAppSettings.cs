@@ -17,7 +17,8 @@ namespace Syncfusion.Server.Base
         /// </summary>
         public const string AppDataFolderVariable = "DASHBOARDS_APPDATA";
 
-        private const string AzureBlobSettingsFile = "AzureBlobSettings.xml";
+        /// <summary>The file of the Azure Blob storage settings in the configuration folder.</summary>
+        public const string AzureBlobSettingsFile = "AzureBlobSettings.xml";
 
         public static SystemSettings SystemSettings { get; set; }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml.Serialization;
 using Npgsql;
 using Syncfusion.Server.Base;
 using Syncfusion.Server.Base.Data;
@@ -23,7 +24,7 @@ namespace Syncfusion.Server.Dashboards.Setup
             { "admin", "admin" }, { "admin-email", "admin@localhost" }, { "admin-password", "" },
             { "BaseUrl", "http://127.0.0.1:8080" }, { "OrganizationName", "Dashboards" }, { "Language", "en-US" }, { "TimeZone", "UTC" },
             { "ActivationExpirationDays", "3" }, { "MailSettingsHost", "127.0.0.1" }, { "MailSettingsPort", "25" },
-            { "MailSettingsAddress", "dashboards@localhost" }, { "MailSettingsSenderName", "Dashboards" }
+            { "MailSettingsAddress", "dashboards@localhost" }, { "MailSettingsSenderName", "Dashboards" }, { "StorageType", "0" }
         };
 
         public static int Main(string[] args)
@@ -87,6 +88,30 @@ namespace Syncfusion.Server.Dashboards.Setup
                 ConnectionString = TokenCryptography.DoEncryption(server.ConnectionString, EncryptionKeyLength.Bit128)
             };
             new SystemSettingsSerializer().Serialize(configuration, settings.GetConfigFilePath(true) + ServerSetup.Configuration);
+            if (values["StorageType"] == "1")
+            {
+                WriteAzuriteSettings();
+            }
+        }
+
+        /// <summary>
+        /// Writes the Azure Blob storage settings (StorageType 1) for Azurite's blob service on
+        /// 127.0.0.1:10000 and its development account, the items in the container "dashboards".
+        /// </summary>
+        public static void WriteAzuriteSettings()
+        {
+            var endpoint = "http://127.0.0.1:10000/devstoreaccount1";
+            var azureBlob = new AzureBlobSettings
+            {
+                ConnectionString = "DefaultEndpointsProtocol=http;AccountName=devstoreaccount1;AccountKey=Eby8vdM02xNOcqFlqUwJPLlmEtlCDXJ1OUzFT50uSRZ6IFsuFq2UVErCz4I6tq/K1SZFPTOtr/KBHBeksoGMGw==;BlobEndpoint=" + endpoint + ";",
+                ConnectionType = AzureBlobConnectionType.Http.ToString().ToLower(),
+                AzureBlobStorageUri = endpoint,
+                AzureBlobStorageContainerName = "dashboards"
+            };
+            using (var writer = new StreamWriter(new GlobalAppSettings().GetConfigFilePath(true) + GlobalAppSettings.AzureBlobSettingsFile))
+            {
+                new XmlSerializer(typeof(AzureBlobSettings)).Serialize(writer, azureBlob);
+            }
         }
     }
 }

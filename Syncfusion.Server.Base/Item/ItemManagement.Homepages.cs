@@ -196,7 +196,8 @@ namespace Syncfusion.Server.Base.Item
         /// <summary>
         /// Where the item's version (0: the latest) is kept: the version's folder for a dashboard or
         /// widget (its archive unpacked), the version's file for any other item; for a tab of a
-        /// multi-tab dashboard, its folder in the dashboard's version.
+        /// multi-tab dashboard, its folder in the dashboard's version. In Azure Blob storage, its
+        /// name in the container.
         /// </summary>
         public string GetItemLocation(Guid itemId, ItemType itemType, int version)
         {
@@ -206,12 +207,12 @@ namespace Syncfusion.Server.Base.Item
             if (versions.Count == 0)
             {
                 var tab = GetItemDetailsFromItemId(itemId);
-                return GetItemLocation(tab.CategoryId.Value, itemType, version) + tab.Name + Path.DirectorySeparatorChar;
+                return GetItemLocation(tab.CategoryId.Value, itemType, version) + tab.Name + (IsAzureBlobStorage ? '/' : Path.DirectorySeparatorChar);
             }
 
             var row = versions.First(r => version <= 0 || r.Field<int>("VersionNumber") == version);
             var folder = VersionFolder(itemId, row.Field<int>("VersionNumber"));
-            return itemType == ItemType.Dashboard || itemType == ItemType.Widget ? folder : folder + row.Field<string>("FileName");
+            return StoredPath(itemType == ItemType.Dashboard || itemType == ItemType.Widget ? folder : folder + row.Field<string>("FileName"));
         }
 
         private static XAttribute Attribute(string name, object value)

@@ -274,15 +274,18 @@ namespace Syncfusion.Server.Base.Item
             if (itemType != ItemType.Dashboard && itemType != ItemType.Widget)
             {
                 File.Copy(from + fromFile, to + toFile);
-                return;
+            }
+            else
+            {
+                foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+                {
+                    var target = to + file.Substring(from.Length);
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target);
+                }
             }
 
-            foreach (var file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
-            {
-                var target = to + file.Substring(from.Length);
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
+            PutInContainer(to);
         }
 
         private List<DashboardItem> Tabs(string where, Dictionary<string, object> parameters)

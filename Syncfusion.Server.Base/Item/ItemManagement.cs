@@ -350,6 +350,8 @@ namespace Syncfusion.Server.Base.Item
                         fileStream.CopyTo(file);
                     }
                 }
+
+                PutInContainer(folder);
             }
             catch
             {
@@ -383,6 +385,8 @@ namespace Syncfusion.Server.Base.Item
                     File.Copy(source, file, true);
                 }
             }
+
+            PutInContainer(LatestFolder(itemId));
         }
 
         private List<ItemDetail> ListItems(int userId, ItemType itemType, Guid? itemId)

@@ -161,7 +161,7 @@ namespace Syncfusion.Server.Dashboards.Tests
             Assert.Contains("Permission denied", Text(_app.Get("/items/download/dashboard/default/r28 board", browser)));
         }
 
-        private static string[] Entries(HttpResponseMessage download)
+        public static string[] Entries(HttpResponseMessage download)
         {
             using (var archive = new ZipArchive(download.Content.ReadAsStreamAsync().Result))
             {
