@@ -18,5 +18,11 @@ namespace Syncfusion.Server.Base.Resources.Storage
         {
             throw new NotSupportedException("Azure Blob storage is not served yet.");
         }
+
+        /// <summary>Uploads the file to the blob of the path.</summary>
+        public void UploadFromFile(string filePath, string blobPath)
+        {
+            throw new NotSupportedException("Azure Blob storage is not served yet.");
+        }
     }
 }
