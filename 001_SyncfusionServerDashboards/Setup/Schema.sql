@@ -210,3 +210,24 @@ CREATE TABLE "SyncDS_Comment" (
     "CreatedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'),
     "ModifiedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'),
     "IsActive" BOOLEAN NOT NULL DEFAULT TRUE);
+
+-- Comments (issue 13): the users a comment mentions (a mentioned group's members, each), and the
+-- users' notifications of comments, both written by the API service's comment operations. A
+-- notification is of a comment on an item the user watches, or mentioning the user (IsMention);
+-- ItemId and ItemTypeId are the item whose page shows the comment (a dashboard, or a widget item;
+-- of a clone, its source), Url the address of the page the comment was written on.
+CREATE TABLE "SyncDS_CommentMention" (
+    "Id" SERIAL PRIMARY KEY,
+    "CommentId" INT NOT NULL REFERENCES "SyncDS_Comment" ("Id"),
+    "UserId" INT NOT NULL REFERENCES "SyncDS_User" ("Id"));
+
+CREATE TABLE "SyncDS_CommentLog" (
+    "Id" SERIAL PRIMARY KEY,
+    "CommentId" INT NOT NULL REFERENCES "SyncDS_Comment" ("Id"),
+    "UserId" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
+    "ItemId" UUID NOT NULL REFERENCES "SyncDS_Item" ("Id"),
+    "ItemTypeId" INT NOT NULL,
+    "Url" TEXT,
+    "IsMention" BOOLEAN NOT NULL,
+    "IsRead" BOOLEAN NOT NULL DEFAULT FALSE,
+    "CreatedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'));

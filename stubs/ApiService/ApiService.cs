@@ -10,8 +10,9 @@
 // password; an anonymous caller may list and read the public views of a public dashboard); POST
 // /api/get-user-key, which gives a user an access token (kept among the user tokens, so that
 // /api/validate-token knows it) when the request carries the web app's machine key, which this
-// program's configuration holds too; and POST /api/comments/get-item-type-by-id, which tells what a
-// comment is on.
+// program's configuration holds too; POST /api/comments/get-item-type-by-id, which tells what a
+// comment is on; and POST /api/comments/operation (Comments.cs), which keeps the comments and their
+// notifications.
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -94,6 +95,10 @@ namespace Syncfusion.Server.Dashboards.ApiService
             else if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath == "/api/comments/get-item-type-by-id")
             {
                 Reply(context, 200, serializer.Serialize(new CommentManagement().GetItemTypeByCommentId(serializer.Deserialize<CommentRequest>(body).CommentId)));
+            }
+            else if (context.Request.HttpMethod == "POST" && context.Request.Url.AbsolutePath == "/api/comments/operation")
+            {
+                Reply(context, 200, serializer.Serialize(Comments.Operation(serializer.Deserialize<CommentRequest>(body))));
             }
             else
             {

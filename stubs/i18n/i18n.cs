@@ -180,7 +180,12 @@ namespace i18n.Domain
         public override void Close()
         {
             var bytes = _encoding.GetBytes(RemoveNuggets(_encoding.GetString(ToArray())));
-            _output.Write(bytes, 0, bytes.Length);
+            // Mono's response stream refuses to write an empty buffer (an action's empty answer).
+            if (bytes.Length > 0)
+            {
+                _output.Write(bytes, 0, bytes.Length);
+            }
+
             _output.Close();
             base.Close();
         }

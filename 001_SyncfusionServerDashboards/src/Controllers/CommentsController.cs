@@ -206,7 +206,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 memoryStream.Write(imageBytes, 0, imageBytes.Length);
                 Image image = Image.FromStream(memoryStream, true);
                 var imageBasePath = GlobalSettings.GetCommentsImagePath();
-                var imagePath = imageBasePath + itemType + "\\" + itemId;
+                var imagePath = (imageBasePath + itemType + "\\" + itemId).Replace('\\', Path.DirectorySeparatorChar);
                 if (!IsWithinFolder(imageBasePath, imagePath))
                 {
                     throw new ArgumentException("Invalid item type");
@@ -220,10 +220,10 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 fileName = "image-" + fileName + ".png";
 
-                image.Save(imagePath + "\\" + fileName, ImageFormat.Png);
+                image.Save(Path.Combine(imagePath, fileName), ImageFormat.Png);
 
                 #region Storage Settings
-                if (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureStorage)
+                if (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob)
                 {
                     var objAzureStorage = new AzureBlobStorage(GlobalAppSettings.AzureBlob.ConnectionString, GlobalAppSettings.AzureBlob.AzureBlobStorageContainerName);
                     var filePath = "\\Content\\Images\\CommentImages\\" + itemType + "\\" + itemId + "\\";
@@ -505,7 +505,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 {
                     itemId = Guid.Parse(Request["parentDashboardId"]);
                 }
-                DashboardItem item = _itemManagement.GetItemDetailsFromItemId(itemId, true);
+                ItemDetail item = _itemManagement.GetItemDetailsFromItemId(itemId, true);
                 if (item.IsPublic)
                 {
                     List<User> userList = _userManagement.GetAllUsers().AsEnumerable().Where(r => (r.UserName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString()) || (r.FirstName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString()) || (r.LastName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString()) || (r.Email ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString())).GroupBy(a => a.UserName).Select(r => new User
