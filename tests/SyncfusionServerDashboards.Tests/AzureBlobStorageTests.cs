@@ -119,5 +119,19 @@ namespace Syncfusion.Server.Dashboards.Tests
                 Assert.Equal("<v16/>", System.Text.Encoding.UTF8.GetString((byte[])container.DownloadToByteArray(location + "layout.xml").Value));
             });
         }
+
+        [Fact]
+        public void PastedCommentImageGoesToTheContainerAndNotToTheDisk()
+        {
+            InAzureBlobMode((admin, container) =>
+            {
+                var id = Guid.NewGuid();
+                var image = Text(Post(admin, "/comments/commentimages", "dataUrl=data:image/png;base64," + CommentsTests.Png, "itemId=" + id, "itemType=dashboard"));
+                Assert.StartsWith("image-", image);
+                var png = (byte[])container.DownloadToByteArray("Content/Images/CommentImages/dashboard/" + id + "/" + image).Value;
+                Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(png, 1, 3));
+                Assert.False(File.Exists(Path.Combine(_app.AppData, "Content", "Images", "CommentImages", "dashboard", id.ToString(), image)));
+            });
+        }
     }
 }
