@@ -1,14 +1,5 @@
-// Namespaces that the account files import and from which they use nothing yet; the issues that
-// bring in the other controllers fill them.
+// Namespaces that the web app's files import and from which they use nothing.
 namespace Syncfusion.Server.ActiveDirectory.Base
-{
-}
-
-namespace Syncfusion.Server.Base.Collaboration
-{
-}
-
-namespace Syncfusion.Server.Base.Notification
 {
 }
 
