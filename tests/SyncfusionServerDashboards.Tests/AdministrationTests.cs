@@ -27,25 +27,6 @@ namespace Syncfusion.Server.Dashboards.Tests
         }
 
         /// <summary>A browser of an administrator of this file's own (the setup's one is left to the other tests).</summary>
-        private HttpClient Admin()
-        {
-            if (new UserManagement().GetUserId("admin14") == 0)
-            {
-                var values = new Dictionary<string, object> { { "UserId", _app.AddUser("admin14") }, { "GroupId", 1 } };
-                GlobalAppSettings.DataProvider.ExecuteNonQuery(GlobalAppSettings.QueryBuilder.AddToTable("SyncDS_UserGroup", values.Keys), values);
-            }
-            return _app.SignedIn("admin14");
-        }
-
-        private static string Setting(string key)
-        {
-            return GlobalAppSettings.DataProvider.ExecuteScalarQuery("SELECT \"Value\" FROM \"SyncDS_SystemSettings\" WHERE \"Key\" = @Key", new Dictionary<string, object> { { "Key", key } }).ReturnValue as string;
-        }
-
-        private static JToken Json(HttpResponseMessage response)
-        {
-            return JToken.Parse(Text(response));
-        }
 
         private static string SystemSettings(string organization, string timeZone, string baseUrl, int port, string userName = "", string password = "", string host = "127.0.0.1", bool timeFormat = false, string dateFormat = "MM/dd/yyyy")
         {
@@ -70,7 +51,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void SiteAndMailSettingsAreSavedReadBackAndUsed()
         {
-            var admin = Admin();
+            var admin = _app.Admin("admin14");
             var mailServer = new SmtpServer();
             try
             {
@@ -108,7 +89,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void KerberosSettingsAreSavedAndTheScriptHoldsTheSanitisedNames()
         {
-            var admin = Admin();
+            var admin = _app.Admin("admin14");
             Post(admin, "/administration/updatekerberossettings", "systemSettingsData={\"MachineName\":\"web14\",\"HostDomain\":\"dash14.example.com\"}");
             var page = Text(_app.Get("/administration/user-directory-settings/kerberos", admin));
             Assert.Contains("value=\"web14\"", page);
@@ -122,7 +103,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void SamlSettingsAreReadBackAfterTheAppServesAgain()
         {
-            var admin = Admin();
+            var admin = _app.Admin("admin14");
             Assert.Equal("true", Text(Post(admin, "/administration/updatesamlsettings", "IsEnabled=true", "MetadataUrl=http://idp14/metadata", "EntityId=dashboards14")));
             for (var i = 0; i < 60 && _app.Get("/login").StatusCode != HttpStatusCode.OK; i++)
             {
@@ -137,7 +118,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void NotificationSettingsAreSavedAndTheApiServiceRefreshes()
         {
-            var admin = Admin();
+            var admin = _app.Admin("admin14");
             var apiLog = Path.Combine(_app.AppData, "run", "api.log");
             Func<int> refreshes = () => Regex.Matches(File.ReadAllText(apiLog), "System settings refreshed").Count;
             var before = refreshes();
@@ -158,7 +139,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void ActivationTypeIsSavedAndReadBack()
         {
-            var admin = Admin();
+            var admin = _app.Admin("admin14");
             try
             {
                 Assert.True((bool)Json(Post(admin, "/administration/saveusersettings", "ActivationType=Admin"))["result"]);
@@ -175,7 +156,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void MarkItemsPublicIsSavedAndReadBack()
         {
-            var admin = Admin();
+            var admin = _app.Admin("admin14");
             try
             {
                 Assert.True((bool)Json(Post(admin, "/administration/updatedashboardsettings", "IsMarkItemsPublic=true"))["result"]);
@@ -192,7 +173,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void LicenceUsageCountsTheUsersAndShowsThatNoLicenceIsInstalled()
         {
-            var page = Text(_app.Get("/administration/license-settings", Admin()));
+            var page = Text(_app.Get("/administration/license-settings", _app.Admin("admin14")));
             var used = Convert.ToInt32(GlobalAppSettings.DataProvider.ExecuteScalarQuery("SELECT COUNT(*) FROM \"SyncDS_User\" WHERE NOT \"IsDeleted\"", null).ReturnValue);
             Assert.Contains("No user licence is installed.", page);
             Assert.Contains("<td id=\"user-count\">0</td>", page);
@@ -203,7 +184,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void SetLanguageSetsTheCookieAndAnswersTheUrlInTheNewerLanguage()
         {
-            var response = Post(Admin(), "/administration/setlanguage", "langTag=fr-FR", "returnUrl=/administration");
+            var response = Post(_app.Admin("admin14"), "/administration/setlanguage", "langTag=fr-FR", "returnUrl=/administration");
             Assert.Equal("/en-US/administration", (string)Json(response)["returnUrl"]);
             Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.StartsWith("i18n.langtag=fr-FR"));
         }

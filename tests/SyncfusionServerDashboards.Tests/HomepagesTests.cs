@@ -23,11 +23,6 @@ namespace Syncfusion.Server.Dashboards.Tests
             _app = app;
         }
 
-        private static JToken Json(HttpResponseMessage response)
-        {
-            return JToken.Parse(Text(response));
-        }
-
         private static string AddHomepage(HttpClient browser, string name, params string[] fields)
         {
             var added = Json(Post(browser, "/addhomepage", new[] { "homepageName=" + name }.Concat(fields).ToArray()));

@@ -19,11 +19,6 @@ namespace Syncfusion.Server.Dashboards.Tests
             _app = app;
         }
 
-        private static JToken Json(HttpResponseMessage response)
-        {
-            return JToken.Parse(Text(response));
-        }
-
         private static Guid Category(string name)
         {
             var id = Guid.NewGuid();

@@ -27,26 +27,6 @@ namespace Syncfusion.Server.Dashboards.Tests
             _app = app;
         }
 
-        private HttpClient Admin()
-        {
-            if (new UserManagement().GetUserId("admin15") == 0)
-            {
-                var values = new Dictionary<string, object> { { "UserId", _app.AddUser("admin15") }, { "GroupId", 1 } };
-                GlobalAppSettings.DataProvider.ExecuteNonQuery(GlobalAppSettings.QueryBuilder.AddToTable("SyncDS_UserGroup", values.Keys), values);
-            }
-            return _app.SignedIn("admin15");
-        }
-
-        private static string Setting(string key)
-        {
-            return GlobalAppSettings.DataProvider.ExecuteScalarQuery("SELECT \"Value\" FROM \"SyncDS_SystemSettings\" WHERE \"Key\" = @Key", new Dictionary<string, object> { { "Key", key } }).ReturnValue as string;
-        }
-
-        private static JToken Json(HttpResponseMessage response)
-        {
-            return JToken.Parse(Text(response));
-        }
-
         /// <summary>Saves a schedule starting today at midnight (UTC, the session's zone) and reads it back; checks its next run.</summary>
         private void Schedule(HttpClient admin, string page, string update, string info, DateTime nextRun, object recurrence)
         {
@@ -65,7 +45,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void ActiveDirectoryIsTestedSavedSignsItsUsersInAndIsScheduled()
         {
-            var admin = Admin();
+            var admin = _app.Admin("admin15");
             Func<string, string[]> account = password => new[] { "userName=" + BindAccount, "password=" + password, "ldapUrl=" + LdapUrl, "portNo=389" };
             Assert.True((bool)Json(Post(admin, "/administration/activedirectorytestconnection", account("adminpass")))["connectionStatus"]);
             var refused = Json(Post(admin, "/administration/activedirectorytestconnection", account("wrong")));
@@ -98,7 +78,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void AzureADIsTestedThroughTheStandInSavedAndScheduled()
         {
-            var admin = Admin();
+            var admin = _app.Admin("admin15");
             Func<string, string[]> application = key => new[] { "tenantName=example.onmicrosoft.com", "clientId=dashboards-directory", "clientKey=" + key };
             Assert.True((bool)Json(Post(admin, "/administration/azureadtestconnection", application("DirectoryKey1")))["connectionStatus"]);
             Assert.False((bool)Json(Post(admin, "/administration/azureadtestconnection", application("wrong")))["connectionStatus"]);
@@ -116,7 +96,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         [Fact]
         public void ExternalDatabaseIsSavedOnlyWithItsUserTableAndScheduled()
         {
-            var admin = Admin();
+            var admin = _app.Admin("admin15");
             var connection = "connection=" + JsonConvert.SerializeObject(new { DSN = "DashboardsUsers", UserName = "dashboards_users", Password = "dashboards_users" });
             Func<string, string> schema = emailColumn => "schemaInfo=" + JsonConvert.SerializeObject(new { TableName = "users", UserNameColumn = "user_name", EmailColumn = emailColumn, FirstNameColumn = "first_name", LastNameColumn = "last_name" });
             Assert.False((bool)Json(Post(admin, "/administration/savedatabasesettings", connection, schema("mail"), "activeStatus=true"))["result"]);

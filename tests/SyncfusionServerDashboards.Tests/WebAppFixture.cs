@@ -10,6 +10,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using Npgsql;
 using Syncfusion.Server.Base;
 using Syncfusion.Server.Base.DataClasses;
@@ -136,6 +137,27 @@ namespace Syncfusion.Server.Dashboards.Tests
             var browser = Browser();
             Assert.Equal(HttpStatusCode.Redirect, Post(browser, "/login", "userName=" + userName, "password=" + password).StatusCode);
             return browser;
+        }
+
+        /// <summary>A browser signed in as an administrator of the name (put in the administrators' group the first time).</summary>
+        public HttpClient Admin(string userName)
+        {
+            if (new UserManagement().GetUserId(userName) == 0)
+            {
+                Query("INSERT INTO \"SyncDS_UserGroup\" (\"GroupId\", \"UserId\") VALUES (1, @p0)", AddUser(userName));
+            }
+            return SignedIn(userName);
+        }
+
+        /// <summary>The value of a system setting in the settings table.</summary>
+        public static string Setting(string key)
+        {
+            return GlobalAppSettings.DataProvider.ExecuteScalarQuery("SELECT \"Value\" FROM \"SyncDS_SystemSettings\" WHERE \"Key\" = @Key", new Dictionary<string, object> { { "Key", key } }).ReturnValue as string;
+        }
+
+        public static JToken Json(HttpResponseMessage response)
+        {
+            return JToken.Parse(Text(response));
         }
 
         /// <summary>Runs the SQL on the app's database, the values as the parameters @p0, @p1, ...</summary>
