@@ -106,13 +106,18 @@ namespace Syncfusion.Server.Dashboards.ApiService
             }
         }
 
+        /// <summary>Whether the text is the web app's machine key JSON, encrypted as the web app does.</summary>
+        internal static bool HasMachineKey(string encrypted)
+        {
+            return new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(new TokenCryptography().Decrypt(encrypted, EncryptionKeyLength.Bit256)).ContainsKey("validationKey");
+        }
+
         /// <summary>The user of a token kept in the user token table, when the machine key is the web app's.</summary>
         public static ApiTokenResponse ValidateToken(TokenRequest request)
         {
             try
             {
-                var machineKey = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(new TokenCryptography().Decrypt(request.MachineKey, EncryptionKeyLength.Bit256));
-                if (string.IsNullOrEmpty(request.Token) || !machineKey.ContainsKey("validationKey"))
+                if (string.IsNullOrEmpty(request.Token) || !HasMachineKey(request.MachineKey))
                 {
                     return new ApiTokenResponse();
                 }
@@ -136,9 +141,8 @@ namespace Syncfusion.Server.Dashboards.ApiService
         {
             try
             {
-                var machineKey = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(new TokenCryptography().Decrypt(request.EncryptedString, EncryptionKeyLength.Bit256));
                 var user = new UserManagement().FindUserByUserName(request.UserName);
-                if (!machineKey.ContainsKey("validationKey") || user == null || user.Password != request.Password)
+                if (!HasMachineKey(request.EncryptedString) || user == null || user.Password != request.Password)
                 {
                     return new ItemWatchResponse();
                 }

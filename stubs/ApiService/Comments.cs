@@ -32,12 +32,11 @@ namespace Syncfusion.Server.Dashboards.ApiService
         {
             try
             {
-                var machineKey = new JavaScriptSerializer().Deserialize<Dictionary<string, string>>(new TokenCryptography().Decrypt(request.EncryptedString, EncryptionKeyLength.Bit256));
                 var user = new UserManagement().FindUserByUserName(request.UserName);
                 var items = new ItemManagement();
                 var viewed = items.GetItemDetailsFromItemId(request.DashboardItemId, true);
                 var itemId = request.IsMultiDashboard ? items.GetChildDashboardId(request.DashboardItemId, request.MultiDashboardChildId)?.DashboardId : items.GetCloneItemId(request.DashboardItemId);
-                if (!machineKey.ContainsKey("validationKey") || user == null || user.IsDeleted || viewed == null || itemId == null
+                if (!Program.HasMachineKey(request.EncryptedString) || user == null || user.IsDeleted || viewed == null || itemId == null
                     || !(viewed.IsPublic || items.GetItemsForPermission(user.UserId, viewed.ItemType, viewed.Id).Result.Any(i => i.CanRead)))
                 {
                     return new CommentResponse();
