@@ -986,9 +986,9 @@ namespace Syncfusion.Server.Dashboards.Controllers
             bool response = new SystemManagement().UpdateSAMLSettings(samlSettingsData);
             if (response)
             {
-                // Saved SAML settings only take effect after a restart. Unloading the AppDomain
-                // makes the application reload on the next request.
-                HttpRuntime.UnloadAppDomain();
+                // Saved SAML settings only take effect after a restart. Unloading the AppDomain once
+                // this answer is sent makes the application reload on the next request.
+                ((HttpWorkerRequest)HttpContext.GetService(typeof(HttpWorkerRequest))).SetEndOfSendNotification((request, data) => HttpRuntime.UnloadAppDomain(), null);
             }
             return Json(response);
         }
