@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Syncfusion.Server.Base;
@@ -105,10 +104,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         {
             var admin = _app.Admin("admin14");
             Assert.Equal("true", Text(Post(admin, "/administration/updatesamlsettings", "IsEnabled=true", "MetadataUrl=http://idp14/metadata", "EntityId=dashboards14")));
-            for (var i = 0; i < 60 && _app.Get("/login").StatusCode != HttpStatusCode.OK; i++)
-            {
-                Thread.Sleep(1000);
-            }
+            _app.AwaitReload(() => true);
             var page = Text(_app.Get("/administration/saml-settings", admin));
             Assert.Contains("checked=\"checked\" id=\"IsEnabled\"", page);
             Assert.Contains("value=\"http://idp14/metadata\"", page);

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 using Syncfusion.Server.Base;
 using Syncfusion.Server.Base.DataClasses;
@@ -58,10 +57,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         {
             Query("UPDATE \"SyncDS_SystemSettings\" SET \"Value\" = @p0 WHERE \"Key\" = 'StorageType'", storageType.ToString());
             Assert.Equal("true", Text(Post(admin, "/administration/updatesamlsettings", "IsEnabled=false")));
-            for (var i = 0; i < 60 && (_app.Get("/login").StatusCode != HttpStatusCode.OK || (_app.Get("/administration/storage", admin).StatusCode == HttpStatusCode.OK) != (storageType == 1)); i++)
-            {
-                Thread.Sleep(1000);
-            }
+            _app.AwaitReload(() => (_app.Get("/administration/storage", admin).StatusCode == HttpStatusCode.OK) == (storageType == 1));
         }
 
         private static byte[] Bytes(HttpResponseMessage response)

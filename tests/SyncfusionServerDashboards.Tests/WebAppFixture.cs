@@ -101,6 +101,20 @@ namespace Syncfusion.Server.Dashboards.Tests
             }
         }
 
+        /// <summary>
+        /// Waits, after a SAML save, until the reloaded app serves /login and the condition holds. A
+        /// request that reaches the old AppDomain while it unloads is never answered (nginx gives up
+        /// after a minute), so each try gives up after 10 s and is sent again.
+        /// </summary>
+        public void AwaitReload(Func<bool> loaded)
+        {
+            var poll = new HttpClient { BaseAddress = new Uri(BaseUrl), Timeout = TimeSpan.FromSeconds(10) };
+            for (var i = 0; i < 100 && (Get("/login", poll).StatusCode != HttpStatusCode.OK || !loaded()); i++)
+            {
+                Thread.Sleep(1000);
+            }
+        }
+
         public static HttpResponseMessage Post(HttpClient browser, string path, params string[] fields)
         {
             var values = fields.Select(f => f.Split(new[] { '=' }, 2)).Select(p => new KeyValuePair<string, string>(p[0], p[1]));
