@@ -22,7 +22,7 @@ namespace Syncfusion.Server.Dashboards.Setup
         {
             { "host", "127.0.0.1" }, { "port", "5432" }, { "database", "dashboards" }, { "user", "postgres" }, { "password", "" },
             { "admin", "admin" }, { "admin-email", "admin@localhost" }, { "admin-password", "" },
-            { "BaseUrl", "http://127.0.0.1:8080" }, { "OrganizationName", "Dashboards" }, { "Language", "en-US" }, { "TimeZone", "UTC" },
+            { "BaseUrl", "http://127.0.0.1:8080" }, { "OrganizationName", "Dashboards" }, { "Language", "en-US" }, { "TimeZone", "Africa/Abidjan" },
             { "ActivationExpirationDays", "3" }, { "MailSettingsHost", "127.0.0.1" }, { "MailSettingsPort", "25" },
             { "MailSettingsAddress", "dashboards@localhost" }, { "MailSettingsSenderName", "Dashboards" }, { "StorageType", "0" }
         };

@@ -196,11 +196,12 @@ namespace Syncfusion.Server.Base.Item
         /// <summary>
         /// Where the item's version (0: the latest) is kept: the version's folder for a dashboard or
         /// widget (its archive unpacked), the version's file for any other item; for a tab of a
-        /// multi-tab dashboard, its folder in the dashboard's version. In Azure Blob storage, its
-        /// name in the container.
+        /// multi-tab dashboard, its folder in the dashboard's version; for a clone, its source's. In
+        /// Azure Blob storage, its name in the container.
         /// </summary>
         public string GetItemLocation(Guid itemId, ItemType itemType, int version)
         {
+            itemId = GetCloneItemId(itemId);
             var versions = _dataProvider.ExecuteReaderQuery(
                 "SELECT \"VersionNumber\", \"FileName\" FROM \"SyncDS_ItemVersion\" WHERE \"ItemId\" = @ItemId ORDER BY \"VersionNumber\" DESC",
                 new Dictionary<string, object> { { "ItemId", itemId } }).DataTable.AsEnumerable().ToList();

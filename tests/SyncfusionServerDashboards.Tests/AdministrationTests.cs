@@ -55,7 +55,7 @@ namespace Syncfusion.Server.Dashboards.Tests
             try
             {
                 Assert.Equal("success", (string)Json(Post(admin, "/administration/checkmailsettingsexist"))["result"]);
-                Assert.True((bool)Json(Post(admin, "/administration/updatesystemsettings", SystemSettings("Dashboards", "UTC", "http://127.0.0.1:8080", 25, host: "")))["result"]);
+                Assert.True((bool)Json(Post(admin, "/administration/updatesystemsettings", SystemSettings("Dashboards", "Africa/Abidjan", "http://127.0.0.1:8080", 25, host: "")))["result"]);
                 Assert.Equal("failure", (string)Json(Post(admin, "/administration/checkmailsettingsexist"))["result"]);
 
                 Assert.True((bool)Json(Post(admin, "/administration/updatesystemsettings", SystemSettings("Org14", "Asia/Kolkata", "http://127.0.0.1:8114", mailServer.Port, "mailer", "Secret14", timeFormat: true, dateFormat: "dd.MM.yyyy")))["result"]);
@@ -80,9 +80,16 @@ namespace Syncfusion.Server.Dashboards.Tests
             }
             finally
             {
-                Post(admin, "/administration/updatesystemsettings", SystemSettings("Dashboards", "UTC", "http://127.0.0.1:8080", _app.Smtp.Port));
+                Post(admin, "/administration/updatesystemsettings", SystemSettings("Dashboards", "Africa/Abidjan", "http://127.0.0.1:8080", _app.Smtp.Port));
                 mailServer.Dispose();
             }
+        }
+
+        [Fact]
+        public void TheSiteSettingsPageSelectsTheSetupsTimeZoneSoThatSavingItUnchangedKeepsIt()
+        {
+            Assert.Equal("Africa/Abidjan", Setting("TimeZone"));
+            Assert.Contains("<option selected=\"selected\" value=\"Africa/Abidjan\">", Text(_app.Get("/administration", _app.Admin("admin14"))));
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Syncfusion.Server.Base.DataClasses;
 using Syncfusion.Server.Base.Item;
@@ -26,6 +28,15 @@ namespace Syncfusion.Server.Dashboards.Tests
             return JObject.Parse(Text(Post(browser, "/dashboardviews/" + action, fields)));
         }
 
+        /// <summary>Saves a view as a user does: the viewer page's "Save view" link, then the fields of the form it opens.</summary>
+        private JObject SaveFromThePage(HttpClient browser, string page, string viewName, string queryString)
+        {
+            var link = Regex.Match(Text(_app.Get(page, browser)), "id=\"save-view\" href=\"([^\"]*)\"").Groups[1].Value;
+            var form = Text(_app.Get(WebUtility.HtmlDecode(link), browser));
+            var fields = Regex.Matches(form, "type=\"hidden\" name=\"([^\"]*)\" value=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value + "=" + WebUtility.HtmlDecode(m.Groups[2].Value));
+            return Call(browser, "onfiltersave", fields.Concat(new[] { "ItemViewName=" + viewName, "QueryString=" + queryString }).ToArray());
+        }
+
         private static string[] ViewNames(JObject views)
         {
             return JArray.Parse((string)views["Value"]).Select(v => (string)v["ItemViewName"]).ToArray();
@@ -39,7 +50,7 @@ namespace Syncfusion.Server.Dashboards.Tests
             var sales = ItemId("v18 sales", ItemType.Dashboard).ToString();
             Assert.Contains("Default / v18 sales", Text(_app.Get("/dashboardviews/saveview?itemId=" + sales + "&isMultidashboardId=false", admin)));
 
-            var saved = Call(admin, "onfiltersave", "ItemViewName=v18 east", "itemId=" + sales, "IsMultiDashboard=false", "QueryString=Region=East");
+            var saved = SaveFromThePage(admin, "/dashboards/default/v18 sales", "v18 east", "Region=East");
             Assert.True((bool)saved["Status"]);
             var viewId = (string)saved["ResponseContent"];
             Assert.Equal(new[] { "v18 east" }, ViewNames(Call(admin, "getviews", "itemId=" + sales, "IsMultiDashboard=false")));
@@ -67,7 +78,7 @@ namespace Syncfusion.Server.Dashboards.Tests
             Publish(admin, ItemType.Dashboard, "v18 tabs", Zip("North/layout.xml=<n/>", "South/layout.xml=<s/>"));
             var tabs = ItemId("v18 tabs", ItemType.Dashboard);
             var south = new ItemManagement().GetAllChildDashboardDetail(tabs).Single(t => t.Name == "South").DashboardId;
-            var saved = Call(admin, "onfiltersave", "ItemViewName=v18 south", "itemId=" + south, "IsMultiDashboard=true", "parentDashboardId=" + tabs, "QueryString=Year=2020");
+            var saved = SaveFromThePage(admin, "/dashboards/default/v18 tabs?tab=South", "v18 south", "Year=2020");
             var viewId = Guid.Parse((string)saved["ResponseContent"]);
             Assert.Equal(new object[] { tabs, south }, Query("SELECT \"ItemId\", \"ChildItemId\" FROM \"SyncDS_ItemView\" WHERE \"Id\" = @p0", viewId).Rows[0].ItemArray);
 

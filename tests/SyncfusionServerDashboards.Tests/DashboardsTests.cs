@@ -83,6 +83,7 @@ namespace Syncfusion.Server.Dashboards.Tests
             Assert.Equal(2, (int)Json(Post(admin, "/dashboards/getitems", "searchKey=b13", "filterCollection[0].PropertyName=CategoryName", "filterCollection[0].FilterKey=Default"))["count"]);
             Assert.EndsWith("/dashboards?view=all", _app.Location(_app.Get("/dashboards?category=Nowhere", admin)).PathAndQuery);
             Assert.Contains("\"Name\":\"Default\"", Text(Post(admin, "/dashboards/refreshcategorylist")));
+            Assert.Contains("<li><a href=\"/dashboards?category=Default\">Default</a></li>", Text(_app.Get("/dashboards?view=categories", admin)));
             Assert.DoesNotContain("Permission denied", Text(_app.Get("/dashboards?category=Default&dashboard=b13%20north", admin)));
 
             _app.AddUser("b13reader");

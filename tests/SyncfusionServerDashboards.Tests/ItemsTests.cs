@@ -3,6 +3,8 @@ using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using Syncfusion.Server.Base.DataClasses;
+using Syncfusion.Server.Base.Encryption;
+using Syncfusion.Server.Base.Item;
 using Xunit;
 using static Syncfusion.Server.Dashboards.Tests.WebAppFixture;
 
@@ -61,6 +63,11 @@ namespace Syncfusion.Server.Dashboards.Tests
             Assert.Equal(source, Query("SELECT \"CloneItemId\" FROM \"SyncDS_Item\" WHERE \"Id\" = @p0", clone).Rows[0][0]);
             Assert.Equal(1, Query("SELECT \"PermissionAccess\" FROM \"SyncDS_UserPermission\" WHERE \"ItemId\" = @p0 AND \"UserId\" = @p1", clone, reader).Rows[0][0]);
             Assert.True((bool)Json(Post(admin, "/items/cloneitem", "itemId=" + source, "toCategoryId=" + target, "itemName=i29 clone"))["duplicateError"]);
+
+            // That user views the clone, the administrator downloads it: both are its source's version.
+            var page = _app.Get("/dashboards/i29 target/i29 clone", _app.SignedIn("i29reader"));
+            Assert.Equal(new ItemManagement().GetItemLocation(source, ItemType.Dashboard, 0), new TokenCryptography().Decrypt(FileRenderTests.Field(page, "location"), EncryptionKeyLength.Bit128));
+            Assert.Equal(new[] { "layout.xml=<sales/>" }, FileRenderTests.Entries(_app.Get("/items/download/dashboard/i29 target/i29 clone", admin)));
         }
 
         [Fact]

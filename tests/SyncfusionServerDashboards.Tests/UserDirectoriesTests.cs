@@ -27,7 +27,7 @@ namespace Syncfusion.Server.Dashboards.Tests
             _app = app;
         }
 
-        /// <summary>Saves a schedule starting today at midnight (UTC, the session's zone) and reads it back; checks its next run.</summary>
+        /// <summary>Saves a schedule starting today at midnight (in the session's zone, the setup's UTC+0) and reads it back; checks its next run.</summary>
         private void Schedule(HttpClient admin, string page, string update, string info, DateTime nextRun, object recurrence)
         {
             Assert.Contains("id=\"schedule\"", Text(_app.Get("/administration/user-directory-settings/" + page, admin)));
