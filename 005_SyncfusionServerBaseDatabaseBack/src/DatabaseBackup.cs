@@ -264,30 +264,34 @@ namespace Syncfusion.Server.Base.Database.Backup
                                         // as variables, so both go in as parameters instead of
                                         // being spliced into the SQL text.
                                         string strSQLQuery = "Backup database @database to disk=@disk";
-                                        SqlConnection sqlConnection = new SqlConnection(constring);
-                                        sqlConnection.Open();
-                                        SqlCommand sqlCommand = new SqlCommand(strSQLQuery, sqlConnection);
-                                        sqlCommand.Parameters.AddWithValue("@database", database);
-                                        sqlCommand.Parameters.AddWithValue("@disk", backupFilepath);
-                                        // BACKUP DATABASE writes the file on the database host
-                                        // with that service account's rights, not this process's.
-                                        sqlCommand.ExecuteNonQuery();
-                                        sqlConnection.Close();
+                                        using (SqlConnection sqlConnection = new SqlConnection(constring))
+                                        using (SqlCommand sqlCommand = new SqlCommand(strSQLQuery, sqlConnection))
+                                        {
+                                            sqlConnection.Open();
+                                            sqlCommand.Parameters.AddWithValue("@database", database);
+                                            sqlCommand.Parameters.AddWithValue("@disk", backupFilepath);
+                                            // BACKUP DATABASE writes the file on the database host
+                                            // with that service account's rights, not this process's.
+                                            sqlCommand.ExecuteNonQuery();
+                                            sqlConnection.Close();
+                                        }
                                     }
                                     catch (UnauthorizedAccessException ex)
                                     {
-                                        // Database errors are shown here and not logged or
-                                        // rethrown, so execution carries on to the success message
-                                        // below.
+                                        // Database errors are shown and logged here, and the
+                                        // backup returns false without the success message below.
                                         MessageBox.Show(ex.Message, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                                        LogExtension.LogError("Exception is thrown while taking backup", ex, MethodBase.GetCurrentMethod(), "");
+                                        return returnValue;
                                     }
                                     catch (Exception ex)
                                     {
                                         MessageBox.Show(ex.Message, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                                        LogExtension.LogError("Exception is thrown while taking backup", ex, MethodBase.GetCurrentMethod(), "");
+                                        return returnValue;
                                     }
 
-                                    // Shown even after a failed database backup in the catch
-                                    // blocks above.
+                                    // Reached only when the database backup above succeeded.
                                     MessageBox.Show("Backup of resources and database successful.", "Backup Created", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                                     LogExtension.LogInfo("Backup of resources is successful in " + pathForZip + " folder and database backup is taken successfully - " + backupFilepath + ".", MethodBase.GetCurrentMethod(), "");
                                     break;

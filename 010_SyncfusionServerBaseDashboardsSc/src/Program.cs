@@ -66,7 +66,7 @@ namespace Syncfusion.Server.Base.Dashboards.SchedulerService.Installer
                                         Service.WaitForStatus(ServiceControllerStatus.Stopped);
                                         Console.WriteLine("Service has been stopped successfully");
                                     }
-                                    if (Service.Status == ServiceControllerStatus.Stopped)
+                                    else if (Service.Status == ServiceControllerStatus.Stopped)
                                     {
                                         Console.WriteLine("Service has been stopped already");
                                     }
@@ -130,8 +130,9 @@ namespace Syncfusion.Server.Base.Dashboards.SchedulerService.Installer
                         Service.Start();
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Console.WriteLine(ex.Message);
                 }
             }
         }

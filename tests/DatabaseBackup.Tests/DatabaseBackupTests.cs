@@ -90,12 +90,15 @@ namespace DatabaseBackup.Tests
             const string connectionString = "Data Source=127.0.0.1,1;Initial Catalog=dashboards;User ID=sa;Password=p;Connect Timeout=2";
             SystemSettings settings = this.WriteConfiguration(DatabaseType.MSSQLServer, connectionString);
 
-            var shown = MessageBoxes.Run(() => Syncfusion.Server.Base.Database.Backup.DatabaseBackup.CreateZipFile(new GlobalAppSettings().GetAppDataFolderPath(), settings, AppName));
+            bool result = true;
 
+            var shown = MessageBoxes.Run(() => result = Syncfusion.Server.Base.Database.Backup.DatabaseBackup.CreateZipFile(new GlobalAppSettings().GetAppDataFolderPath(), settings, AppName));
+
+            Assert.False(result);
             Assert.Equal(connectionString, Connection.ConnectionString);
-            Assert.StartsWith("ERROR: ", shown[0]);
-            Assert.Equal("Backup Created: Backup of resources and database successful.", shown[1]);
+            Assert.StartsWith("ERROR: ", Assert.Single(shown));
             Assert.Single(Directory.GetFiles(Path.Combine(this.root, "Backup"), "*.zip"));
+            Assert.DoesNotContain("successful", File.ReadAllText(Assert.Single(Directory.GetFiles(Path.Combine(this.appData, "Logs")))));
         }
 
         [Fact]
