@@ -62,19 +62,21 @@ namespace IISConfigurationWindows
 
         public static bool isIISInstalled()
         {
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\INetStp");
-            if (key != null)
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\INetStp"))
             {
-                string value = (string)key.GetValue("InstallPath");
-                if (!string.IsNullOrEmpty(value))
+                if (key != null)
                 {
-                    // Only an install path that contains the management assembly counts as
-                    // installed, since a registry entry alone is not enough.
-                    if (File.Exists(Path.Combine(value, "Microsoft.Web.Management.dll")))
+                    string value = (string)key.GetValue("InstallPath");
+                    if (!string.IsNullOrEmpty(value))
                     {
-                        return true;
+                        // Only an install path that contains the management assembly counts as
+                        // installed, since a registry entry alone is not enough.
+                        if (File.Exists(Path.Combine(value, "Microsoft.Web.Management.dll")))
+                        {
+                            return true;
+                        }
+                        return false;
                     }
-                    return false;
                 }
             }
             return false;
@@ -88,20 +90,22 @@ namespace IISConfigurationWindows
         public static int GetRunningSitePort(string siteName)
         {
             int port = 0;
-            ServerManager serverManager = new ServerManager();
-            Site site = serverManager.Sites.FirstOrDefault(s => s.Name == siteName);
-            if (site != null)
+            using (ServerManager serverManager = new ServerManager())
             {
-                // Compares the state by its enum name, so only a site reported as "Started" yields
-                // a port; a stopped or unknown site returns 0.
-                if (site.State.ToString() == "Started")
+                Site site = serverManager.Sites.FirstOrDefault(s => s.Name == siteName);
+                if (site != null)
                 {
-
-                    // Each binding overwrites the port, so with several bindings the last one in
-                    // the collection wins; a started site with no bindings returns 0.
-                    foreach (Microsoft.Web.Administration.Binding siteDetails in site.Bindings)
+                    // Compares the state by its enum name, so only a site reported as "Started" yields
+                    // a port; a stopped or unknown site returns 0.
+                    if (site.State.ToString() == "Started")
                     {
-                        port = siteDetails.EndPoint.Port;
+
+                        // Each binding overwrites the port, so with several bindings the last one in
+                        // the collection wins; a started site with no bindings returns 0.
+                        foreach (Microsoft.Web.Administration.Binding siteDetails in site.Bindings)
+                        {
+                            port = siteDetails.EndPoint.Port;
+                        }
                     }
                 }
             }

@@ -194,8 +194,8 @@ namespace IISConfigurationWindows
                         else
                         {
                             isContinue = false;
-                            // Submit is re-enabled only on this "No" path. On the paths that
-                            // launch the installer it stays disabled.
+                            // Submit is re-enabled on this "No" path. On the paths that launch
+                            // the installer it stays disabled unless the installer cannot start.
                             btnSubmit.Enabled = true;
                         }
                     }
@@ -369,53 +369,55 @@ namespace IISConfigurationWindows
                 // int.Parse throws on values outside int range. The catch below logs that, and the
                 // method then reports "Valid".
                 int.Parse(portNumber);
-                Microsoft.Web.Administration.ServerManager serverManager = new Microsoft.Web.Administration.ServerManager();
-                string currentSiteName = string.Empty;
-                string currentSitePort = string.Empty;
-
-                foreach (Microsoft.Web.Administration.Site site in serverManager.Sites)
+                using (Microsoft.Web.Administration.ServerManager serverManager = new Microsoft.Web.Administration.ServerManager())
                 {
-                    foreach (Microsoft.Web.Administration.Binding binding in site.Bindings)
+                    string currentSiteName = string.Empty;
+                    string currentSitePort = string.Empty;
+
+                    foreach (Microsoft.Web.Administration.Site site in serverManager.Sites)
                     {
-                        // Bindings without an endpoint are skipped and take no part in the clash
-                        // checks.
-                        if (binding.EndPoint != null)
+                        foreach (Microsoft.Web.Administration.Binding binding in site.Bindings)
                         {
-                            currentSiteName = site.ToString();
-                            currentSitePort = binding.EndPoint.Port.ToString();
-                            // The checks run in this order for each binding, and the first one
-                            // that matches returns. A site already bound with this exact name and
-                            // port counts as valid, so this installation can be rerun.
-                            if (currentSiteName.Equals(siteName) && currentSitePort.Equals(portNumber))
+                            // Bindings without an endpoint are skipped and take no part in the clash
+                            // checks.
+                            if (binding.EndPoint != null)
                             {
-                                return "Valid";
-                            }
-
-                            // When the site name is unchanged but the port is new, and this
-                            // binding does not use the new port, the result is valid straight
-                            // away. Later bindings are not looked at.
-                            if (!hostedPort.Equals(portNumber) && hostedSite.Equals(siteName) && !currentSitePort.Equals(portNumber))
-                            {
-                                return "Valid";
-                            }
-
-                            if (currentSitePort.Equals(portNumber))
-                            {
-                                // A stopped site does not block its port. Only a site in any other
-                                // state returns "Invalid Port".
-                                if (!site.State.ToString().ToLower().Equals("stopped"))
+                                currentSiteName = site.ToString();
+                                currentSitePort = binding.EndPoint.Port.ToString();
+                                // The checks run in this order for each binding, and the first one
+                                // that matches decides. A site already bound with this exact name and
+                                // port counts as valid, so this installation can be rerun.
+                                if (currentSiteName.Equals(siteName) && currentSitePort.Equals(portNumber))
                                 {
-                                    return "Invalid Port";
+                                    return "Valid";
                                 }
-                            }
 
-                            if (currentSiteName.Equals(siteName))
-                            {
-                                return "Invalid Site";
+                                // When the site name is unchanged but the port is new, a binding
+                                // that does not use the new port is passed over, and the later
+                                // bindings are still checked for a clash.
+                                if (!hostedPort.Equals(portNumber) && hostedSite.Equals(siteName) && !currentSitePort.Equals(portNumber))
+                                {
+                                    continue;
+                                }
+
+                                if (currentSitePort.Equals(portNumber))
+                                {
+                                    // A stopped site does not block its port. Only a site in any other
+                                    // state returns "Invalid Port".
+                                    if (!site.State.ToString().ToLower().Equals("stopped"))
+                                    {
+                                        return "Invalid Port";
+                                    }
+                                }
+
+                                if (currentSiteName.Equals(siteName))
+                                {
+                                    return "Invalid Site";
+                                }
+
                             }
 
                         }
-
                     }
                 }
             }
@@ -618,6 +620,8 @@ namespace IISConfigurationWindows
                             DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString()
                             + "\r\n\r\n" + new String('*', 65));
                 }
+                // The installer could not be started; the UI thread tells the user below.
+                e.Result = ex.Message;
             }
 
         }
@@ -627,6 +631,12 @@ namespace IISConfigurationWindows
         {
             BusyIndicater.Visible = false;
             btnSubmit.Visible = true;
+            if (e.Error != null || e.Result != null)
+            {
+                lblPortValidation.Text = consoleUtilityName + " could not be started.\r\nThe details are in IISConfigurationWindows.log.";
+                lblPortValidation.Visible = true;
+                btnSubmit.Enabled = true;
+            }
         }
 
         /// <summary>

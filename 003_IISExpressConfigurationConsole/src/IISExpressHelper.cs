@@ -33,9 +33,10 @@ namespace IISExpressConfigurationConsole
                 // Two seconds per probe keeps startup short; a slow first request to a site that
                 // is still starting will be reported as not alive.
                 hwrq.Timeout = 2000; // Wait for two seconds
-                HttpWebResponse hwrp = (HttpWebResponse)hwrq.GetResponse();
-
-                return true;
+                using (HttpWebResponse hwrp = (HttpWebResponse)hwrq.GetResponse())
+                {
+                    return true;
+                }
             }
             #region Declaration
             catch (Exception)
@@ -56,13 +57,15 @@ namespace IISExpressConfigurationConsole
                 try
                 {
                     // Runs hidden and without the shell so the installer can be waited on.
-                    Process p = new Process { StartInfo = { FileName = schedulerService, CreateNoWindow = true, UseShellExecute = false, WindowStyle = ProcessWindowStyle.Hidden } };
-                    //Changing Current Directory
-                    System.Environment.CurrentDirectory = Path.GetDirectoryName(p.StartInfo.FileName);
-                    p.Start();
-                    // Blocks until the installer exits, so the caller never continues while the
-                    // scheduler is still being installed.
-                    p.WaitForExit();
+                    using (Process p = new Process { StartInfo = { FileName = schedulerService, CreateNoWindow = true, UseShellExecute = false, WindowStyle = ProcessWindowStyle.Hidden } })
+                    {
+                        //Changing Current Directory
+                        System.Environment.CurrentDirectory = Path.GetDirectoryName(p.StartInfo.FileName);
+                        p.Start();
+                        // Blocks until the installer exits, so the caller never continues while the
+                        // scheduler is still being installed.
+                        p.WaitForExit();
+                    }
 
                 }
                 catch (Exception exception)

@@ -157,10 +157,16 @@ namespace IISExpressConfigurationConsole
                                 {
                                     // A first run of iisexpress.exe creates the per-user
                                     // applicationhost.config; the 10-second wait gives it time to
-                                    // write the file before appcmd edits it.
-                                    new Process { StartInfo = { FileName = iisExpPath, CreateNoWindow = true, UseShellExecute = false, WindowStyle = ProcessWindowStyle.Hidden } }.Start();
+                                    // write the file before appcmd edits it, and that run is then
+                                    // ended rather than left serving the default site.
+                                    using (var firstRun = new Process { StartInfo = { FileName = iisExpPath, CreateNoWindow = true, UseShellExecute = false, WindowStyle = ProcessWindowStyle.Hidden } })
+                                    {
+                                        firstRun.Start();
 
-                                    Thread.Sleep(new TimeSpan(0, 0, 10));
+                                        Thread.Sleep(new TimeSpan(0, 0, 10));
+                                        if (!firstRun.HasExited)
+                                            firstRun.Kill();
+                                    }
                                     // The first run also creates a default WebSite1, which is
                                     // deleted here, presumably so its binding does not clash.
                                     var proc1 = new Process { StartInfo = { FileName = appcmdPath, Arguments = "delete site WebSite1", CreateNoWindow = true } };

@@ -110,12 +110,14 @@ namespace IISConfigurationConsole
                         string state = GetSiteState(siteName, portNumber);
                         if (state.Equals("Stopped"))
                         {
-                            var serverManager = new ServerManager();
-                            var existsingSite = serverManager.Sites[siteName];
-                            if (existsingSite != null && existsingSite.State == ObjectState.Stopped)
+                            using (var serverManager = new ServerManager())
                             {
-                                existsingSite.Start();
-                                serverManager.CommitChanges();
+                                var existsingSite = serverManager.Sites[siteName];
+                                if (existsingSite != null && existsingSite.State == ObjectState.Stopped)
+                                {
+                                    existsingSite.Start();
+                                    serverManager.CommitChanges();
+                                }
                             }
                         }
                         else if (!state.Equals("Running") && !retainBindings)
@@ -180,17 +182,19 @@ namespace IISConfigurationConsole
                         {
                             try
                             {
-                                Process ProcessObj = new Process();
-                                ProcessObj.StartInfo.FileName = schedulerServiceInstallerFile;
-                                ProcessObj.StartInfo.CreateNoWindow = true;
-                                ProcessObj.StartInfo.UseShellExecute = false;
-                                ProcessObj.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                                // Moves the working directory to the installer's folder; after
-                                // this, the relative log file written by later catch blocks ends
-                                // up in that folder.
-                                Environment.CurrentDirectory = Path.GetDirectoryName(ProcessObj.StartInfo.FileName);
-                                ProcessObj.Start();
-                                ProcessObj.WaitForExit();
+                                using (Process ProcessObj = new Process())
+                                {
+                                    ProcessObj.StartInfo.FileName = schedulerServiceInstallerFile;
+                                    ProcessObj.StartInfo.CreateNoWindow = true;
+                                    ProcessObj.StartInfo.UseShellExecute = false;
+                                    ProcessObj.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                                    // Moves the working directory to the installer's folder; after
+                                    // this, the relative log file written by later catch blocks ends
+                                    // up in that folder.
+                                    Environment.CurrentDirectory = Path.GetDirectoryName(ProcessObj.StartInfo.FileName);
+                                    ProcessObj.Start();
+                                    ProcessObj.WaitForExit();
+                                }
                             }
                             catch (Exception ex)
                             {
@@ -377,24 +381,26 @@ namespace IISConfigurationConsole
             // follows when the first argument is "install", because no branch in Main sets the
             // port for that argument, and the exception then lands in Main's log handler.
             int buildPortNumber = int.Parse(portNumber);
-            var manager = new ServerManager();
-            var site = manager.Sites.FirstOrDefault(s => s.Name == siteName);
-            if (site != null)
+            using (var manager = new ServerManager())
             {
-                // A started site counts as "Running" only if one of its bindings uses the
-                // requested port. A started site on a different port falls through to "Not
-                // Configured", which lets Main remove and rebuild it.
-                if (site.State.ToString() == "Started")
+                var site = manager.Sites.FirstOrDefault(s => s.Name == siteName);
+                if (site != null)
                 {
-                    foreach (var binding in site.Bindings)
+                    // A started site counts as "Running" only if one of its bindings uses the
+                    // requested port. A started site on a different port falls through to "Not
+                    // Configured", which lets Main remove and rebuild it.
+                    if (site.State.ToString() == "Started")
                     {
-                        if (binding.EndPoint.Port == buildPortNumber)
-                            return "Running";
+                        foreach (var binding in site.Bindings)
+                        {
+                            if (binding.EndPoint.Port == buildPortNumber)
+                                return "Running";
+                        }
                     }
-                }
-                else if (site.State.ToString() == "Stopped")
-                {
-                    return "Stopped";
+                    else if (site.State.ToString() == "Stopped")
+                    {
+                        return "Stopped";
+                    }
                 }
             }
             return "Not Configured";
@@ -408,11 +414,14 @@ namespace IISConfigurationConsole
         {
             try
             {
-                // This returns without committing, and the ServerManager is never disposed; a site
-                // that is missing or already started is left unchanged.
-                Site _site = new ServerManager().Sites.FirstOrDefault(s => s.Name.Equals(siteName));
-                if (_site != null && _site.State != ObjectState.Started)
-                    _site.Start();
+                // This returns without committing; a site that is missing or already started is
+                // left unchanged.
+                using (ServerManager serverManager = new ServerManager())
+                {
+                    Site _site = serverManager.Sites.FirstOrDefault(s => s.Name.Equals(siteName));
+                    if (_site != null && _site.State != ObjectState.Started)
+                        _site.Start();
+                }
             }
             catch (Exception ex)
             {

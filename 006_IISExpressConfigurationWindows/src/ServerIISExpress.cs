@@ -196,11 +196,16 @@ namespace IISExpressConfigurationWindows
             this.DomainName = string.IsNullOrEmpty(txtDomainname.Text.Trim()) ? (this.platform.ToLower().Equals("ums") ? Environment.MachineName : "localhost") : txtDomainname.Text.Trim();
             domainnameValidationMessage = HostNameValidation(this.DomainName);
             // The port check runs only when the port changed from the saved one and is not 80, or
-            // when the box is empty. Otherwise isValidPortNumber keeps its value from the previous
-            // attempt, which starts as true.
+            // when the box is empty. The saved port and 80 are accepted, and a verdict or message
+            // left from an earlier attempt is cleared.
             if ((!this.hostedPort.Equals(websitePort) && !websitePort.Equals("80")) || string.IsNullOrEmpty(websitePort))
             {
                 this.isValidPortNumber = this.isPortNoValid(websitePort);
+            }
+            else
+            {
+                this.isValidPortNumber = true;
+                portnumberValidationMessage = string.Empty;
             }
 
             if (this.isValidPortNumber && string.IsNullOrEmpty(domainnameValidationMessage))
@@ -237,6 +242,11 @@ namespace IISExpressConfigurationWindows
                     {
                         File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
                     }
+
+                    // The installer could not be started: the user is told so and may submit again.
+                    this.lblPortValidation.Text = this.consoleUtilityName + " could not be started.\r\nThe details are in IISExpressConfigurationWindows.log.";
+                    this.lblPortValidation.Visible = true;
+                    this.btnSubmit.Enabled = true;
                 }
             }
             else

@@ -72,7 +72,7 @@ namespace StopIISExpress
             try
             {
                 string command = Path.Combine(Environment.GetEnvironmentVariable("PROGRAMFILES"), "IIS Express", "appcmd.exe");
-                System.Diagnostics.Process process = new System.Diagnostics.Process()
+                using (System.Diagnostics.Process process = new System.Diagnostics.Process()
                 {
                     StartInfo =
                     {
@@ -80,15 +80,17 @@ namespace StopIISExpress
                         Arguments = @"delete site " + siteName,
                         CreateNoWindow = true,
                     }
-                };
-                // This changes the process-wide current directory, which redirects every later
-                // relative log write.
-                Directory.SetCurrentDirectory(Path.Combine(Environment.GetEnvironmentVariable("PROGRAMFILES"), "IIS Express"));
-                process.StartInfo.UseShellExecute = false;
-                process.Start();
-                // The site is deleted before its worker processes are ended, so nothing restarts
-                // it from the configuration.
-                process.WaitForExit();
+                })
+                {
+                    // This changes the process-wide current directory, which redirects every later
+                    // relative log write.
+                    Directory.SetCurrentDirectory(Path.Combine(Environment.GetEnvironmentVariable("PROGRAMFILES"), "IIS Express"));
+                    process.StartInfo.UseShellExecute = false;
+                    process.Start();
+                    // The site is deleted before its worker processes are ended, so nothing restarts
+                    // it from the configuration.
+                    process.WaitForExit();
+                }
                 ManagementClass mgmt = new ManagementClass("Win32_Process");
                 foreach (ManagementObject instance in mgmt.GetInstances())
                 {
@@ -118,7 +120,7 @@ namespace StopIISExpress
             {
                 try
                 {
-                    System.Diagnostics.Process stopPro = new System.Diagnostics.Process()
+                    using (System.Diagnostics.Process stopPro = new System.Diagnostics.Process()
                     {
                         StartInfo =
                         {
@@ -128,12 +130,14 @@ namespace StopIISExpress
                             UseShellExecute = false,
                             WindowStyle=System.Diagnostics.ProcessWindowStyle.Hidden
                         }
-                    };
-                    // The installer is run from its own folder, so any relative paths it uses
-                    // resolve there.
-                    Environment.CurrentDirectory = Path.GetDirectoryName(stopPro.StartInfo.FileName);
-                    stopPro.Start();
-                    stopPro.WaitForExit();
+                    })
+                    {
+                        // The installer is run from its own folder, so any relative paths it uses
+                        // resolve there.
+                        Environment.CurrentDirectory = Path.GetDirectoryName(stopPro.StartInfo.FileName);
+                        stopPro.Start();
+                        stopPro.WaitForExit();
+                    }
                 }
                 catch (Exception ex)
                 {

@@ -113,6 +113,80 @@ namespace IISExpressConfigurationWindows.Tests
         }
 
         [Fact]
+        public void Port80IsLaunchedAfterARejectedPort()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "iisx-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string previous = Environment.CurrentDirectory;
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                string console = Path.Combine(folder, "StartDashboardServerIISExpress.exe");
+                File.WriteAllText(console, "#!/bin/sh\necho \"$@\" > \"" + folder + "/args.txt\"\n");
+                System.Diagnostics.Process.Start("chmod", "+x " + console).WaitForExit();
+                Environment.CurrentDirectory = folder;
+                using (var form = new ServerIISExpress())
+                {
+                    Submit(form, ((IPEndPoint)listener.LocalEndpoint).Port.ToString(), "localhost");
+                    Submit(form, "80", "localhost");
+                }
+
+                Assert.Equal("Install 80 localhost", File.ReadAllText(Path.Combine(folder, "args.txt")).Trim());
+            }
+            finally
+            {
+                listener.Stop();
+                Environment.CurrentDirectory = previous;
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void Port80ClearsAnEarlierPortMessage()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                using (var form = new ServerIISExpress())
+                {
+                    Submit(form, ((IPEndPoint)listener.LocalEndpoint).Port.ToString(), "localhost");
+                    Submit(form, "80", "not a domain");
+                    Assert.Equal(string.Empty, Field<Label>(form, "lblPortValidation").Text);
+                    Assert.StartsWith("Please enter a valid domain name.", Field<Label>(form, "lblDomainNameValidation").Text);
+                }
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void SubmitTellsWhenTheConsoleCannotStart()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "iisx-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string previous = Environment.CurrentDirectory;
+            try
+            {
+                Environment.CurrentDirectory = folder;
+                using (var form = new ServerIISExpress())
+                {
+                    Submit(form, "50125", "localhost");
+                    Assert.StartsWith("StartDashboardServerIISExpress.exe could not be started.", Field<Label>(form, "lblPortValidation").Text);
+                    Assert.True(Field<Button>(form, "btnSubmit").Enabled);
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = previous;
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void PortHeldByAListenerIsRejected()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
