@@ -22,6 +22,8 @@ namespace Syncfusion.Server.Base
 
         DataTable GetGroupItemViewPermissions(Guid itemViewId, int? groupId, string searchKey, List<FilterMethod> filters);
 
+        int? GetItemViewCreatorOfPermission(int permissionId, bool isUserPermission);
+
         DataTable GetPermissionEntity(int accessMode);
 
         DataTable GetAllPermissionEntity();
@@ -96,6 +98,15 @@ namespace Syncfusion.Server.Base
                 + "FROM \"SyncDS_GroupPermission\" p JOIN \"SyncDS_Group\" g ON g.\"Id\" = p.\"GroupId\" JOIN \"SyncDS_ItemView\" v ON v.\"Id\" = p.\"ItemId\" "
                 + "WHERE p.\"ItemId\" = @ItemId AND p.\"PermissionEntityId\" = @Entity " + (groupId.HasValue ? "AND p.\"GroupId\" = @TargetId " : string.Empty) + "ORDER BY g.\"Name\"",
                 itemViewId, groupId, searchKey, filters);
+        }
+
+        /// <summary>The creator of the saved item view that the user's (or group's) Item View permission row of the id shares; null for no such row.</summary>
+        public int? GetItemViewCreatorOfPermission(int permissionId, bool isUserPermission)
+        {
+            var creator = _dataProvider.ExecuteScalarQuery(
+                "SELECT v.\"CreatedById\" FROM \"" + (isUserPermission ? UserPermissionTable : GroupPermissionTable) + "\" p JOIN \"SyncDS_ItemView\" v ON v.\"Id\" = p.\"ItemId\" WHERE p.\"Id\" = @Id AND p.\"PermissionEntityId\" = @Entity",
+                new Dictionary<string, object> { { "Id", permissionId }, { "Entity", (int)PermissionEntity.ItemView } }).ReturnValue;
+            return creator == null ? (int?)null : Convert.ToInt32(creator);
         }
 
         /// <summary>The permission entities of the level (EntityType): Id, Name, EntityType.</summary>

@@ -46,6 +46,11 @@ namespace Syncfusion.Server.Dashboards.Tests
                 Assert.True(HasSignInCookie(response));
                 Assert.Equal("/homepages", _app.Location(_app.Get("/login", browser)).AbsolutePath);
             }
+
+            // A return URL of another site is not followed, when signing in nor when signed in.
+            var signedIn = _app.Browser();
+            Assert.Equal("/en-US/homepages", _app.Location(Post(signedIn, "/login", "userName=ann", "password=" + Password, "returnUrl=http://example.org/")).AbsolutePath);
+            Assert.Equal("/homepages", _app.Location(_app.Get("/login?returnUrl=http://example.org/", signedIn)).AbsolutePath);
         }
 
         [Theory]
@@ -108,6 +113,7 @@ namespace Syncfusion.Server.Dashboards.Tests
             var browser = _app.SignedIn("erin");
             Assert.Equal("/login", _app.Location(_app.Get("/accounts/logout", browser)).AbsolutePath);
             Assert.Equal(HttpStatusCode.OK, _app.Get("/login", browser).StatusCode);
+            Assert.Equal("/login", _app.Location(_app.Get("/accounts/logout", browser)).AbsolutePath);
         }
 
         private string ResetLink(int count)
@@ -163,6 +169,8 @@ namespace Syncfusion.Server.Dashboards.Tests
             GlobalAppSettings.DataProvider.ExecuteNonQuery("UPDATE \"SyncDS_User\" SET \"ActivationExpirationDate\" = @Date WHERE \"Id\" = @Id",
                 new Dictionary<string, object> { { "Date", DateTime.UtcNow.AddDays(-1) }, { "Id", userId } });
             Assert.Contains("This link has expired.", Text(_app.Get("/accounts/forgot-password/change-password?userid=" + userId + "&recoverycode=" + code)));
+            Post(_app.Browser(), "/accounts/updatepassword", "userId=" + userId, "recoveryCode=" + code, "password=NewPass1");
+            Assert.Equal(HttpStatusCode.OK, Post(_app.Browser(), "/login", "userName=jack", "password=NewPass1").StatusCode);
         }
 
         [Fact]
@@ -172,7 +180,10 @@ namespace Syncfusion.Server.Dashboards.Tests
             Assert.Contains("name=\"Password\"", Text(_app.Get("/accounts/activate?activationCode=kate-code&userId=" + userId)));
             Assert.Contains("This activation link is invalid", Text(_app.Get("/accounts/activate?activationCode=other-code&userId=" + userId)));
 
-            Assert.Equal("True", Text(Post(_app.Browser(), "/accounts/savepasswordactivate", "UserId=" + userId, "Password=First1")));
+            Assert.Contains("name=\"ActivationCode\" value=\"kate-code\"", Text(_app.Get("/accounts/activate?activationCode=kate-code&userId=" + userId)));
+            Assert.Equal("Failure", Text(Post(_app.Browser(), "/accounts/savepasswordactivate", "UserId=" + userId, "Password=First1")));
+            Assert.Equal("Failure", Text(Post(_app.Browser(), "/accounts/savepasswordactivate", "UserId=" + userId, "ActivationCode=other-code", "Password=First1")));
+            Assert.Equal("True", Text(Post(_app.Browser(), "/accounts/savepasswordactivate", "UserId=" + userId, "ActivationCode=kate-code", "Password=First1")));
             _app.SignedIn("kate", "First1");
         }
 
@@ -187,6 +198,7 @@ namespace Syncfusion.Server.Dashboards.Tests
             Assert.Equal("fr-FR", new UserManagement().GetUserPreferenceDetails(userId).LanguageSettings.Language);
             Assert.Equal(HttpStatusCode.OK, _app.Get("/fr-FR/accounts/forgot-password").StatusCode);
 
+            Assert.Equal("/fr-FR/", _app.Get("/accounts/setlanguage?langTag=fr-FR&returnUrl=http://example.org/", browser).Headers.Location.OriginalString);
             response = _app.Get("/accounts/setlanguage?langTag=none&returnUrl=/login");
             Assert.Contains(response.Headers.GetValues("Set-Cookie"), c => c.StartsWith("i18n.langtag=;"));
         }
@@ -198,6 +210,10 @@ namespace Syncfusion.Server.Dashboards.Tests
             var response = _app.Get("/accounts/emailtemplatedownload?path=" + WebUtility.UrlEncode(path));
             Assert.Equal("ForgotPasswordTemplate.html", response.Content.Headers.ContentDisposition.FileName.Trim('"'));
             Assert.Contains("{{ResetPasswordCode}}", Text(response));
+            // No other file of the server is served.
+            response = _app.Get("/accounts/emailtemplatedownload?path=" + WebUtility.UrlEncode(_app.AppFolder + "/EmailTemplates/../Web.config"));
+            Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
+            Assert.DoesNotContain("machineKey", Text(response));
         }
 
         [Fact]

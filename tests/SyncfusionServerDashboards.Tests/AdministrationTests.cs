@@ -77,6 +77,10 @@ namespace Syncfusion.Server.Dashboards.Tests
                 Assert.Contains("Subject: Org14: Reset password", mailServer.Mails[0]);
                 Assert.Contains("http://127.0.0.1:8114/accounts/forgot-password/change-password", mailServer.Mails[0].Replace("=\r\n", string.Empty));
                 Assert.Equal("\0mailer\0Secret14", Encoding.UTF8.GetString(Convert.FromBase64String(mailServer.Logins.Single().Split(' ').Last())));
+
+                // A blank port is read as the default one.
+                Query("UPDATE \"SyncDS_SystemSettings\" SET \"Value\" = '' WHERE \"Key\" = 'MailSettingsPort'");
+                Assert.Contains("value=\"25\"", Text(_app.Get("/administration/e-mail-settings", admin)));
             }
             finally
             {

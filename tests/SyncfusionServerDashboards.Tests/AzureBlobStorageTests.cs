@@ -102,7 +102,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         }
 
         [Fact]
-        public void ViewerAndPreviewGetTheDashboardsBlobUri()
+        public void ViewerAndPreviewGetTheItemsBlobUri()
         {
             InAzureBlobMode((admin, container) =>
             {
@@ -113,6 +113,12 @@ namespace Syncfusion.Server.Dashboards.Tests
                 var preview = JToken.Parse(Text(Post(admin, "/previewitem", "itemId=" + id)))["Value"];
                 Assert.Equal(Container + location, new TokenCryptography().Decrypt((string)preview, EncryptionKeyLength.Bit128));
                 Assert.Equal("<v16/>", System.Text.Encoding.UTF8.GetString((byte[])container.DownloadToByteArray(location + "layout.xml").Value));
+
+                // An embedded widget asked for by its id alone (as on the return from the Azure AD sign-in).
+                Publish(admin, ItemType.Widget, "b16 dial", Zip("widget.xml=<d16/>"));
+                var dial = ItemId("b16 dial", ItemType.Widget);
+                var page = _app.Get("/widgets/embed/view?id=" + dial + "&hassso=true&externallogin=azuread&loginstatus=success", admin);
+                Assert.Equal(Container + "Items/" + dial + "/1/", new TokenCryptography().Decrypt(FileRenderTests.Field(page, "location"), EncryptionKeyLength.Bit128));
             });
         }
 

@@ -90,6 +90,10 @@ namespace Syncfusion.Server.Dashboards.Tests
             Assert.Equal(new[] { "v18 south" }, ViewNames(Call(anonymous, "getviews", "itemId=" + south, "IsMultiDashboard=true", "parentDashboardId=" + tabs)));
             var view = Call(anonymous, "getdashboardviewparameter", "ViewId=" + viewId);
             Assert.Equal(new[] { "Year=2020", "True" }, new[] { (string)view["Value"]["QueryString"], (string)view["Value2"] });
+
+            // The public view of a dashboard that is private again is not given.
+            Query("UPDATE \"SyncDS_Item\" SET \"IsPublic\" = FALSE WHERE \"Id\" = @p0", tabs);
+            Assert.Equal(string.Empty, (string)Call(anonymous, "getdashboardviewparameter", "ViewId=" + viewId)["Value"]);
         }
     }
 }

@@ -33,12 +33,17 @@ namespace Syncfusion.Server.Dashboards.Tests
             page = _app.Get("/widgets/embed/view/e20 dial");
             Assert.Equal("e20 dial", Field(page, "name"));
             Assert.DoesNotContain("id=\"sign-in\"", Text(page));
+            var dial = ItemId("e20 dial", ItemType.Widget);
+            Assert.Equal("/widgets/view/e20%20dial/1", _app.Location(_app.Get("/widgets/embed/view?id=" + dial + "&version=1")).AbsolutePath);
 
             // A private dashboard: the page asks the anonymous caller to sign in and back; a signed-in caller gets a token.
             page = _app.Get("/dashboards/embed/default/e20 closed");
             Assert.Contains("href=\"/login?ReturnUrl=%2Fdashboards%2Fembed%2Fdefault%2Fe20%2520closed\"", Text(page));
             Assert.Equal(string.Empty, Field(page, "access-token"));
             Assert.NotEmpty(Field(_app.Get("/dashboards/embed/default/e20 closed", admin), "access-token"));
+            var reader = BigIdReader(_app, "e20big", 40020, ItemId("e20 closed", ItemType.Dashboard));
+            Assert.NotEmpty(Field(_app.Get("/dashboards/embed/default/e20 closed", reader), "access-token"));
+            Assert.Equal("e20 dial", Field(_app.Get("/widgets/embed/view/e20 dial", reader), "name"));
 
             // Asked for Azure AD single sign-on: sent through the external sign-in to the Azure AD stand-in, once.
             var browser = _app.Browser();

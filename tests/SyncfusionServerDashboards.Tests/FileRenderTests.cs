@@ -33,6 +33,14 @@ namespace Syncfusion.Server.Dashboards.Tests
             return WebUtility.HtmlDecode(match.Groups[1].Value).Trim();
         }
 
+        /// <summary>A signed-in reader of the item whose user id is above the 16-bit range.</summary>
+        public static HttpClient BigIdReader(WebAppFixture app, string userName, int userId, Guid itemId)
+        {
+            Query("UPDATE \"SyncDS_User\" SET \"Id\" = @p0 WHERE \"Id\" = @p1", userId, app.AddUser(userName));
+            Query("INSERT INTO \"SyncDS_UserPermission\" (\"UserId\", \"PermissionEntityId\", \"PermissionAccess\", \"ItemId\") VALUES (@p0, 1, 1, @p1)", userId, itemId);
+            return app.SignedIn(userName);
+        }
+
         private static Guid PublishDashboard(HttpClient browser, string name, params string[] entries)
         {
             Publish(browser, ItemType.Dashboard, name, Zip(entries), null, "About " + name);
@@ -57,6 +65,8 @@ namespace Syncfusion.Server.Dashboards.Tests
             var byId = _app.Get("/dashboards/view?id=" + sales, admin);
             Assert.Equal(HttpStatusCode.Redirect, byId.StatusCode);
             Assert.Equal("/dashboards/default/r17%20sales", _app.Location(byId).AbsolutePath);
+            Assert.Equal("/dashboards/default/r17%20sales/1", _app.Location(_app.Get("/dashboards/view?id=" + sales + "&version=1", admin)).AbsolutePath);
+            Assert.Equal("r17 Sales", Field(_app.Get("/dashboards/default/r17 sales", BigIdReader(_app, "r17big", 40017, sales)), "name"));
 
             var widget = Guid.NewGuid();
             Query("INSERT INTO \"SyncDS_FavoriteItem\" (\"UserId\", \"ItemId\") VALUES (1, @p0)", sales);
@@ -97,6 +107,10 @@ namespace Syncfusion.Server.Dashboards.Tests
             Assert.Equal("/dashboards/r17%20archive/r17%20plan", _app.Location(_app.Get("/dashboards/default/r17 plan", admin)).AbsolutePath);
             Assert.Contains("Permission denied", Text(_app.Get("/dashboards/default/r17 plan", other)));
             Assert.Contains("Permission denied", Text(_app.Get("/dashboards/default/r17 nothing", admin)));
+
+            // Deleted: its address by id tells so.
+            Query("UPDATE \"SyncDS_Item\" SET \"IsActive\" = FALSE WHERE \"Id\" = @p0", plan);
+            Assert.Contains("This dashboard has been deleted.", Text(_app.Get("/dashboards/view?id=" + plan, admin)));
         }
 
         [Fact]
@@ -132,6 +146,7 @@ namespace Syncfusion.Server.Dashboards.Tests
             Assert.Equal(new[] { "r24 Gauge", "A gauge", "false" }, new[] { Field(page, "name"), Field(page, "description"), Field(page, "commented").Split(' ').Last() });
             Assert.Equal(new ItemManagement().GetItemLocation(gauge, ItemType.Widget, 0), new TokenCryptography().Decrypt(Field(page, "location"), EncryptionKeyLength.Bit128));
             Assert.NotEmpty(Field(page, "access-token"));
+            Assert.Equal("r24 Gauge", Field(_app.Get("/widgets/view/r24 gauge", BigIdReader(_app, "r24big", 40024, gauge)), "name"));
         }
 
         [Fact]

@@ -139,7 +139,7 @@ namespace Syncfusion.Server.Dashboards.Tests
         }
 
         [Fact]
-        public void PreviewGivesTheEncryptedLocationOrRefusesAPublicDashboardTheUserCannotRead()
+        public void PreviewGivesTheEncryptedLocationOrRefusesADashboardTheUserCannotRead()
         {
             var admin = _app.SignedIn("admin", "Admin123");
             Publish(admin, ItemType.Dashboard, "h12p board", Zip("layout.xml=<b/>"));
@@ -152,10 +152,12 @@ namespace Syncfusion.Server.Dashboards.Tests
             var items = new GlobalAppSettings().GetItemsPath();
             Assert.Equal(items + board + "/1/", decrypt(preview(admin, board)));
             Assert.Equal(items + tabs + "/1/North/", decrypt(preview(admin, north)));
+            _app.AddUser("h12preview");
+            Assert.Equal("ViewPermissionDenied", preview(_app.SignedIn("h12preview"), board));
+            Assert.Equal("ViewPermissionDenied", preview(_app.SignedIn("h12preview"), north));
 
             Query("UPDATE \"SyncDS_Item\" SET \"IsPublic\" = TRUE WHERE \"Id\" = @p0", board);
             Assert.Equal(items + board + "/1/", decrypt(preview(admin, board)));
-            _app.AddUser("h12preview");
             Assert.Equal("ViewPermissionDenied", preview(_app.SignedIn("h12preview"), board));
         }
     }

@@ -256,6 +256,13 @@ namespace Syncfusion.Server.Dashboards.Tests
             Assert.Equal("i19ann", (string)Json(Post(admin, "/items/getuseritemviewpermissions", "itemViewId=" + view))["permissionSets"].Single()["UserName"]);
             Assert.Single(views("i19dan"));
             var groupPermission = Json(Post(admin, "/items/getgroupitemviewpermissions", "itemViewId=" + view))["permissionSets"].Single();
+
+            // Another user may neither share the view nor take its permissions away.
+            var bob = _app.SignedIn("i19bob");
+            Assert.Equal("False", Text(Post(bob, "/items/additemviewpermission", "shareList={\"UserList\":[\"i19bob\"],\"GroupList\":[],\"IsPublic\":false,\"itemViewId\":\"" + view + "\"}")));
+            Assert.Equal("False", Text(Post(bob, "/items/deleteitemviewpermission", "permission=" + groupPermission["Id"], "deleteItem=group")));
+            Assert.Equal("i19ann", (string)Json(Post(admin, "/items/getuseritemviewpermissions", "itemViewId=" + view))["permissionSets"].Single()["UserName"]);
+            Assert.Single(views("i19dan"));
             Assert.Equal("True", Text(Post(admin, "/items/deleteitemviewpermission", "permission=" + groupPermission["Id"], "deleteItem=group")));
             Assert.Equal(0, (int)Json(Post(admin, "/items/getgroupitemviewpermissions", "itemViewId=" + view))["length"]);
         }

@@ -51,6 +51,8 @@ namespace Syncfusion.Server.Dashboards.Tests
             Assert.Equal(new[] { second, first }, all.Select(n => n.TargetFieldId));
             Assert.Equal(0, notifications.GetUnreadNotificationCount());
             Assert.EndsWith("/dashboards/view/Default/n39 board?comment=" + second, notifications.GetRedirectUrlForReadNotification(watcher, all[0].Id));
+            Query("UPDATE \"SyncDS_CommentLog\" SET \"Url\" = NULL WHERE \"Id\" = @p0", all[0].Id);
+            Assert.EndsWith("/dashboards/view/Default/n39 board?comment=" + second, notifications.GetRedirectUrlForReadNotification(watcher, all[0].Id));
         }
     }
 }

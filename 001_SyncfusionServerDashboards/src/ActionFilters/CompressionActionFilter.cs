@@ -34,7 +34,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 }
             }
 
-            httpResponse.AppendHeader("Vary", "Content-Encoding");
+            httpResponse.AppendHeader("Vary", "Accept-Encoding");
         }
 
         /// <summary>

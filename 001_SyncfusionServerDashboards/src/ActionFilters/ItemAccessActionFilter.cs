@@ -71,11 +71,11 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                         if (commentsResponse.ItemType == DataClasses.ItemType.Dashboard || commentsResponse.ItemType == DataClasses.ItemType.Widget)
                         {
                             // Only dashboards and widgets in a category are checked here. An
-                            // inactive one shows the comment-not-found page. The code below still
-                            // runs after this and may set a different result.
+                            // inactive one shows the comment-not-found page.
                             if (!itemManagement.GetItemDetailsFromItemId(commentsResponse.ItemId).IsActive)
                             {
                                 filterContext.Result = new ViewResult { ViewName = "../Home/CommentNotFound" };
+                                return;
                             }
                         }
                     }
@@ -104,11 +104,10 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                     // Invalid Id in the URL
                     if (string.IsNullOrWhiteSpace(id) || !Guid.TryParse(id, out existingViewId))
                     {
-                        // Passing true ends the response right away, so nothing after this runs
-                        // for the request. The Replace removes every "/view" in the full URL and
-                        // keeps the query. For example, /dashboards/view?id=abc becomes
-                        // /dashboards?id=abc.
-                        HttpContext.Current.Response.Redirect(filterContext.HttpContext.Request.Url.ToString().Replace("/view", string.Empty), true);
+                        // The Replace removes "/view" from the path and the query is kept. For
+                        // example, /dashboards/view?id=abc becomes /dashboards?id=abc.
+                        filterContext.Result = new RedirectResult(filterContext.HttpContext.Request.Url.AbsolutePath.Replace("/view", string.Empty) + filterContext.HttpContext.Request.Url.Query);
+                        return;
                     }
                 }
 
@@ -230,8 +229,10 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                     {
                         // This lookup runs before the try block on purpose. Its result is what the
                         // catch handler uses to pick between the "deleted" page and the "moved and
-                        // renamed" page.
-                        var itemOldDetails = itemDetails.GetItemIdWithName(itemName.ToString(), category.ToString(), false);
+                        // renamed" page. A dashboard view URL has only an id, no name or category:
+                        // the item is looked up by its id, the name lookups in the try then fail,
+                        // and the catch picks the page.
+                        var itemOldDetails = currentRequestUrl.ToLower().Contains("/dashboards/view") ? itemDetails.GetItemDetailsFromItemId(existingViewId) : itemDetails.GetItemIdWithName(itemName.ToString(), category.ToString(), false);
 
                         try
                         {
@@ -436,16 +437,17 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
             catch (Exception exception)
             {
                 LogExtension.LogError("exception occured in item access action filter", exception, MethodBase.GetCurrentMethod());
-                // Any exception in the checks above ends here. The comparison is case-sensitive
-                // against the enum name, so only the exact text "Dashboard" sends the user to the
-                // dashboards list. Every other value, including null, goes to the widgets list.
-                filterContext.Result = Convert.ToString(itemType) == DataClasses.ItemType.Dashboard.ToString() ?
+                // Any exception in the checks above ends here. A dashboard request, whatever the
+                // case of its item type, goes back to the dashboards list. Every other value,
+                // including null, goes to the widgets list.
+                filterContext.Result = string.Equals(Convert.ToString(itemType), DataClasses.ItemType.Dashboard.ToString(), StringComparison.OrdinalIgnoreCase) ?
                     (ActionResult)new RedirectToRouteResult(new RouteValueDictionary { { "controller", "dashboards" }, { "action", "dashboards" } })
                     : new RedirectToRouteResult(new RouteValueDictionary { { "controller", "widgets" }, { "action", "widgets" } });
             }
 
-            // The base filter is given the stored context, which the branches above assign.
-            base.OnActionExecuting(_filterContext);
+            // The base filter is given this request's own context: the attribute instance, and
+            // its stored context, are shared by the requests.
+            base.OnActionExecuting(filterContext);
         }
 
         /// <summary>
@@ -513,19 +515,18 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                         keyValue = splittedresult.Split('=').ToList();
                         // id, version and tab are left out because the routes already set them.
                         // Pairs with an empty key or an empty value are skipped. A key that is
-                        // already in a dictionary, such as a repeated key or "controller", makes
-                        // Add throw.
+                        // already in a dictionary, such as a repeated key or "controller", keeps
+                        // the value it has there.
                         if ((keyValue[0].ToLower() != "id") && (keyValue[0].ToLower() != "version") && (keyValue[0].ToLower() != "tab") && !string.IsNullOrEmpty(keyValue[0]) && !string.IsNullOrEmpty(keyValue[1]))
                         {
-                            routeValues1.Add(keyValue[0], keyValue[1]);
-                            routeValues.Add(keyValue[0], keyValue[1]);
+                            if (!routeValues1.ContainsKey(keyValue[0])) routeValues1.Add(keyValue[0], keyValue[1]);
+                            if (!routeValues.ContainsKey(keyValue[0])) routeValues.Add(keyValue[0], keyValue[1]);
                         }
 
                         if ((keyValue[0].ToLower() == "version") && !string.IsNullOrEmpty(keyValue[1]))
                         {
-                            // Holds the version with a leading slash. For example, version=2 gives
-                            // "/2".
-                            version = "/" + keyValue[1];
+                            // The requested version goes into both redirects.
+                            routeValues["version"] = routeValues1["version"] = keyValue[1];
                         }
                     }
                 }

@@ -53,7 +53,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                     "all"
                 };
                 // A comment link on an inactive dashboard or widget shows the comment-not-found
-                // page. Processing still continues, so later steps may replace that result.
+                // page.
                 if (commentId != null)
                 {
                     // int.Parse throws on a non-numeric comment value, which ends in the
@@ -67,6 +67,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                             if (!itemManagement.GetItemDetailsFromItemId(itemDetails.ItemId, false).IsActive)
                             {
                                 filterContext.Result = new ViewResult { ViewName = "../Home/CommentNotFound" };
+                                return;
                             }
                         }
                     }
@@ -89,10 +90,11 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 if (categoryName == null && absolutePath.ToLower().Contains("/dashboards/view"))
                 {
                     // A view URL without a usable Guid id is sent to the same URL with "/view"
-                    // removed. Redirect with true ends the request at once.
+                    // removed from its path.
                     if (string.IsNullOrWhiteSpace(id) || !Guid.TryParse(id, out dashBoardOrWidgetId))
                     {
-                        HttpContext.Current.Response.Redirect(filterContext.HttpContext.Request.Url.ToString().Replace("/view", string.Empty), true);
+                        filterContext.Result = new RedirectResult(filterContext.HttpContext.Request.Url.AbsolutePath.Replace("/view", string.Empty) + filterContext.HttpContext.Request.Url.Query);
+                        return;
                     }
                 }
                 // When there is no Guid id and no name, the request cannot point to one item, so
@@ -335,7 +337,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
             catch (Exception ex)
             {
                 LogExtension.LogError("exception occured in item access action filter", ex, MethodBase.GetCurrentMethod(), string.Empty);
-                filterContext.Result = itemType?.ToString() == ItemType.Dashboard.ToString() ?
+                filterContext.Result = string.Equals(itemType?.ToString(), ItemType.Dashboard.ToString(), StringComparison.OrdinalIgnoreCase) ?
                     new RedirectToRouteResult(new RouteValueDictionary {
                         { "controller", "dashboards"},
                         { "action", "dashboards" }
@@ -344,9 +346,9 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                         { "action", "widgets" }
                     });
             }
-            // _filterContext is shared by every request that uses this attribute instance. It
-            // stays null until a branch above assigns it.
-            base.OnActionExecuting(_filterContext);
+            // _filterContext is shared by every request that uses this attribute instance, so
+            // the base filter is given this request's own context.
+            base.OnActionExecuting(filterContext);
         }
 
         /// <summary>
@@ -390,20 +392,20 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 {
 
                     // Pairs without '=' are dropped. id, version and tab are dropped because they
-                    // are set in the route values themselves. A repeated key makes Add throw.
+                    // are set in the route values themselves. A key already in a dictionary (a
+                    // repeated key, or a route key such as "name") keeps the value it has there.
                     if (queryParameter.IndexOf('=') != -1)
                     {
                         keyValuePair = queryParameter.Split('=').ToList();
                         if (keyValuePair[0].ToLower() != "id" && keyValuePair[0].ToLower() != "version" && keyValuePair[0].ToLower() != "tab" && !string.IsNullOrEmpty(keyValuePair[0]) && !string.IsNullOrEmpty(keyValuePair[1]))
                         {
-                            widgetCectionDictionary.Add(keyValuePair[0], keyValuePair[1]);
-                            dashboardSectionDictionary.Add(keyValuePair[0], keyValuePair[1]);
+                            if (!widgetCectionDictionary.ContainsKey(keyValuePair[0])) widgetCectionDictionary.Add(keyValuePair[0], keyValuePair[1]);
+                            if (!dashboardSectionDictionary.ContainsKey(keyValuePair[0])) dashboardSectionDictionary.Add(keyValuePair[0], keyValuePair[1]);
                         }
                         if (keyValuePair[0].ToLower() == "version" && !string.IsNullOrEmpty(keyValuePair[1]))
                         {
-                            // This value is assigned after both dictionaries were built with the
-                            // empty version, so it does not reach the redirect.
-                            version = "/" + keyValuePair[1];
+                            // The requested version goes into both redirects.
+                            widgetCectionDictionary["version"] = dashboardSectionDictionary["version"] = keyValuePair[1];
                         }
                     }
 

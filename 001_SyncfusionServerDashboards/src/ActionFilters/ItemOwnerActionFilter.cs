@@ -31,9 +31,10 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
         {
             try
             {
-                // A request itemId takes precedence over the action parameter. If both are
-                // missing, or the value is not a Guid, this throws and the error view is shown.
-                var itemsInCategory = Guid.Parse(filterContext.HttpContext.Request.Params["itemId"] != null ? filterContext.HttpContext.Request.Params["itemId"].ToString() : filterContext.ActionParameters["itemId"].ToString());
+                // The action's own itemId parameter is the item checked; the request's itemId is
+                // read only when the action has none. If both are missing, or the value is not a
+                // Guid, this throws and the error view is shown.
+                var itemsInCategory = Guid.Parse(filterContext.ActionParameters.ContainsKey("itemId") && filterContext.ActionParameters["itemId"] != null ? filterContext.ActionParameters["itemId"].ToString() : filterContext.HttpContext.Request.Params["itemId"].ToString());
                 var itemDetail = _itemManagement.GetItemDetailsFromItemId(itemsInCategory, true);
                 if (itemDetail == null)
                 {

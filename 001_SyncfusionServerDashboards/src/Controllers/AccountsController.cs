@@ -283,7 +283,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             if (HttpContext.User.Identity.IsAuthenticated)
             {
                 GlobalSettings.SetTimeZone(0);
-                if (Request["returnUrl"] != null)
+                if (Request["returnUrl"] != null && Url.IsLocalUrl(Request["returnUrl"]))
                 {
                     var urlRedirect = new RedirectResult(Request["returnUrl"]);
                     return urlRedirect;
@@ -316,6 +316,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 string mimeType = "application/octet-stream";
                 fileFullName = Path.GetFullPath(path);
+                // Only the e-mail templates are served: a path outside their folder is refused.
+                if (!fileFullName.StartsWith(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EmailTemplates")) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                {
+                    return HttpNotFound();
+                }
                 string fileName = Path.GetFileName(path);
                 return mimeType == "application/octet-stream" ? File(fileFullName, mimeType, fileName) : File(fileFullName, mimeType);
             }
@@ -454,7 +459,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                         var matchLanguage = Regex.Match(returnUrl != null ? returnUrl : string.Empty, @"/([a-z]{2}-[A-Z]{2})$", RegexOptions.IgnoreCase);
 
-                        if (string.IsNullOrWhiteSpace(returnUrl) || returnUrl == Url.Content("~/") || matchLanguage.Success)
+                        if (string.IsNullOrWhiteSpace(returnUrl) || returnUrl == Url.Content("~/") || matchLanguage.Success || !Url.IsLocalUrl(returnUrl))
                         {
                             returnUrl = i18n.LocalizedApplication.Current.UrlLocalizerForApp.SetLangTagInUrlPath(
                                                                             HttpContext,
@@ -650,7 +655,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// <returns>Redirects to login page after signing out</returns>
         public ActionResult Logout()
         {
-            if (_userManagement.IsAzureADUser(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId)))
+            if (_userManagement.IsAzureADUser(Convert.ToInt32((HttpContext.User as ServerPrincipal)?.UserId)))
             {
                 var owin = HttpContext.Request.GetOwinContext();
                 var authenticationTypes = owin.Authentication.GetAuthenticationTypes().ToList();
@@ -725,7 +730,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
         /// <summary>
         /// Save password and activation. This method is used when the user is activated in account activation flow.
-        /// The user id and password are read from the request.
+        /// The user id, the activation code of the user's link and the password are read from the request.
         /// </summary>
         /// <returns></returns>
         [HttpPost]
@@ -736,6 +741,12 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 if (Request["Password"].Length > 0)
                 {
                     string uid = Request["UserId"];
+                    // The same checks as the activation page: the user's own, unexpired activation code.
+                    var userDetail = _userManagement.FindUserByActivationCode(Request["ActivationCode"], Convert.ToInt32(uid));
+                    if (userDetail == null || userDetail.IsDeleted || Request["ActivationCode"] == "default" || DateTime.UtcNow.Date > userDetail.ActivationExpirationDate.Date)
+                    {
+                        return "Failure";
+                    }
                     var base64Pass = Convert.ToBase64String(Cryptography.Encryption(Request["Password"]));
                     var result = _userManagement.ActivateUser(Convert.ToInt32(uid), base64Pass);
                     return result.ToString();
@@ -811,6 +822,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 if (returnUrl.IsSet())
                 {
+                    // Only this site's pages are returned to.
+                    if (!Url.IsLocalUrl(returnUrl))
+                    {
+                        returnUrl = Url.Content("~/");
+                    }
 
                     returnUrl = i18n.LocalizedApplication.Current.UrlLocalizerForApp.SetLangTagInUrlPath(
                                                                     HttpContext,
@@ -849,7 +865,8 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 string newPassword = Request["password"];
                 string recoveryCodeValidation = Request["recoveryCode"];
-                if (_userManagement.FindUserByUserId(userId).ResetPasswordCode == recoveryCodeValidation.Trim(' '))
+                var userDetails = _userManagement.FindUserByUserId(userId);
+                if (userDetails.ResetPasswordCode == recoveryCodeValidation.Trim(' ') && DateTime.UtcNow <= userDetails.ActivationExpirationDate)
                 {
                     var hashedPassword = Convert.ToBase64String(Cryptography.Encryption(newPassword));
                     var updateColumns = new List<UpdateColumn>()

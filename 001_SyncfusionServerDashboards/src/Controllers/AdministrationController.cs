@@ -53,6 +53,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// </summary>
         private readonly UserManagement _userDetails = new UserManagement();
 
+        /// <summary>
+        ///     Held while the Kerberos script file is written and read back.
+        /// </summary>
+        private static readonly object BatFileLock = new object();
+
         #endregion
 
         /// <summary>
@@ -234,7 +239,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         public FileResult DownloadBatFile(string machineName, string hostDomain)
         {
             // The script is written to disk and read back on every request. Two downloads at the
-            // same moment share a single file path.
+            // same moment share a single file path, so each writes and reads it under one lock.
             string[] batFileText = new string[]
             {
                 "@echo off",
@@ -261,10 +266,14 @@ namespace Syncfusion.Server.Dashboards.Controllers
             // File.Delete does not throw when the file is missing. Deleting first matters because
             // AppendAllLines would otherwise add to a script left by an earlier download, and it
             // would run the old commands as well.
-            System.IO.File.Delete(batFilePath);
-            System.IO.File.AppendAllLines(batFilePath, batFileText);
+            byte[] fileBytes;
+            lock (BatFileLock)
+            {
+                System.IO.File.Delete(batFilePath);
+                System.IO.File.AppendAllLines(batFilePath, batFileText);
 
-            byte[] fileBytes = System.IO.File.ReadAllBytes(batFilePath);
+                fileBytes = System.IO.File.ReadAllBytes(batFilePath);
+            }
             return File(fileBytes, "application/bat", "DashboardServer.bat");
         }
 

@@ -202,9 +202,9 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 var imageBytes = Convert.FromBase64String(Regex.Match(dataUrl, "data:image/(?<type>.+?),(?<data>.+)").Groups["data"].Value);
-                var memoryStream = new MemoryStream(imageBytes, 0, imageBytes.Length);
+                using var memoryStream = new MemoryStream(imageBytes, 0, imageBytes.Length);
                 memoryStream.Write(imageBytes, 0, imageBytes.Length);
-                Image image = Image.FromStream(memoryStream, true);
+                using Image image = Image.FromStream(memoryStream, true);
                 var imageBasePath = GlobalSettings.GetCommentsImagePath();
                 var imagePath = (imageBasePath + itemType + "\\" + itemId).Replace('\\', Path.DirectorySeparatorChar);
                 if (!IsWithinFolder(imageBasePath, imagePath))
@@ -218,7 +218,8 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 string fileName = DateTime.UtcNow.ToString().Replace("\\", string.Empty).Replace("/", "-").Replace(":", "-").Replace(" ", "-");
 
-                fileName = "image-" + fileName + ".png";
+                // The time has seconds only: a unique part keeps two images of one second apart.
+                fileName = "image-" + fileName + "-" + Guid.NewGuid().ToString("N") + ".png";
 
                 image.Save(Path.Combine(imagePath, fileName), ImageFormat.Png);
 

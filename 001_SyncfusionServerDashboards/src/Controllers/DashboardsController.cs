@@ -181,7 +181,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                                     }
                                     else
                                     {
-                                        this.RedirectToAction("dashboards", "dashboards", new { view = "all" });
+                                        return this.RedirectToAction("dashboards", "dashboards", new { view = "all" });
                                     }
                                 }
 
@@ -320,7 +320,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         fileExtension = Path.GetExtension(file.FileName);
                         if (!string.IsNullOrWhiteSpace(fileExtension))
                         {
-                            updatedValues.Add(GlobalAppSettings.DBColumns.DB_Item.Extension, fileExtension);
+                            updatedValues[GlobalAppSettings.DBColumns.DB_Item.Extension] = fileExtension;
                         }
                     }
                 }

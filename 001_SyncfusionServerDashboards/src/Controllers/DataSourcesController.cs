@@ -98,7 +98,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     ViewData["ItemId"] = itemResponse.PublishedItemId;
                     ViewData["DataSourceName"] = itemDetail.Name;
                 }
-                ViewBag.IsSuccess = true;
+                ViewBag.IsSuccess = !string.IsNullOrEmpty(dataSourceName);
             }
             catch (Exception ex)
             {

@@ -65,7 +65,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 var categoryName = category;
                 if (
                     GlobalAppSettings.SystemSettings.StorageType ==
-                    (int)StorageType.AzureBlob && id == null)
+                    (int)StorageType.AzureBlob && id == null && dashboard != null && category != null)
                 {
                     // Re-reads the route values as UTF-8 when they came through in the system
                     // default encoding. Only done for Azure storage without an id; the original
@@ -140,9 +140,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 var dataResponse = new DataResponse();
                 if (HttpContext.User.Identity.IsAuthenticated)
                 {
-                    // The user id is narrowed to a 16-bit integer. Ids above 32767 make
-                    // Convert.ToInt16 throw, which falls through to the error page.
-                    var userId = Convert.ToInt16(((ServerPrincipal)HttpContext.User).UserId);
+                    var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
                     ViewBag.Culture = _userManagement.GetUserPreferenceDetails(userId).LanguageSettings.Language;
                     if (isMultidashboard)
                     {
@@ -207,7 +205,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         ViewBag.ItemId = child.DesignerId;
                         if (HttpContext.User.Identity.IsAuthenticated)
                         {
-                            var userId = Convert.ToInt16(((ServerPrincipal)HttpContext.User).UserId);
+                            var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
                             dataResponse = _itemManagement.CheckFavoriteItem(userId, child.DashboardId);
                         }
                     }
@@ -382,11 +380,9 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 var itemId = new Guid();
                 if (
                     GlobalAppSettings.SystemSettings.StorageType ==
-                    (int)StorageType.AzureBlob)
+                    (int)StorageType.AzureBlob && name != null)
                 {
-                    // Same UTF-8 re-decoding as for dashboards, but it runs before the null check.
-                    // A null name with Azure storage throws here, so the id-only path does not
-                    // work for Azure.
+                    // Same UTF-8 re-decoding as for dashboards, for a widget requested by name.
                     var bytes = Encoding.Default.GetBytes(name.ToString());
                     name = Encoding.UTF8.GetString(bytes);
                 }
@@ -467,7 +463,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ViewBag.FilterQuery = filterQuery;
                 if (HttpContext.User.Identity.IsAuthenticated)
                 {
-                    var userId = Convert.ToInt16(((ServerPrincipal)HttpContext.User).UserId);
+                    var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
                     ViewBag.Culture = _userManagement.GetUserPreferenceDetails(userId).LanguageSettings.Language;
                 }
                 else

@@ -233,7 +233,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 var dashboardname = dashboard;
                 var categoryname = category;
-                if (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob && id == null)
+                if (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob && id == null && dashboard != null && category != null)
                 {
                     var controlfilebytearray = System.Text.Encoding.Default.GetBytes(dashboard.ToString());
                     dashboard = System.Text.Encoding.UTF8.GetString(controlfilebytearray);
@@ -284,7 +284,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 if (HttpContext.User.Identity.IsAuthenticated)
                 {
-                    var userId = Convert.ToInt16(((ServerPrincipal)HttpContext.User).UserId);
+                    var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
                     ViewBag.Culture = UserManagement.GetUserPreferenceDetails(userId).LanguageSettings.Language;
                     if (isMultiDashboard)
                     {
@@ -334,7 +334,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                             if (HttpContext.User.Identity.IsAuthenticated)
                             {
-                                var userId = Convert.ToInt16(((ServerPrincipal)HttpContext.User).UserId);
+                                var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
                                 dataResponse = ItemManagement.CheckFavoriteItem(userId, dbItem.DashboardId);
                             }
                         }
@@ -515,7 +515,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 if (HttpContext.User.Identity.IsAuthenticated)
                 {
-                    var userId = Convert.ToInt16(((ServerPrincipal)HttpContext.User).UserId);
+                    var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
                     ViewBag.Culture = UserManagement.GetUserPreferenceDetails(userId).LanguageSettings.Language;
                 }
                 else

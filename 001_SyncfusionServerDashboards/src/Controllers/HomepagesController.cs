@@ -29,7 +29,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 int userId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
-                string emptyData = isTwoColumn.Value ? "<HomepageInfo Layout=\"11\"><Column /><Column /></HomepageInfo>" : "<HomepageInfo Layout=\"111\"><Column /><Column /><Column /></HomepageInfo>";
+                string emptyData = isTwoColumn == true ? "<HomepageInfo Layout=\"11\"><Column /><Column /></HomepageInfo>" : "<HomepageInfo Layout=\"111\"><Column /><Column /><Column /></HomepageInfo>";
                 result = ItemManagement.AddHomepage(homepageName, userId, emptyData, isDashboardHomepage ? ItemType.Dashboard.ToString() : ItemType.Widget.ToString());
                 var homepageItemId = new Guid(result.ReturnValue.ToString());
                 if (checkedStatus)
@@ -284,10 +284,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 string url = string.Empty;
                 string location = string.Empty;
                 ItemDetail itemDetailsFromItemId = ItemManagement.GetItemDetailsFromItemId(itemId, true);
-                if (itemDetailsFromItemId.IsPublic && !GlobalAppSettings.SystemSettings.IsMarkItemsPublic)
+                if (!itemDetailsFromItemId.IsPublic || !GlobalAppSettings.SystemSettings.IsMarkItemsPublic)
                 {
-                    var result = ItemManagement.GetItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard, null, null, null, null, null, itemId, false, false, false, false);
-                    if (!result.Result.Any<ItemDetail>(a => a.Id == itemId && a.CanRead))
+                    // A tab is read as its multi-tab dashboard (its CategoryId) is.
+                    var result = ItemManagement.GetItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard, null, null, null, null, null, null, false, false, false, false);
+                    if (!result.Result.Any<ItemDetail>(a => (a.Id == itemId || a.Id == itemDetailsFromItemId.CategoryId) && a.CanRead))
                     {
                         url = "ViewPermissionDenied";
                     }

@@ -101,6 +101,13 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 }
 
                 var item = options["IsPublic"];
+                // Only the view's creator or an administrator shares it.
+                var currentUserId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                var itemView = ItemManagement.GetItemDetailsFromItemId(Guid.Parse(options["itemViewId"].ToString()));
+                if (itemView == null || (itemView.CreatedById != currentUserId && !GlobalSettings.IsAdmin(currentUserId)))
+                {
+                    return false;
+                }
 
                 var properties = new Dictionary<string, object>();
                 properties.Add(GlobalAppSettings.DBColumns.DB_Item.IsPublic, Convert.ToInt32(bool.Parse(item.ToString())));
@@ -523,6 +530,12 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 var deletelist = new List<Permission>() { new Permission() { PermissionId = Convert.ToInt32(permission) } };
+                // Only the shared view's creator or an administrator removes its permissions.
+                var currentUserId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                if (PermissionBase.GetItemViewCreatorOfPermission(deletelist[0].PermissionId, deleteItem.ToLower() == "user") != currentUserId && !GlobalSettings.IsAdmin(currentUserId))
+                {
+                    return false;
+                }
                 switch (deleteItem.ToLower())
                 {
                     case "group":
@@ -770,7 +783,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             var itemDetail = new ItemDetail();
             try
             {
-                Int16 currentUserId = Convert.ToInt16((HttpContext.User as ServerPrincipal).UserId);
+                int currentUserId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
                 itemDetail = ItemManagement.GetItemDetailsFromItemId(Guid.Parse(itemId), true);
                 var canUserDownload = ItemManagement.GetItems(currentUserId, itemDetail.ItemType, null, null, string.Empty, 0, 10, itemDetail.Id, false, false, true, false).Result.ToList().Where(a => a.Id == itemDetail.Id).FirstOrDefault().CanDownload;
                 ViewBag.CanDownload = canUserDownload;
@@ -800,7 +813,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
             try
             {
-                Int16 currentUserId = Convert.ToInt16((HttpContext.User as ServerPrincipal).UserId);
+                int currentUserId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
                 if (!string.IsNullOrWhiteSpace(Request["isMultiDashboard"]) && bool.Parse(Request["isMultiDashboard"]))
                 {
                     itemId = ItemManagement.GetChildDashboardId(Guid.Parse(Request["parentId"]), itemId).DashboardId;

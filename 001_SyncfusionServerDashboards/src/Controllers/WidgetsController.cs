@@ -73,7 +73,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     };
                     _permissionBase.AddPermissionToUser(permissionDetails);
                 }
-                ViewBag.IsSuccess = true;
+                ViewBag.IsSuccess = !string.IsNullOrEmpty(widgetName);
             }
             catch (Exception ex)
             {

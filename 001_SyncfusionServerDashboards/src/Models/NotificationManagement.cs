@@ -82,8 +82,9 @@ namespace Syncfusion.Server.Dashboards.Models
                     var logResult = (NotificationContent)response.Value;
                     var userPreference = _userManagement.GetUserPreferenceDetails(userId);
                     // The separator is chosen before a fallback path may replace the URL, so a
-                    // stored URL that already has a query string gets "&comment=".
-                    var urlParameter = logResult.Url.Contains("?") ? "&comment=" : "?comment=";
+                    // stored URL that already has a query string gets "&comment="; with no stored
+                    // URL it is "?comment=".
+                    var urlParameter = logResult.Url != null && logResult.Url.Contains("?") ? "&comment=" : "?comment=";
                     var itemDetails = itemManagement.GetItemDetailsFromItemId(logResult.ItemId);
                     // Assumes the stored URL starts with "/"; otherwise it would run into the
                     // language segment.

@@ -258,7 +258,8 @@ namespace Syncfusion.Server.Dashboards.Models
                                   systemSettings[SystemSettingKey.MailSettingsHost.ToString()],
                               MailSettingsSenderName =
                                   systemSettings[SystemSettingKey.MailSettingsSenderName.ToString()],
-                              MailSettingsPort = Convert.ToInt32(
+                              MailSettingsPort = string.IsNullOrEmpty(systemSettings[SystemSettingKey.MailSettingsPort.ToString()]) ||
+                                                 Convert.ToInt32(
                                   systemSettings[SystemSettingKey.MailSettingsPort.ToString()]) ==
                                                  0
                                                      ? 25
@@ -831,11 +832,11 @@ namespace Syncfusion.Server.Dashboards.Models
                 }
 
                 var timeZone = TimeZoneInfo.FindSystemTimeZoneById(GlobalSettings.GetSessionTimeZone());
-                // The date part is always today's date in invariant short form (for example
-                // "06/15/2024"), so only the time of day is taken from the submitted StartDate; a
-                // StartDate that already carries a date gives a string Convert.ToDateTime cannot
-                // read, and the catch returns an empty item.
-                var startDate = DateTime.Now.ToString("d", CultureInfo.InvariantCulture) + " " + scheduleItem["StartDate"].Value.ToString();
+                // The date part is always today's date in the session's time zone, in invariant
+                // short form (for example "06/15/2024"), so only the time of day is taken from the
+                // submitted StartDate; a StartDate that already carries a date gives a string
+                // Convert.ToDateTime cannot read, and the catch returns an empty item.
+                var startDate = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, timeZone).ToString("d", CultureInfo.InvariantCulture) + " " + scheduleItem["StartDate"].Value.ToString();
 
                 // The start time is read as wall-clock time in the session's time zone and stored
                 // as UTC; both display strings convert it back to that zone, so the stored value

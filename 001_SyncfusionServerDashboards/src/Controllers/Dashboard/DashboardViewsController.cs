@@ -81,11 +81,12 @@ namespace Syncfusion.Server.Dashboards.Controllers.Dashboard
             {              
                 if (!HttpContext.Request.IsAuthenticated)
                 {
-                    var dashboard = this._itemManagement.GetItemDetailsFromItemId(Guid.Parse(Request["ViewId"]), true);
+                    // The view's dashboard must be public, and the view itself too.
+                    var dashboard = this._itemManagement.GetItemDetailsFromItemId(this._itemManagement.GetItemViewByViewId(Guid.Parse(Request["ViewId"])).ItemId, true);
                     if (dashboard.IsPublic)
                     {
                         var itemView = this._itemManagement.GetItemViewByViewId(Guid.Parse(Request["ViewId"]));
-                        if (itemView != null && itemView.IsActive)
+                        if (itemView != null && itemView.IsActive && itemView.IsPublic)
                         {
                             return Json(new Success<ItemView, bool>(itemView, true));
                         }
@@ -274,7 +275,7 @@ namespace Syncfusion.Server.Dashboards.Controllers.Dashboard
                 // To check whether the item is marked as favorite
                 var channelItem = this._itemManagement.GetChildDashboardId(Guid.Parse(Request["parentId"]), widgetId);
                 rtnResult = this._itemManagement.CheckFavoriteItem(
-                    Convert.ToInt16(((ServerPrincipal)this.HttpContext.User).UserId),
+                    Convert.ToInt32(((ServerPrincipal)this.HttpContext.User).UserId),
                     channelItem.DashboardId);
             }
 
