@@ -185,11 +185,11 @@ namespace Syncfusion.Server.Base.Database.Configuration
             }
 
             // Any type other than MSSql ends the application here. Application.Exit only asks the
-            // message loops to close, so execution continues and the empty string is still
-            // returned.
+            // message loops to close, so execution continues and the message is returned, which
+            // keeps the caller from saving the untested string.
             MessageBox.Show("Invalid Connection,Not supported for MSSQLCE.");
             Application.Exit();
-            return string.Empty;
+            return "Invalid Connection,Not supported for MSSQLCE.";
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             // is built. An empty password is allowed through.
             if (auth == AuthenticationType.SqlServer && string.IsNullOrEmpty(configuration.UserName))
             {
-                string servername = this.servername.Text;
+                string servername = configuration.ServerName;
                 // ReportProgress(0) is marshalled to the UI thread. There
                 // BackgroundWorker_ProgressChanged sets the marquee speed to 0 and hides the bar.
                 // Every exit path from this method calls it so the bar does not keep animating.
@@ -353,6 +353,22 @@ namespace Syncfusion.Server.Base.Database.Configuration
             // A speed of 0 stops the marquee animation before the bar is hidden.
             this.progressBar.MarqueeAnimationSpeed = e.ProgressPercentage;
             this.progressBar.Hide();
+        }
+
+        /// <summary>
+        /// Handles the RunWorkerCompleted event of the BackgroundWorker control: shows the error that
+        /// ended the work, e.g. from writing the settings file, and hides the bar; the form stays
+        /// open for another Save.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="RunWorkerCompletedEventArgs" /> instance containing the event data.</param>
+        private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                this.progressBar.Hide();
+                MessageBox.Show(e.Error.Message, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         /// <summary>

@@ -226,6 +226,17 @@ namespace Syncfusion.Server.Base.Database.Configuration
             // as a valid connection.
             return string.Empty;
         }
+
+        /// <summary>
+        /// Quotes a value for an ODBC connection string: a value holding ';' or starting with '{'
+        /// goes in braces with each '}' doubled, so that it stays one value; any other is kept as typed.
+        /// </summary>
+        /// <param name="value">user name or password</param>
+        /// <returns>The value to put after the key's '='</returns>
+        private static string OdbcValue(string value)
+        {
+            return value.Contains(";") || value.StartsWith("{") ? "{" + value.Replace("}", "}}") + "}" : value;
+        }
         #endregion
 
         #region Background Worker events
@@ -280,10 +291,10 @@ namespace Syncfusion.Server.Base.Database.Configuration
                         {
                             // Backticks are stripped and the name lowercased before it is used as
                             // the database key of the test string only. For example, "`Docs`"
-                            // becomes "docs".
+                            // becomes "docs". The user name and password are quoted by ODBC rules.
                             string reschema = databaseName.Replace("`", string.Empty).ToLower();
-                            connectionString += "Uid = " + userName + ";password = " + password + ";";
-                            connectionstringtotest += "Uid=" + userName + ";password=" + password + ";database=" + reschema + ";";
+                            connectionString += "Uid = " + OdbcValue(userName) + ";password = " + OdbcValue(password) + ";";
+                            connectionstringtotest += "Uid=" + OdbcValue(userName) + ";password=" + OdbcValue(password) + ";database=" + reschema + ";";
                         }
                         break;
 
@@ -342,6 +353,19 @@ namespace Syncfusion.Server.Base.Database.Configuration
             // bar.
             this.progressBar.MarqueeAnimationSpeed = e.ProgressPercentage;
             this.progressBar.Hide();
+        }
+
+        /// <summary>
+        /// Shows the error that ended the background work, e.g. from writing the settings file, and
+        /// hides the progressbar; the form stays open for another Save.
+        /// </summary>
+        private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                this.progressBar.Hide();
+                MessageBox.Show(e.Error.Message, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
         #endregion
         /// <summary>
@@ -487,6 +511,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             this.backgroundWorker.WorkerSupportsCancellation = true;
             this.backgroundWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.BackgroundWorker_DoWork);
             this.backgroundWorker.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.BackgroundWorker_ProgressChanged);
+            this.backgroundWorker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.BackgroundWorker_RunWorkerCompleted);
             // 
             // progressBar
             // 

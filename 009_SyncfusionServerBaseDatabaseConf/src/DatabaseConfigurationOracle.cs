@@ -201,8 +201,8 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     {
                         using (OdbcConnection conn = new OdbcConnection(connectionStringMaster))
                         {
-                            // Only conn is inside the using block; conn2, the adapters and both
-                            // readers are not disposed here.
+                            // conn is disposed by the using block, conn2 and the adapters in the
+                            // finally below; closing the connections closes both readers.
                             OdbcConnection conn2 = new OdbcConnection(connectionStringClient);
                             OdbcDataAdapter data = new OdbcDataAdapter(query, conn);
                             OdbcDataAdapter data2 = new OdbcDataAdapter(query2, conn2);
@@ -247,6 +247,12 @@ namespace Syncfusion.Server.Base.Database.Configuration
                                     ? connectionfail.InnerException.Message
                                     : connectionfail.Message;
                                 return errorMessage;
+                            }
+                            finally
+                            {
+                                conn2.Dispose();
+                                data.Dispose();
+                                data2.Dispose();
                             }
                         }
                     }
@@ -294,12 +300,12 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     if (server == DatabaseType.Oracle)
                     {
 
-                        // Both passwords are wrapped in quotes so that characters such as ';'
-                        // inside a password do not split the ODBC string. Example:
-                        // DSN=X;UID=a;PWD="p;1";
-                        constringmaster = "DSN=" + DSN + ";UID=" + Username + ";PWD=\"" + Password + "\";";
+                        // Both passwords are wrapped in quotes, and those in ODBC braces with each
+                        // '}' doubled, so that characters such as ';' inside a password do not
+                        // split the ODBC string. Example: DSN=X;UID=a;PWD={"p;1"};
+                        constringmaster = "DSN=" + DSN + ";UID=" + Username + ";PWD={\"" + Password.Replace("}", "}}") + "\"};";
                         constring = "master:" + constringmaster;
-                        constringclient = "DSN=" + DSN + ";UID=" + clientUsername + ";PWD=\"" + clientPassword + "\";";
+                        constringclient = "DSN=" + DSN + ";UID=" + clientUsername + ";PWD={\"" + clientPassword.Replace("}", "}}") + "\"};";
                         // The result is "master:DSN=...current:DSN=...", the same layout that Main
                         // splits on the "master:" and "current:" markers.
                         constring = constring + "current:" + constringclient;
@@ -349,6 +355,19 @@ namespace Syncfusion.Server.Base.Database.Configuration
             // The worker only ever reports 0, so this stops the marquee before it is hidden.
             progressBar.MarqueeAnimationSpeed = e.ProgressPercentage;
             progressBar.Hide();
+        }
+
+        /// <summary>
+        /// Shows the error that ended the background work, e.g. from writing the settings file, and
+        /// hides the progress bar; the form stays open for another Save.
+        /// </summary>
+        private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {
+                progressBar.Hide();
+                MessageBox.Show(e.Error.Message, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         /// <summary>
@@ -508,6 +527,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             this.backgroundWorker.WorkerSupportsCancellation = true;
             this.backgroundWorker.DoWork += new DoWorkEventHandler(this.BackgroundWorker_DoWork);
             this.backgroundWorker.ProgressChanged += new ProgressChangedEventHandler(this.BackgroundWorker_ProgressChanged);
+            this.backgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.BackgroundWorker_RunWorkerCompleted);
             // 
             // progressBar
             // 

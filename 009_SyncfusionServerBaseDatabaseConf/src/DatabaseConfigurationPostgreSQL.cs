@@ -212,7 +212,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             // and nothing is saved.
             if (sqlLogin == AuthenticationType.SqlServer && string.IsNullOrEmpty(configService.UserName))
             {
-                string serverName = servername.Text;
+                string serverName = configService.ServerName;
                 bw.ReportProgress(Value);
                 LogExtension.LogInfo("Background Worker - Report Progress called", MethodInfo.GetCurrentMethod(), "");
                 bw.CancelAsync();
@@ -260,12 +260,13 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     string serverName = configService.ServerName;
                     string databaseNameText = configService.DatabaseName;
                     string portText = configService.Port;
-                    // The password is wrapped in single quotes so that characters such as ';'
-                    // inside it are kept within the Password value.
+                    // The password is wrapped in single quotes, each apostrophe in it doubled, so
+                    // that characters such as ';' or an apostrophe inside it stay within the
+                    // Password value.
                     connectionString = "Server=" + serverName +
                                        ";Port=" + portText +
                                        ";Database=" + databaseNameText + ";user id="
-                                       + userName + ";Password='" + password + "'";
+                                       + userName + ";Password='" + password.Replace("'", "''") + "'";
                     testResult = IsValidConnection(serverType, connectionString);
                     if (!string.IsNullOrEmpty(testResult))
                     {
@@ -321,6 +322,16 @@ namespace Syncfusion.Server.Base.Database.Configuration
             // Save.
             progressBar1.MarqueeAnimationSpeed = e.ProgressPercentage;
             progressBar1.Visible = false;
+        }
+        private void BackgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            // An exception in DoWork, e.g. from writing the settings file, ends the work here: the
+            // bar is hidden and the error shown, and the form stays open for another Save.
+            if (e.Error != null)
+            {
+                progressBar1.Visible = false;
+                MessageBox.Show(e.Error.Message, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
         private void Cancel_Click(object sender, EventArgs e)
         {
@@ -512,6 +523,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             this.password.Name = "Password";
             this.password.Size = new System.Drawing.Size(441, 26);
             this.password.TabIndex = 3;
+            this.password.UseSystemPasswordChar = true;
             // 
             // DatabaseName
             // 
@@ -543,6 +555,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             this.progressBar1.Location = new System.Drawing.Point(0, 146);
             this.progressBar1.Name = "progressBar1";
             this.progressBar1.Size = new System.Drawing.Size(714, 4);
+            this.progressBar1.Style = ProgressBarStyle.Marquee;
             this.progressBar1.TabIndex = 7;
             // 
             // Save
@@ -626,6 +639,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             this.backgroundWorker1.WorkerSupportsCancellation = true;
             this.backgroundWorker1.DoWork += new System.ComponentModel.DoWorkEventHandler(this.BackgroundWorker1_DoWork);
             this.backgroundWorker1.ProgressChanged += new System.ComponentModel.ProgressChangedEventHandler(this.BackgroundWorker1_ProgressChanged);
+            this.backgroundWorker1.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.BackgroundWorker1_RunWorkerCompleted);
             //
             // DatabaseConfigurationPostgreSQL
             //

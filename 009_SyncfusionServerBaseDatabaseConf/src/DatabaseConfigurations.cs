@@ -36,11 +36,12 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     string serverConnectionString = string.Empty;
                     string connectionStringMaster = string.Empty;
                     string connectionStringClient = string.Empty;
-                    SystemSettings systemSettings = null;
+                    SystemSettings systemSettings = systemSetting;
                 globalSettings.CheckAndGetAzureStorageSettings();
                 TokenCryptography cryptography = new TokenCryptography();
                 // The file is read a second time from the AppData Configuration folder, and the
-                // form saves back to this folder, not to the path checked above.
+                // form saves back to this folder, not to the path checked above. Without a copy
+                // there, the settings read above are edited and saved to it.
                 string rootDirectory = Path.GetFullPath(globalSettings.GetAppDataFolderPath() + @"\Configuration\");
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(SystemSettings));
                     if (File.Exists(rootDirectory + ServerSetup.Configuration))
@@ -51,8 +52,8 @@ namespace Syncfusion.Server.Base.Database.Configuration
                             reader.Close();
                         }
                     }
-                // If the AppData copy is absent, systemSettings is still null here and this line
-                // throws before the null check further down.
+                // If the AppData copy is absent, systemSettings still holds the settings read
+                // first, whose connection string was checked above.
                 var serverType = systemSettings.SqlConfiguration.ServerType;
 
                 // SQL CE credentials cannot be changed, so the tool stops before showing any form.

@@ -78,14 +78,14 @@ namespace Syncfusion.Server.Base.Database.Configuration.Tests
 
         /// <summary>
         /// Clicks Save, closes the message box the background work shows and returns its text once
-        /// the work is done.
+        /// the work, with its completion, is done.
         /// </summary>
         private static string Save(Form form)
         {
             var worker = (BackgroundWorker)form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
                 .First(field => field.FieldType == typeof(BackgroundWorker)).GetValue(form);
             var done = new ManualResetEventSlim();
-            worker.DoWork += (sender, e) => done.Set();
+            worker.RunWorkerCompleted += (sender, e) => done.Set();
             var context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(null);
             try
@@ -151,10 +151,24 @@ namespace Syncfusion.Server.Base.Database.Configuration.Tests
         {
             var form = new DatabaseConfigurationPostgreSQL("Server=127.0.0.1;Port=5432;Database=dbconf_test;User Id=dbconf_user;Password=old", Settings(DatabaseType.PostgreSQL), this.folder);
             Assert.Equal("dbconf_user", Field(form, "username").Text);
+            Assert.True(((TextBox)Field(form, "password")).UseSystemPasswordChar);
             Fill(form, "password", "dbconf_pass");
 
             Assert.Equal(Saved, Save(form));
             Assert.Equal("Server=127.0.0.1;Port=5432;Database=dbconf_test;user id=dbconf_user;Password='dbconf_pass'", this.SavedConnectionString());
+        }
+
+        [Fact]
+        public void SaveShowsWhyTheSettingsFileCannotBeWritten()
+        {
+            string missing = this.folder + "missing" + Path.DirectorySeparatorChar;
+            var postgreSql = new DatabaseConfigurationPostgreSQL("Server=127.0.0.1;Port=5432;Database=dbconf_test;User Id=dbconf_user;Password=old", Settings(DatabaseType.PostgreSQL), missing);
+            Fill(postgreSql, "password", "dbconf_pass");
+            Assert.Contains("Could not find a part of the path", Save(postgreSql));
+
+            var mySql = new DatabaseConfigurationMySQL("DSN=DbconfMariaDB;Uid=dbconf_user;password=old;", Settings(DatabaseType.MySQL), missing);
+            Fill(mySql, "password", "dbconf_pass");
+            Assert.Contains("Could not find a part of the path", Save(mySql));
         }
 
         [Fact]
@@ -183,6 +197,16 @@ namespace Syncfusion.Server.Base.Database.Configuration.Tests
         {
             var form = new DatabaseConfigurationMySQL("DSN=DbconfMariaDB;Uid=dbconf_user;password=old;", Settings(DatabaseType.MySQL), this.folder);
             Fill(form, "password", "wrong");
+
+            Assert.Contains("Access denied for user 'dbconf_user'", Save(form));
+            Assert.False(File.Exists(this.ConfigFile));
+        }
+
+        [Fact]
+        public void MySQLSaveSendsAPasswordWithASemicolonWhole()
+        {
+            var form = new DatabaseConfigurationMySQL("DSN=DbconfMariaDB;Uid=dbconf_user;password=old;", Settings(DatabaseType.MySQL), this.folder);
+            Fill(form, "password", "dbconf_pass;2");
 
             Assert.Contains("Access denied for user 'dbconf_user'", Save(form));
             Assert.False(File.Exists(this.ConfigFile));
@@ -222,6 +246,10 @@ namespace Syncfusion.Server.Base.Database.Configuration.Tests
             Assert.Equal("client", Field(form, "clientUserName").Text);
             Fill(form, "password", "new admin", "clientPassword", "new client");
 
+            Assert.Contains("Can't open lib", Save(form));
+            Assert.False(File.Exists(this.ConfigFile));
+
+            Fill(form, "password", "new;admin", "clientPassword", "new;client");
             Assert.Contains("Can't open lib", Save(form));
             Assert.False(File.Exists(this.ConfigFile));
         }
