@@ -286,9 +286,10 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ItemDetail itemDetailsFromItemId = ItemManagement.GetItemDetailsFromItemId(itemId, true);
                 if (!itemDetailsFromItemId.IsPublic || !GlobalAppSettings.SystemSettings.IsMarkItemsPublic)
                 {
+                    var result = ItemManagement.GetItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard, null, null, null, null, null, itemId, false, false, false, false);
                     // A tab is read as its multi-tab dashboard (its CategoryId) is.
-                    var result = ItemManagement.GetItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard, null, null, null, null, null, null, false, false, false, false);
-                    if (!result.Result.Any<ItemDetail>(a => (a.Id == itemId || a.Id == itemDetailsFromItemId.CategoryId) && a.CanRead))
+                    if (!result.Result.Any<ItemDetail>(a => a.Id == itemId && a.CanRead)
+                        && !ItemManagement.GetItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard, null, null, null, null, null, itemDetailsFromItemId.CategoryId, false, false, false, false).Result.Any<ItemDetail>(a => a.Id == itemDetailsFromItemId.CategoryId && a.CanRead))
                     {
                         url = "ViewPermissionDenied";
                     }
