@@ -192,21 +192,14 @@ namespace Syncfusion.Server.Base.Database.Configuration.Tests
             Assert.Equal("DSN=DbconfMariaDB;Uid = dbconf_user;password = dbconf_pass;", this.SavedConnectionString());
         }
 
-        [Fact]
-        public void MySQLSaveWithAWrongPasswordShowsTheServerMessage()
+        /// <summary>A wrong password, also one that holds the right one before a ';' (sent whole, it is wrong).</summary>
+        [Theory]
+        [InlineData("wrong")]
+        [InlineData("dbconf_pass;2")]
+        public void MySQLSaveWithAWrongPasswordShowsTheServerMessage(string password)
         {
             var form = new DatabaseConfigurationMySQL("DSN=DbconfMariaDB;Uid=dbconf_user;password=old;", Settings(DatabaseType.MySQL), this.folder);
-            Fill(form, "password", "wrong");
-
-            Assert.Contains("Access denied for user 'dbconf_user'", Save(form));
-            Assert.False(File.Exists(this.ConfigFile));
-        }
-
-        [Fact]
-        public void MySQLSaveSendsAPasswordWithASemicolonWhole()
-        {
-            var form = new DatabaseConfigurationMySQL("DSN=DbconfMariaDB;Uid=dbconf_user;password=old;", Settings(DatabaseType.MySQL), this.folder);
-            Fill(form, "password", "dbconf_pass;2");
+            Fill(form, "password", password);
 
             Assert.Contains("Access denied for user 'dbconf_user'", Save(form));
             Assert.False(File.Exists(this.ConfigFile));

@@ -60,30 +60,44 @@ namespace IISExpressConfigurationWindows.Tests
             Assert.False(stillOpen);
         }
 
-        [Fact]
-        public void SubmitLaunchesTheConsoleWithPortAndDomain()
+        /// <summary>
+        /// Runs the steps on a new window whose working folder is a temporary one, holding (with
+        /// a console) a stand-in console that records its arguments; returns them, or null when
+        /// nothing was launched.
+        /// </summary>
+        private static string InFolder(bool withConsole, Action<ServerIISExpress> steps)
         {
             string folder = Path.Combine(Path.GetTempPath(), "iisx-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             string previous = Environment.CurrentDirectory;
             try
             {
-                string console = Path.Combine(folder, "StartDashboardServerIISExpress.exe");
-                File.WriteAllText(console, "#!/bin/sh\necho \"$@\" > \"" + folder + "/args.txt\"\n");
-                System.Diagnostics.Process.Start("chmod", "+x " + console).WaitForExit();
+                if (withConsole)
+                {
+                    string console = Path.Combine(folder, "StartDashboardServerIISExpress.exe");
+                    File.WriteAllText(console, "#!/bin/sh\necho \"$@\" > \"" + folder + "/args.txt\"\n");
+                    System.Diagnostics.Process.Start("chmod", "+x " + console).WaitForExit();
+                }
                 Environment.CurrentDirectory = folder;
                 using (var form = new ServerIISExpress())
                 {
-                    Submit(form, "50123", "example.test");
+                    steps(form);
                 }
 
-                Assert.Equal("Install 50123 example.test", File.ReadAllText(Path.Combine(folder, "args.txt")).Trim());
+                string args = Path.Combine(folder, "args.txt");
+                return File.Exists(args) ? File.ReadAllText(args).Trim() : null;
             }
             finally
             {
                 Environment.CurrentDirectory = previous;
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void SubmitLaunchesTheConsoleWithPortAndDomain()
+        {
+            Assert.Equal("Install 50123 example.test", InFolder(true, form => Submit(form, "50123", "example.test")));
         }
 
         [Theory]
@@ -115,30 +129,19 @@ namespace IISExpressConfigurationWindows.Tests
         [Fact]
         public void Port80IsLaunchedAfterARejectedPort()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "iisx-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            string previous = Environment.CurrentDirectory;
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             try
             {
-                string console = Path.Combine(folder, "StartDashboardServerIISExpress.exe");
-                File.WriteAllText(console, "#!/bin/sh\necho \"$@\" > \"" + folder + "/args.txt\"\n");
-                System.Diagnostics.Process.Start("chmod", "+x " + console).WaitForExit();
-                Environment.CurrentDirectory = folder;
-                using (var form = new ServerIISExpress())
+                Assert.Equal("Install 80 localhost", InFolder(true, form =>
                 {
                     Submit(form, ((IPEndPoint)listener.LocalEndpoint).Port.ToString(), "localhost");
                     Submit(form, "80", "localhost");
-                }
-
-                Assert.Equal("Install 80 localhost", File.ReadAllText(Path.Combine(folder, "args.txt")).Trim());
+                }));
             }
             finally
             {
                 listener.Stop();
-                Environment.CurrentDirectory = previous;
-                Directory.Delete(folder, true);
             }
         }
 
@@ -166,24 +169,12 @@ namespace IISExpressConfigurationWindows.Tests
         [Fact]
         public void SubmitTellsWhenTheConsoleCannotStart()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "iisx-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            string previous = Environment.CurrentDirectory;
-            try
+            InFolder(false, form =>
             {
-                Environment.CurrentDirectory = folder;
-                using (var form = new ServerIISExpress())
-                {
-                    Submit(form, "50125", "localhost");
-                    Assert.StartsWith("StartDashboardServerIISExpress.exe could not be started.", Field<Label>(form, "lblPortValidation").Text);
-                    Assert.True(Field<Button>(form, "btnSubmit").Enabled);
-                }
-            }
-            finally
-            {
-                Environment.CurrentDirectory = previous;
-                Directory.Delete(folder, true);
-            }
+                Submit(form, "50125", "localhost");
+                Assert.StartsWith("StartDashboardServerIISExpress.exe could not be started.", Field<Label>(form, "lblPortValidation").Text);
+                Assert.True(Field<Button>(form, "btnSubmit").Enabled);
+            });
         }
 
         [Fact]
