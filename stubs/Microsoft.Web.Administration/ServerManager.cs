@@ -239,7 +239,7 @@ namespace Microsoft.Web.Administration
         }
     }
 
-    // Not named Application, which would clash with Windows Forms' Application in 002.
+    // Not named Application, which would clash with Windows Forms' Application in IISConfigurationWindows.
     public sealed class SiteApplication : ConfigurationElement
     {
         internal SiteApplication(XElement element) : base(element)

@@ -54,7 +54,7 @@ namespace Syncfusion.Server.Dashboards.Tests
             {
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
             }
-            AppFolder = Path.Combine(root, "001_SyncfusionServerDashboards");
+            AppFolder = Path.Combine(root, "Syncfusion.Server.Dashboards");
             BaseUrl = "http://127.0.0.1:" + FreePort();
             var start = new ProcessStartInfo("bash", Path.Combine(AppFolder, "host", "start.sh")) { UseShellExecute = false };
             start.EnvironmentVariables["WEB_PORT"] = new Uri(BaseUrl).Port.ToString();

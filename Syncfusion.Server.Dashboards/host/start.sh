@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts the web app (001) on 127.0.0.1: PostgreSQL if it is not running, the API service stand-in
+# Starts the web app on 127.0.0.1: PostgreSQL if it is not running, the API service stand-in
 # (stubs/ApiService, port 9010 as Web.config's ApiServiceUrl), the Azure AD directory stand-in
 # (stubs/AzureADDirectory, port 9020 as Web.config's AzureADAuthenticationEndpoint),
 # fastcgi-mono-server4 and nginx; in the Azure Blob storage mode (Configuration/AzureBlobSettings.xml
