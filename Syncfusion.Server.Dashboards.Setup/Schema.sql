@@ -61,7 +61,7 @@ INSERT INTO "SyncDS_SystemSettings" ("Key", "Value") VALUES
     ('MailSettingsIsSecureAuthentication', 'False'), ('DefaultNotificationSettings', NULL), ('NotificationAdministration', NULL)
 ON CONFLICT ("Key") DO NOTHING;
 
--- Items: dashboards, widgets, data sources and categories (issue 9's jobs; later issues add to it).
+-- Items: dashboards, widgets, data sources and categories.
 -- An item's files are kept under the app data folder's Items/<Id>/<VersionNumber>/.
 CREATE TABLE "SyncDS_Item" (
     "Id" UUID PRIMARY KEY,
@@ -141,7 +141,7 @@ INSERT INTO "SyncDS_PermissionAccess" ("PermissionEntityId", "AccessId", "Name")
             (11, 'Read, Write, Download'), (15, 'Read, Write, Delete, Download'), (16, 'Add')) AS a ("AccessId", "Name")
     ORDER BY e."Id", a."AccessId";
 
--- Homepages (issue 12): a user's homepages. ItemInfo holds the layout and the pinned items as XML,
+-- Homepages: a user's homepages. ItemInfo holds the layout and the pinned items as XML,
 -- <HomepageInfo Layout="11"><Column><Item DashboardId=".." TabId=".." /></Column><Column /></HomepageInfo>:
 -- one Column per digit of Layout; an Item has the WidgetId, DashboardId, TabId, WidgetName and
 -- QueryString it was pinned with.
@@ -153,7 +153,7 @@ CREATE TABLE "SyncDS_Homepage" (
     "HomepageType" VARCHAR(50) NOT NULL,             -- the ItemType it was made for: Dashboard or Widget
     "IsDefaultHomepage" BOOLEAN NOT NULL DEFAULT FALSE);
 
--- Item operations (issue 10): clones, saved views of dashboards, watches and the items' activity logs.
+-- Item operations: clones, saved views of dashboards, watches and the items' activity logs.
 -- A clone is an item of its own (name, category, rights) that shows its source's versions and files:
 -- CloneItemId is that source.
 ALTER TABLE "SyncDS_Item" ADD COLUMN "CloneItemId" UUID REFERENCES "SyncDS_Item" ("Id");
@@ -194,7 +194,7 @@ CREATE TABLE "SyncDS_ItemLog" (
     "UserId" INT NOT NULL REFERENCES "SyncDS_User" ("Id"),
     "CreatedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'));
 
--- Viewing items (issue 11): the comments, written by the API service's comment operations.
+-- Viewing items: the comments, written by the API service's comment operations.
 -- A comment is on the item ItemId (a dashboard or tab, or a widget item), or on one of that
 -- dashboard's widgets (WidgetId); ItemTypeId tells which (2 dashboard, 5 widget). A reply has its
 -- parent comment (ParentId); a deleted comment is kept inactive.
@@ -211,7 +211,7 @@ CREATE TABLE "SyncDS_Comment" (
     "ModifiedDate" TIMESTAMP NOT NULL DEFAULT (NOW() AT TIME ZONE 'utc'),
     "IsActive" BOOLEAN NOT NULL DEFAULT TRUE);
 
--- Comments (issue 13): the users a comment mentions (a mentioned group's members, each), and the
+-- Comments: the users a comment mentions (a mentioned group's members, each), and the
 -- users' notifications of comments, both written by the API service's comment operations. A
 -- notification is of a comment on an item the user watches, or mentioning the user (IsMention);
 -- ItemId and ItemTypeId are the item whose page shows the comment (a dashboard, or a widget item;

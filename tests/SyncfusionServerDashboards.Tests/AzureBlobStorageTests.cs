@@ -13,8 +13,8 @@ using static Syncfusion.Server.Dashboards.Tests.WebAppFixture;
 namespace Syncfusion.Server.Dashboards.Tests
 {
     /// <summary>
-    /// The Azure Blob storage mode on Azurite (jobs 50, 14, 28, 17, 12 and 39 in that mode): each test
-    /// puts the hosted app in the mode as the setup's StorageType=1 does, and back on the file system.
+    /// The Azure Blob storage mode on Azurite: each test puts the hosted app in the mode as the setup's
+    /// StorageType=1 does, and back on the file system.
     /// </summary>
     [Collection("web app")]
     public class AzureBlobStorageTests

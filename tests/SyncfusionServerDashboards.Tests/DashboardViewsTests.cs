@@ -12,7 +12,7 @@ using static Syncfusion.Server.Dashboards.Tests.WebAppFixture;
 
 namespace Syncfusion.Server.Dashboards.Tests
 {
-    /// <summary>Saved views of dashboards (job 18) through the API service stand-in, run in the hosted app.</summary>
+    /// <summary>Saved views of dashboards through the API service stand-in, run in the hosted app.</summary>
     [Collection("web app")]
     public class DashboardViewsTests
     {

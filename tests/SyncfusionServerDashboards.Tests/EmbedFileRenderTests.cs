@@ -7,7 +7,7 @@ using static Syncfusion.Server.Dashboards.Tests.WebAppFixture;
 
 namespace Syncfusion.Server.Dashboards.Tests
 {
-    /// <summary>Embedding dashboards and widgets in another site (job 20), run in the hosted app.</summary>
+    /// <summary>Embedding dashboards and widgets in another site, run in the hosted app.</summary>
     [Collection("web app")]
     public class EmbedFileRenderTests
     {

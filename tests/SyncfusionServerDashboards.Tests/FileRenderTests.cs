@@ -14,7 +14,7 @@ using static Syncfusion.Server.Dashboards.Tests.WebAppFixture;
 
 namespace Syncfusion.Server.Dashboards.Tests
 {
-    /// <summary>Viewing dashboards and widgets and downloading items (jobs 17, 24, 28, and 48's item side), run in the hosted app.</summary>
+    /// <summary>Viewing dashboards and widgets and downloading items (and the public items for anonymous callers), run in the hosted app.</summary>
     [Collection("web app")]
     public class FileRenderTests
     {

@@ -10,7 +10,7 @@ using static Syncfusion.Server.Dashboards.Tests.WebAppFixture;
 
 namespace Syncfusion.Server.Dashboards.Tests
 {
-    /// <summary>The item operations (jobs 19, 20, 29-38 and the name checks of 14, 22, 26), run in the hosted app.</summary>
+    /// <summary>The item operations and the name checks, run in the hosted app.</summary>
     [Collection("web app")]
     public class ItemsTests
     {
