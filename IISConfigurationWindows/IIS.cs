@@ -102,9 +102,9 @@ namespace IISConfigurationWindows
 
                         // Each binding overwrites the port, so with several bindings the last one in
                         // the collection wins; a started site with no bindings returns 0.
-                        foreach (Microsoft.Web.Administration.Binding siteDetails in site.Bindings)
+                        foreach (Microsoft.Web.Administration.Binding binding in site.Bindings)
                         {
-                            port = siteDetails.EndPoint.Port;
+                            port = binding.EndPoint.Port;
                         }
                     }
                 }
@@ -133,9 +133,9 @@ namespace IISConfigurationWindows
                 // The platform name is spliced into the XPath unescaped, so it must be a valid
                 // element name; otherwise SelectNodes throws and the error is logged. The last
                 // matching node's version wins.
-                foreach (XmlNode siteNode in xmlDoc.SelectNodes("//" + platform + "[@Version]"))
+                foreach (XmlNode platformNode in xmlDoc.SelectNodes("//" + platform + "[@Version]"))
                 {
-                    returnValue = siteNode.Attributes["Version"].Value;
+                    returnValue = platformNode.Attributes["Version"].Value;
                 }
             }
             catch (Exception error)
@@ -144,11 +144,11 @@ namespace IISConfigurationWindows
                 // rather than beside the executable.
                 if(File.Exists("IISConfigurationWindows.log.log"))
                 {
-                    File.AppendAllText("IISConfigurationWindows.log.log", "\r\n\r\nDate Time : " + System.DateTime.Now.ToString() + "\r\n\r\nError Details : " + error.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("IISConfigurationWindows.log.log", "\r\n\r\nDate Time : " + System.DateTime.Now.ToString() + "\r\n\r\nError Details : " + error.Message + "\r\n\r\n" + new string('*', 65));
                 }
                 else
                 {
-                    File.WriteAllText("IISConfigurationWindows.log.log", "Date Time : " + System.DateTime.Now.ToString() + "\r\n\r\nError Details : " + error.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("IISConfigurationWindows.log.log", "Date Time : " + System.DateTime.Now.ToString() + "\r\n\r\nError Details : " + error.Message + "\r\n\r\n" + new string('*', 65));
                 }
                 
             }

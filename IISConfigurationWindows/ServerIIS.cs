@@ -105,13 +105,13 @@ namespace IISConfigurationWindows
                 if (File.Exists("IISConfigurationWindows.log"))
                 {
                     File.AppendAllText("IISConfigurationWindows.log", "\r\n\r\nDate Time : " +
-                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString()
+                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message
                             + "\r\n\r\n" + new String('*', 65));
                 }
                 else
                 {
                     File.WriteAllText("IISConfigurationWindows.log", "Date Time : " +
-                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString()
+                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message
                             + "\r\n\r\n" + new String('*', 65));
                 }
             }
@@ -144,8 +144,8 @@ namespace IISConfigurationWindows
         /// <param name="e"></param>
         private void Submit_Click(object sender, EventArgs e)
         {
-            string validations1 = string.Empty;
-            string validations2 = string.Empty;
+            string portValidation = string.Empty;
+            string siteValidation = string.Empty;
             btnSubmit.Enabled = false;
 
             portNumber = txtWebsitePort.Text.Trim();
@@ -157,15 +157,15 @@ namespace IISConfigurationWindows
             // A port equal to the stored one skips the format checks, so reinstalling on the same
             // port is not rejected.
             if (!string.IsNullOrEmpty(portNumber) && !hostedPort.Equals(portNumber))
-                validations1 = PortValidation(portNumber);
+                portValidation = PortValidation(portNumber);
 
             // The site check is also gated on a non-empty port. An unchanged site name skips it.
             if (!string.IsNullOrEmpty(portNumber) && !hostedSite.Equals(siteName))
-                validations2 = SiteValidation(siteName);
+                siteValidation = SiteValidation(siteName);
 
             domainnameValidationMessage = HostNameValidation(domainName);
 
-            if (string.IsNullOrEmpty(validations1) && string.IsNullOrEmpty(validations2) && string.IsNullOrEmpty(domainnameValidationMessage))
+            if (string.IsNullOrEmpty(portValidation) && string.IsNullOrEmpty(siteValidation) && string.IsNullOrEmpty(domainnameValidationMessage))
             {
                 // This runs only after all text checks pass. It returns exactly "Valid", "Invalid
                 // Site" or "Invalid Port", and the branches below compare against those strings.
@@ -259,10 +259,10 @@ namespace IISConfigurationWindows
             }
             else
             {
-                lblPortValidation.Visible = !string.IsNullOrEmpty(validations1) ? true : false;
-                lblPortValidation.Text = validations1;
-                lblSiteValidation.Visible = !string.IsNullOrEmpty(validations2) ? true : false;
-                lblSiteValidation.Text = validations2;
+                lblPortValidation.Visible = !string.IsNullOrEmpty(portValidation) ? true : false;
+                lblPortValidation.Text = portValidation;
+                lblSiteValidation.Visible = !string.IsNullOrEmpty(siteValidation) ? true : false;
+                lblSiteValidation.Text = siteValidation;
                 lblDomainNameValidation.Visible = !string.IsNullOrEmpty(domainnameValidationMessage) ? true : false;
                 lblDomainNameValidation.Text = domainnameValidationMessage;
             }
@@ -306,8 +306,8 @@ namespace IISConfigurationWindows
         string SiteValidation(string siteName)
         {
             string validation = string.Empty;
-            string validation1 = "The website name can only have alphanumeric (a-z, A-Z and 0-9) \ncharacters, and underscore (_) in the middle.";
-            string validation2 = "Maximum length of the site name should be 60 characters.";
+            string characterValidation = "The website name can only have alphanumeric (a-z, A-Z and 0-9) \ncharacters, and underscore (_) in the middle.";
+            string lengthValidation = "Maximum length of the site name should be 60 characters.";
 
 
             lblSiteValidation.Visible = true;
@@ -320,16 +320,16 @@ namespace IISConfigurationWindows
             {
                 if (siteName.StartsWith("_") || siteName.EndsWith("_"))
                 {
-                    validation = validation1;
+                    validation = characterValidation;
                 }
                 else if (siteName.Length > 60)
                 {
-                    validation = validation2;
+                    validation = lengthValidation;
                 }
             }
             else if (!System.Text.RegularExpressions.Regex.IsMatch(siteName, @"^[a-zA-Z0-9_\s]+$"))
             {
-                validation = validation1;
+                validation = characterValidation;
             }
 
             return validation;
@@ -345,8 +345,8 @@ namespace IISConfigurationWindows
             string validation = string.Empty;
             // CheckHostName returns Unknown for empty input and for text that is not a DNS name,
             // IPv4 or IPv6 address. "localhost" and a machine name both pass.
-            UriHostNameType ht = Uri.CheckHostName(hostName);
-            if (ht == UriHostNameType.Unknown)
+            UriHostNameType hostNameType = Uri.CheckHostName(hostName);
+            if (hostNameType == UriHostNameType.Unknown)
             {
                 validation = "Please enter a valid domain name. Example: www.syncfusion.com";
             }
@@ -426,13 +426,13 @@ namespace IISConfigurationWindows
                 if (File.Exists("IISConfigurationWindows.log"))
                 {
                     File.AppendAllText("IISConfigurationWindows.log", "\r\n\r\nDate Time : " +
-                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString()
+                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message
                             + "\r\n\r\n" + new String('*', 65));
                 }
                 else
                 {
                     File.WriteAllText("IISConfigurationWindows.log", "Date Time : " +
-                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString()
+                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message
                             + "\r\n\r\n" + new String('*', 65));
                 }
             }
@@ -463,12 +463,12 @@ namespace IISConfigurationWindows
                     System.Net.NetworkInformation.IPGlobalProperties iPGlobalProperties = System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties();
                     System.Net.IPEndPoint[] tcpConnListeners = iPGlobalProperties.GetActiveTcpListeners();
                     System.Net.IPEndPoint[] udpConnListener = iPGlobalProperties.GetActiveUdpListeners();
-                    var tcpEndPoints = tcpConnListeners.Select(p => p.Port).ToList();
-                    var udpEndPoints = udpConnListener.Select(p => p.Port).ToList();
+                    var tcpPorts = tcpConnListeners.Select(p => p.Port).ToList();
+                    var udpPorts = udpConnListener.Select(p => p.Port).ToList();
 
                     // A port counts as taken if any local TCP or UDP listener holds it, whichever
                     // address it is bound to.
-                    if (tcpEndPoints.Contains(int.Parse(customPortNumber)) || udpEndPoints.Contains(int.Parse(customPortNumber)))
+                    if (tcpPorts.Contains(int.Parse(customPortNumber)) || udpPorts.Contains(int.Parse(customPortNumber)))
                     {
                         isPortValid = false;
                     }
@@ -479,13 +479,13 @@ namespace IISConfigurationWindows
                     if (File.Exists("IISConfigurationWindows.log"))
                     {
                         File.AppendAllText("IISConfigurationWindows.log", "\r\n\r\nDate Time : " +
-                                DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString()
+                                DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message
                                 + "\r\n\r\n" + new String('*', 65));
                     }
                     else
                     {
                         File.WriteAllText("IISConfigurationWindows.log", "Date Time : " +
-                                DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString()
+                                DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message
                                 + "\r\n\r\n" + new String('*', 65));
                     }
                 }
@@ -588,7 +588,6 @@ namespace IISConfigurationWindows
             try
             {
                 Process process = new Process();
-                process = new Process();
 
                 process.StartInfo.FileName = consoleUtilityName;
                 // The arguments are "Install <port> \"<site>\" <domain>". Only the site name is
@@ -611,13 +610,13 @@ namespace IISConfigurationWindows
                 if (File.Exists("IISConfigurationWindows.log"))
                 {
                     File.AppendAllText("IISConfigurationWindows.log", "\r\n\r\nDate Time : " +
-                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString()
+                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message
                             + "\r\n\r\n" + new String('*', 65));
                 }
                 else
                 {
                     File.WriteAllText("IISConfigurationWindows.log", "Date Time : " +
-                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString()
+                            DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message
                             + "\r\n\r\n" + new String('*', 65));
                 }
                 // The installer could not be started; the UI thread tells the user below.
@@ -655,7 +654,7 @@ namespace IISConfigurationWindows
             catch (Exception ex)
             {
                 File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " +
-            DateTime.Now.ToString() + "Error while launch help document : " + ex.Message.ToString()
+            DateTime.Now.ToString() + "Error while launch help document : " + ex.Message
             + "\r\n\r\n" + new String('*', 65));
             }
         }
