@@ -15,7 +15,7 @@ namespace IISConfigurationWindows
         System.Windows.Forms.TextBox txtDomainName;
         System.Windows.Forms.Label lblDomainNameValidation;
         System.ComponentModel.BackgroundWorker bgworker;
-        System.Windows.Forms.PictureBox BusyIndicater;
+        System.Windows.Forms.PictureBox BusyIndicator;
         System.Windows.Forms.Button btnhelp;
 
         protected override void Dispose(bool disposing)
@@ -42,9 +42,9 @@ namespace IISConfigurationWindows
             this.txtDomainName = new System.Windows.Forms.TextBox();
             this.lblDomainNameValidation = new System.Windows.Forms.Label();
             this.bgworker = new System.ComponentModel.BackgroundWorker();
-            this.BusyIndicater = new System.Windows.Forms.PictureBox();
+            this.BusyIndicator = new System.Windows.Forms.PictureBox();
             this.btnhelp = new System.Windows.Forms.Button();
-            ((System.ComponentModel.ISupportInitialize)(this.BusyIndicater)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.BusyIndicator)).BeginInit();
             this.SuspendLayout();
             // 
             // lblWebsitePort
@@ -152,16 +152,16 @@ namespace IISConfigurationWindows
             this.bgworker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.bgworker_DoWork);
             this.bgworker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(this.bgworker_RunWorkerCompleted);
             // 
-            // BusyIndicater
+            // BusyIndicator
             // 
-            this.BusyIndicater.Image = ((System.Drawing.Image)(resources.GetObject("BusyIndicater.Image")));
-            this.BusyIndicater.Location = new System.Drawing.Point(242, 189);
-            this.BusyIndicater.Margin = new System.Windows.Forms.Padding(2);
-            this.BusyIndicater.Name = "BusyIndicater";
-            this.BusyIndicater.Size = new System.Drawing.Size(31, 23);
-            this.BusyIndicater.TabIndex = 11;
-            this.BusyIndicater.TabStop = false;
-            this.BusyIndicater.Click += new System.EventHandler(this.pictureBox1_Click);
+            this.BusyIndicator.Image = ((System.Drawing.Image)(resources.GetObject("BusyIndicator.Image")));
+            this.BusyIndicator.Location = new System.Drawing.Point(242, 189);
+            this.BusyIndicator.Margin = new System.Windows.Forms.Padding(2);
+            this.BusyIndicator.Name = "BusyIndicator";
+            this.BusyIndicator.Size = new System.Drawing.Size(31, 23);
+            this.BusyIndicator.TabIndex = 11;
+            this.BusyIndicator.TabStop = false;
+            this.BusyIndicator.Click += new System.EventHandler(this.pictureBox1_Click);
             // 
             // btnhelp
             // 
@@ -181,7 +181,7 @@ namespace IISConfigurationWindows
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(455, 234);
             this.Controls.Add(this.btnhelp);
-            this.Controls.Add(this.BusyIndicater);
+            this.Controls.Add(this.BusyIndicator);
             this.Controls.Add(this.lblDomainNameValidation);
             this.Controls.Add(this.txtDomainName);
             this.Controls.Add(this.lblDomainName);
@@ -197,7 +197,7 @@ namespace IISConfigurationWindows
             this.MaximizeBox = false;
             this.Name = "ServerIIS";
             this.Text = " Syncfusion User Management Server IIS Windows";
-            ((System.ComponentModel.ISupportInitialize)(this.BusyIndicater)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.BusyIndicator)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -31,7 +31,7 @@ namespace IISConfigurationWindows
         public ServerIIS()
         {
             InitializeComponent();
-            BusyIndicater.Visible = false;
+            BusyIndicator.Visible = false;
 
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.StartPosition = FormStartPosition.CenterScreen;
@@ -217,7 +217,7 @@ namespace IISConfigurationWindows
                             // Submit is hidden while the worker runs so that a second click cannot
                             // start the installer twice.
                             btnSubmit.Visible = false;
-                            BusyIndicater.Visible = true;
+                            BusyIndicator.Visible = true;
                             bgworker.RunWorkerAsync();
                         }
                         else
@@ -628,7 +628,7 @@ namespace IISConfigurationWindows
 
         private void bgworker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            BusyIndicater.Visible = false;
+            BusyIndicator.Visible = false;
             btnSubmit.Visible = true;
             if (e.Error != null || e.Result != null)
             {
