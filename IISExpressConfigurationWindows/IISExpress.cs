@@ -39,7 +39,7 @@ namespace IISExpressConfigurationWindows
             var utilitypath = assemblyLocation.Remove(assemblyLocation.LastIndexOf('\\'));
             utilitypath = utilitypath.Remove(utilitypath.LastIndexOf('\\'));
             utilitypath = Path.Combine(utilitypath, @"Utilities\InstallInfoGenerator\InstallInfo.xml");
-            string portNo = string.Empty;
+            string returnValue = string.Empty;
             // Returns an empty string when the file is missing or cannot be read, and callers
             // treat empty as "not configured".
             if (File.Exists(utilitypath))
@@ -55,23 +55,23 @@ namespace IISExpressConfigurationWindows
                     {
                         // Line breaks inside the element are removed so that a value written
                         // across several lines reads as one.
-                        portNo = cNode[configuration].InnerText.Replace("\r\n", "").Trim();
+                        returnValue = cNode[configuration].InnerText.Replace("\r\n", "").Trim();
                     }
                 }
                 catch (Exception ex)
                 {
                     if (File.Exists(@"IISExpressConfigurationWindows.log"))
                     {
-                        File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                        File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                     }
                     else
                     {
-                        File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                        File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                     }
                 }
             }
 
-            return portNo;
+            return returnValue;
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace IISExpressConfigurationWindows
             var utilitypath = assemblyLocation.Remove(assemblyLocation.LastIndexOf('\\'));
             utilitypath = utilitypath.Remove(utilitypath.LastIndexOf('\\'));
             utilitypath = Path.Combine(utilitypath, @"Utilities\InstallInfoGenerator\InstallInfo.xml");
-            string portNo = string.Empty;
+            string returnValue = string.Empty;
             if (File.Exists(utilitypath))
             {
                 try
@@ -97,23 +97,23 @@ namespace IISExpressConfigurationWindows
                     // platform name becomes part of the XPath expression.
                     foreach (XmlNode cNode in xDoc.SelectNodes("//" + platform + "[@Version]"))
                     {
-                        portNo = cNode.Attributes["Version"].Value;
+                        returnValue = cNode.Attributes["Version"].Value;
                     }
                 }
                 catch (Exception ex)
                 {
                     if (File.Exists(@"IISExpressConfigurationWindows.log"))
                     {
-                        File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                        File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                     }
                     else
                     {
-                        File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                        File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                     }
                 }
             }
 
-            return portNo;
+            return returnValue;
         }
     }
 }

@@ -158,11 +158,11 @@ namespace IISExpressConfigurationWindows
                 // that.
                 if (File.Exists(@"IISExpressConfigurationWindows.log"))
                 {
-                    File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
                 else
                 {
-                    File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
             }
 
@@ -172,8 +172,8 @@ namespace IISExpressConfigurationWindows
             if (string.IsNullOrEmpty(this.txtWebsitePort.Text))
             {
                 var random = new Random();
-                int hostedPort = random.Next(49152, 65535);
-                this.txtWebsitePort.Text = hostedPort.ToString();
+                int port = random.Next(49152, 65535);
+                this.txtWebsitePort.Text = port.ToString();
             }
             else
             {
@@ -236,11 +236,11 @@ namespace IISExpressConfigurationWindows
                 {
                     if (File.Exists(@"IISExpressConfigurationWindows.log"))
                     {
-                        File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                        File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                     }
                     else
                     {
-                        File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                        File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                     }
 
                     // The installer could not be started: the user is told so and may submit again.
@@ -267,15 +267,15 @@ namespace IISExpressConfigurationWindows
         /// <returns>Return the validation message.</returns>
         private static string HostNameValidation(string hostName)
         {
-            string tempMsg = string.Empty;
+            string validation = string.Empty;
             // Uri.CheckHostName returns Unknown for anything that is not a DNS name, IPv4 or IPv6
             // address, so IP addresses are accepted as domains.
             if (Uri.CheckHostName(hostName) == UriHostNameType.Unknown)
             {
-                tempMsg = "Please enter a valid domain name. Example: www.yourdomain.example";
+                validation = "Please enter a valid domain name. Example: www.yourdomain.example";
             }
 
-            return tempMsg;
+            return validation;
         }
 
         /// <summary>
@@ -291,13 +291,13 @@ namespace IISExpressConfigurationWindows
             portnumberValidationMessage = string.Empty;
 
             //// Check whether the port number is a valid number.
-            bool IsValidPortNumber = true;
+            bool isPortValid = true;
             // Only digits are accepted, and the value must be from 1 to 65534; 0 and 65535 are
             // both rejected. The regex runs first, so double.Parse never sees a non-numeric
             // string.
             if (string.IsNullOrEmpty(customPortNumber) || (!(Regex.IsMatch(customPortNumber, "^[0-9]+$") && (double.Parse(customPortNumber) < 65535 && double.Parse(customPortNumber) > 0))))
             {
-                IsValidPortNumber = false;
+                isPortValid = false;
             }
             else
             {
@@ -320,26 +320,26 @@ namespace IISExpressConfigurationWindows
                     List<int> tcpPorts = ipEndPointTcp.Select(p => p.Port).ToList();
                     List<int> udpPorts = ipEndPointUdp.Select(p => p.Port).ToList();
 
-                    //// Assign false to IsValidPortNumber so that port is avilable only if it is not in use by others.
+                    //// Assign false to isPortValid so that port is avilable only if it is not in use by others.
                     if (tcpPorts.Contains(int.Parse(customPortNumber)) || udpPorts.Contains(int.Parse(customPortNumber)))
                     {
-                        IsValidPortNumber = false;
+                        isPortValid = false;
                     }
                 }
                 catch (Exception ex)
                 {
                     if (File.Exists(@"IISExpressConfigurationWindows.log"))
                     {
-                        File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                        File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                     }
                     else
                     {
-                        File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                        File.WriteAllText("IISExpressConfigurationWindows.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                     }
                 }
             }
 
-            if (!IsValidPortNumber)
+            if (!isPortValid)
             {
                 this.lblPortValidation.Visible = true;
                 // The checks below repeat the tests in the same order as the first check, to pick
@@ -363,7 +363,7 @@ namespace IISExpressConfigurationWindows
                 }
             }
 
-            return IsValidPortNumber;
+            return isPortValid;
         }
 
         /// <summary>
@@ -418,7 +418,7 @@ namespace IISExpressConfigurationWindows
             catch (Exception ex)
             {
                 // This always appends, and AppendAllText creates the file if it is missing.
-                File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + " Error while launch help document : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                File.AppendAllText("IISExpressConfigurationWindows.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + " Error while launch help document : " + ex.Message + "\r\n\r\n" + new string('*', 65));
             }
         }
     }
