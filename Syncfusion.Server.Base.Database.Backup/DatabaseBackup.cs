@@ -115,7 +115,7 @@ namespace Syncfusion.Server.Base.Database.Backup
                             // This text only has to match the address opened in
                             // LinkLabel1_LinkClicked; the click handler does not read it back.
                             this.Link_label.Text = "https://docs.oracle.com/cd/B25329_01/doc/admin.102/b25107/backrest.htm";
-                            this.NoteLabel.Text = "Note: This utility only supports database backup for SQL CE and MS SQL. To backup Oracle database, follow the procedure given in " + this.Link_label.Text + string.Empty;
+                            this.NoteLabel.Text = "Note: This utility only supports database backup for SQL CE and MS SQL. To backup Oracle database, follow the procedure given in " + this.Link_label.Text;
                             this.ResizeForm(true);
                             break;
                         case DatabaseType.MySQL:
@@ -124,7 +124,7 @@ namespace Syncfusion.Server.Base.Database.Backup
                             this.Button1.Text = "Backup Resources";
                             this.Title.Text = this.Button1.Text + " - Utility";
                             this.Link_label.Text = "https://dev.mysql.com/doc/refman/5.7/en/using-mysqldump.html";
-                            this.NoteLabel.Text = "Note: This utility only supports database backup for SQL CE and MS SQL. To backup MySQL database, follow the procedure given in " + this.Link_label.Text + string.Empty;
+                            this.NoteLabel.Text = "Note: This utility only supports database backup for SQL CE and MS SQL. To backup MySQL database, follow the procedure given in " + this.Link_label.Text;
                             this.ResizeForm(true);
                             break;
                         case DatabaseType.PostgreSQL:
@@ -133,7 +133,7 @@ namespace Syncfusion.Server.Base.Database.Backup
                             this.Button1.Text = "Backup Resources";
                             this.Title.Text = this.Button1.Text + " - Utility";
                             this.Link_label.Text = "https://www.postgresql.org/docs/8.1/static/backup.html";
-                            this.NoteLabel.Text = "Note: This utility only supports database backup for SQL CE and MS SQL. To backup PostgreSQL database, follow the procedure given in " + this.Link_label.Text + string.Empty;
+                            this.NoteLabel.Text = "Note: This utility only supports database backup for SQL CE and MS SQL. To backup PostgreSQL database, follow the procedure given in " + this.Link_label.Text;
                             this.ResizeForm(true);
                             break;
                         // Unknown database types leave every label blank and skip ResizeForm, so
@@ -181,13 +181,13 @@ namespace Syncfusion.Server.Base.Database.Backup
                 // This is a bare file name with no folder, for example "Report Server
                 // Backup_20240102030405678.bak", so SQL Server resolves it relative to its own
                 // default backup directory on the database host.
-                string backupFilepath = string.Empty + applicationName + " Backup_" + fileName + ".bak";
+                string backupFilepath = applicationName + " Backup_" + fileName + ".bak";
                 try
                 {
                     // GetDirectories serves only as an existence and access check: it throws when
                     // the folder is missing or unreadable, and its result is never used.
-                    DirectoryInfo syncFolder = new DirectoryInfo(path);
-                    DirectoryInfo[] syncSubFolders = syncFolder.GetDirectories();
+                    DirectoryInfo dataFolder = new DirectoryInfo(path);
+                    dataFolder.GetDirectories();
 
                     // The Backup folder is a sibling of the data folder. A data folder of
                     // C:\Data\App\ yields C:\Data\Backup.
@@ -212,8 +212,7 @@ namespace Syncfusion.Server.Base.Database.Backup
                             // even when the database backup fails. The false argument keeps the
                             // source folder's own name out of the entry paths.
                             ZipFile.CreateFromDirectory(path, pathForZip, CompressionLevel.Fastest, false);
-                            DatabaseType type = systemSetting.SqlConfiguration.ServerType;
-                            switch (type)
+                            switch (systemSetting.SqlConfiguration.ServerType)
                             {
                                 // No separate SQL CE step runs; the success message relies on the
                                 // database file living inside the zipped data folder.
@@ -224,7 +223,6 @@ namespace Syncfusion.Server.Base.Database.Backup
                                     break;
                                 case DatabaseType.MSSQLServer:
                                     LogExtension.LogInfo("Creating backup of MSSQL database", MethodBase.GetCurrentMethod(), "");
-                                    string installationFolder = systemSetting.InstallationFolder;
                                     string constring = string.Empty;
                                     TokenCryptography encryptorDecryptor = new TokenCryptography();
                                     // Plain concatenation, so path must end in a separator for
