@@ -24,7 +24,7 @@ namespace Syncfusion.Server.Base.Dashboards.SchedulerService.Installer
             SystemSettingsSerializer systemSerializer = new SystemSettingsSerializer();
             string configPath = settings.GetConfigFilePath(true, false) + ServerSetup.Configuration;
             SystemSettings systemSettings = systemSerializer.Deserialize(configPath, false);
-            SystemSettings Defaultsystems;
+            SystemSettings defaultSystemSettings;
             // If the primary config gives no installation folder, the default config file is read
             // instead.
             if (systemSettings != null && !string.IsNullOrWhiteSpace(systemSettings.InstallationFolder))
@@ -35,8 +35,8 @@ namespace Syncfusion.Server.Base.Dashboards.SchedulerService.Installer
             }
             else
             {
-                Defaultsystems = systemSerializer.Deserialize(settings.GetConfigFilePath(false, true) + ServerSetup.Configuration, false);
-                GlobalContext.Properties["InstallationFolder"] = Defaultsystems.InstallationFolder;
+                defaultSystemSettings = systemSerializer.Deserialize(settings.GetConfigFilePath(false, true) + ServerSetup.Configuration, false);
+                GlobalContext.Properties["InstallationFolder"] = defaultSystemSettings.InstallationFolder;
             }
             GlobalContext.Properties["AppDataPath"] = new GlobalAppSettings().GetAppDataFolderPath();
             // The schema path is built from the tool's own base directory and the
