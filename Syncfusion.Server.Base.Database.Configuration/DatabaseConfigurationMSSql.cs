@@ -73,8 +73,8 @@ namespace Syncfusion.Server.Base.Database.Configuration
             this.title.Text = this.systemSetting.InstallationFolder + " " + applicationName;
             this.content.Text = "This utility allows the user to change the credentials used to connect to the " + applicationName + " database in the " + this.systemSetting.InstallationFolder + " " + applicationName;
             this.backgroundWorker.WorkerReportsProgress = true;
-            AuthenticationType authenticationTypee = this.systemSetting.SqlConfiguration.AuthenticationType;
-            DatabaseType serverTypee = systemSettings.SqlConfiguration.ServerType;
+            AuthenticationType storedAuthenticationType = this.systemSetting.SqlConfiguration.AuthenticationType;
+            DatabaseType storedServerType = systemSettings.SqlConfiguration.ServerType;
             if (string.IsNullOrWhiteSpace(connectionString))
             {
                 throw new ArgumentNullException("connectionString", "ConnectionString is null");
@@ -101,11 +101,11 @@ namespace Syncfusion.Server.Base.Database.Configuration
             object username = constructConnectionString["User ID"];
             // The server and database fields are filled in only for DatabaseType.MSSQLServer. For any
             // other type the form opens with them blank.
-            if (serverTypee == DatabaseType.MSSQLServer)
+            if (storedServerType == DatabaseType.MSSQLServer)
             {
-                string server1 = "MSSQL";
-                this.serverLabel.Text = "Connect to " + server1 + " Database";
-                if (authenticationTypee == AuthenticationType.Windows)
+                string type = "MSSQL";
+                this.serverLabel.Text = "Connect to " + type + " Database";
+                if (storedAuthenticationType == AuthenticationType.Windows)
                 {
                     this.servername.Text = server.ToString();
                     // The combo box is Sorted, so "SQL Server Authentication" is index 0 and
