@@ -114,27 +114,27 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 string type = "MySQL";
                 this.serverLabel.Text = "Connect to " + type + " Database";
                 this.dSNName.Items.Add("Select MySQL ODBC DSN");
-                // indexold stays 1 until the stored DSN is found. After that no later entry
+                // matchState stays 1 until the stored DSN is found. After that no later entry
                 // changes the selection, so the first case-insensitive match wins.
-                int indexold = 1;
+                int matchState = 1;
 
                 for (int i = 0; i < list.Count; i++)
                 {
                     this.dSNName.Items.Add(list[i]);
 
-                    if (indexold == 1)
+                    if (matchState == 1)
                     {
 
-                        string setDSN = list[i].ToString().ToLower();
-                        string dSNValue = value.ToString().ToLower();
+                        string listedDsn = list[i].ToLower();
+                        string storedDsn = value.ToString().ToLower();
 
-                        if (dSNValue.Equals(setDSN))
+                        if (storedDsn.Equals(listedDsn))
                         {
                             // The index is offset by one because the placeholder occupies slot 0.
                             // For example, with the list [a, b] and a stored DSN of "B", index 2
                             // is selected.
                             this.dSNName.SelectedIndex = i + 1;
-                            indexold++;
+                            matchState++;
                         }
                         else
                         {
@@ -170,16 +170,16 @@ namespace Syncfusion.Server.Base.Database.Configuration
         /// based upon the exception information
         /// </summary>
         /// <param name="serverType">Type of the database server</param>
-        /// <param name="connectiontest">user provided connection string</param>
+        /// <param name="connectionTest">user provided connection string</param>
         /// <returns>Returns validity of connection</returns>
-        public static string IsValidConnection(DatabaseType serverType, string connectiontest)
+        public static string IsValidConnection(DatabaseType serverType, string connectionTest)
         {
-            if (string.IsNullOrWhiteSpace(connectiontest))
+            if (string.IsNullOrWhiteSpace(connectionTest))
             {
                 throw new ArgumentNullException("ConnectionString is null");
             }
             // Contains is case-sensitive, so a string that names the key only as "dsn" is refused.
-            if (!connectiontest.Contains("DSN"))
+            if (!connectionTest.Contains("DSN"))
             {
                 throw new ArgumentNullException("InvalidConnectionString");
             }
@@ -189,23 +189,22 @@ namespace Syncfusion.Server.Base.Database.Configuration
 
                 case DatabaseType.MySQL:
 
-                    using (OdbcConnection con = new OdbcConnection(connectiontest))
+                    using (OdbcConnection connection = new OdbcConnection(connectionTest))
                     {
                         try
                         {
-                            con.Open();
+                            connection.Open();
                             LogExtension.LogInfo("MySQL server connected successfully", MethodBase.GetCurrentMethod(), string.Empty);
-                            string serverName = OdbcHelper.GetDsnProperties(con, OdbcHelper.SQL_INFO.SQL_DBMS_NAME);
+                            string dbmsName = OdbcHelper.GetDsnProperties(connection, OdbcHelper.SQL_INFO.SQL_DBMS_NAME);
                             // A DSN that opens but whose driver reports a DBMS other than MySQL (or
                             // MariaDB, its drop-in server) is rejected. The name is lowercased.
-                            if (serverName.ToLower() == "mysql" || serverName.ToLower() == "mariadb")
+                            if (dbmsName.ToLower() == "mysql" || dbmsName.ToLower() == "mariadb")
                             {
                                 return string.Empty;
                             }
                             else
                             {
-                                string errorMessage = "This is not a valid MySQL DataBase DSN. Please select a valid DSN.";
-                                return errorMessage;
+                                return "This is not a valid MySQL DataBase DSN. Please select a valid DSN.";
 
                             }
                         }
@@ -256,7 +255,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             int progressPercentage = 0;
             string validTestConnection = string.Empty;
 
-            string dSN = argument.DSN;
+            string dsn = argument.DSN;
             string userName = argument.UserName;
             string password = argument.Password;
 
@@ -283,8 +282,8 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     case DatabaseType.MySQL:
                         // The stored string holds only DSN, Uid and password, with spaces around
                         // '=', and never a database key. Only this copy is encrypted and saved.
-                        connectionString = "DSN=" + dSN + ";";
-                        connectionstringtotest = "DSN=" + dSN + ";";
+                        connectionString = "DSN=" + dsn + ";";
+                        connectionstringtotest = "DSN=" + dsn + ";";
                         // With a blank username both strings stay "DSN=name;", so the test relies
                         // on whatever login the DSN itself carries.
                         if (!string.IsNullOrWhiteSpace(userName))
@@ -292,9 +291,9 @@ namespace Syncfusion.Server.Base.Database.Configuration
                             // Backticks are stripped and the name lowercased before it is used as
                             // the database key of the test string only. For example, "`Docs`"
                             // becomes "docs". The user name and password are quoted by ODBC rules.
-                            string reschema = databaseName.Replace("`", string.Empty).ToLower();
+                            string schemaName = databaseName.Replace("`", string.Empty).ToLower();
                             connectionString += "Uid = " + OdbcValue(userName) + ";password = " + OdbcValue(password) + ";";
-                            connectionstringtotest += "Uid=" + OdbcValue(userName) + ";password=" + OdbcValue(password) + ";database=" + reschema + ";";
+                            connectionstringtotest += "Uid=" + OdbcValue(userName) + ";password=" + OdbcValue(password) + ";database=" + schemaName + ";";
                         }
                         break;
 
