@@ -66,12 +66,12 @@ namespace Syncfusion.Server.Base.Database.Configuration
         /// ConnectionString editor form for ORACLE database
         /// </summary>
         /// <param name="connectionString">connectionstring from the config file</param>
-        /// <param name="connectionstringMaster"></param>
-        /// <param name="connectionstringClient"></param>
+        /// <param name="connectionStringMaster"></param>
+        /// <param name="connectionStringClient"></param>
         /// <param name="systemSettings">database values in the config file</param>
         /// <param name="rootPath">path of the config file</param>
         /// <exception cref="ArgumentNullException"></exception>
-        public DatabaseConfigurationOracle(string connectionString, string connectionstringMaster, string connectionstringClient, SystemSettings systemSettings, string rootPath)
+        public DatabaseConfigurationOracle(string connectionString, string connectionStringMaster, string connectionStringClient, SystemSettings systemSettings, string rootPath)
         {
             if (systemSettings == null)
             {
@@ -94,7 +94,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             content.Text = "This utility allows the user to change the credentials used to connect to the " + appname + " database in the " + systemSetting.InstallationFolder + " " + appname;
             
             backgroundWorker.WorkerReportsProgress = true;
-            DatabaseType server = systemSettings.SqlConfiguration.ServerType;
+            DatabaseType serverType = systemSettings.SqlConfiguration.ServerType;
             // The DSN list is read once, when the form is built; DSNs added later appear only
             // after a restart.
             List<string> DSNList = OdbcHelper.GetDsnOfSystem();
@@ -111,12 +111,12 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     throw new ArgumentNullException("InvalidConnectionString,Key value not found");
                 }
 
-                OdbcConnectionStringBuilder connect = new OdbcConnectionStringBuilder(connectionstringMaster);
-                OdbcConnectionStringBuilder connectClient = new OdbcConnectionStringBuilder(connectionstringClient);
+                OdbcConnectionStringBuilder connect = new OdbcConnectionStringBuilder(connectionStringMaster);
+                OdbcConnectionStringBuilder connectClient = new OdbcConnectionStringBuilder(connectionStringClient);
                 object adminPassword = string.Empty;
                 object adminUserName = string.Empty;
-                object username1 = string.Empty;
-                object password1 = string.Empty;
+                object storedClientUserName = string.Empty;
+                object storedClientPassword = string.Empty;
                 // The indexer throws if the master string has no DSN key; UID and PWD, by
                 // contrast, fall back to empty.
                 object DSN = connect["DSN"];
@@ -125,30 +125,30 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 if (connect.ContainsKey("PWD"))
                     adminPassword = connect["PWD"];
                 if (connectClient.ContainsKey("UID"))
-                    username1 = connectClient["UID"];
+                    storedClientUserName = connectClient["UID"];
                 if (connectClient.ContainsKey("PWD"))
-                    password1 = connectClient["PWD"];
-                if (server == DatabaseType.Oracle)
+                    storedClientPassword = connectClient["PWD"];
+                if (serverType == DatabaseType.Oracle)
                 {
-                    string ServerName = "Oracle";
-                    serverLabel.Text = "Connect to " + ServerName + " Database";
+                    string type = "Oracle";
+                    serverLabel.Text = "Connect to " + type + " Database";
                     // The placeholder sits at index 0, so each DSN's combo index is its list index
                     // plus one.
                     dSNName.Items.Add("Select Oracle ODBC DSN");
-                    int j = 1;
+                    int matchState = 1;
                     for (int i = 0; i < DSNList.Count; i++)
                     {
                         dSNName.Items.Add(DSNList[i]);
-                        // j turns into a "found" flag after the first match (case-insensitive), so
+                        // matchState turns into a "found" flag after the first match (case-insensitive), so
                         // later entries cannot reset the selection to the placeholder.
-                        if (j == 1)
+                        if (matchState == 1)
                         {
-                            string DSNList_list = DSNList[i].ToString().ToLower(); ;
-                            string DSN_Datasources = DSN.ToString().ToLower();
-                            if (DSN_Datasources.Equals(DSNList_list))
+                            string listedDsn = DSNList[i].ToLower();
+                            string storedDsn = DSN.ToString().ToLower();
+                            if (storedDsn.Equals(listedDsn))
                             {
                                 dSNName.SelectedIndex = i + 1;
-                                j++;
+                                matchState++;
                             }
                             else
                             {
@@ -159,7 +159,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     // The saved passwords are never put back in the form; the user has to type
                     // them again before saving.
                     username.Text = adminUserName.ToString();
-                    clientUserName.Text = username1.ToString();
+                    clientUserName.Text = storedClientUserName.ToString();
 
                 }
             
@@ -189,9 +189,8 @@ namespace Syncfusion.Server.Base.Database.Configuration
             if (connectionStringMaster.Contains("DSN") == false || connectionStringClient.Contains("DSN") == false)
                 throw new ArgumentNullException("InvalidConnectionString");
 
-            bool one_table;
-            string query = "SELECT * FROM dba_tables";
-            string query2 = "SELECT * FROM user_tables";
+            string masterQuery = "SELECT * FROM dba_tables";
+            string clientQuery = "SELECT * FROM user_tables";
             switch (serverType)
             {
                 case DatabaseType.MSSQLServer:
@@ -199,42 +198,41 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     break;
                 case DatabaseType.Oracle:
                     {
-                        using (OdbcConnection conn = new OdbcConnection(connectionStringMaster))
+                        using (OdbcConnection masterConnection = new OdbcConnection(connectionStringMaster))
                         {
-                            // conn is disposed by the using block, conn2 and the adapters in the
+                            // masterConnection is disposed by the using block, clientConnection and the adapters in the
                             // finally below; closing the connections closes both readers.
-                            OdbcConnection conn2 = new OdbcConnection(connectionStringClient);
-                            OdbcDataAdapter data = new OdbcDataAdapter(query, conn);
-                            OdbcDataAdapter data2 = new OdbcDataAdapter(query2, conn2);
+                            OdbcConnection clientConnection = new OdbcConnection(connectionStringClient);
+                            OdbcDataAdapter masterAdapter = new OdbcDataAdapter(masterQuery, masterConnection);
+                            OdbcDataAdapter clientAdapter = new OdbcDataAdapter(clientQuery, clientConnection);
 
                             try
                             {
                                 // Both queries must run: dba_tables proves the admin account can
                                 // read the DBA views, and user_tables proves the client login
                                 // works.
-                                conn.Open();
-                                conn2.Open();
-                                OdbcCommand cmd = conn.CreateCommand();
-                                cmd.CommandText = query;
-                                cmd.Connection = conn;
-                                OdbcDataReader reader = cmd.ExecuteReader();
-                                OdbcCommand cmd2 = conn2.CreateCommand();
-                                cmd2.CommandText = query2;
-                                cmd2.Connection = conn2;
-                                OdbcDataReader reader2 = cmd2.ExecuteReader();
+                                masterConnection.Open();
+                                clientConnection.Open();
+                                OdbcCommand masterCommand = masterConnection.CreateCommand();
+                                masterCommand.CommandText = masterQuery;
+                                masterCommand.Connection = masterConnection;
+                                OdbcDataReader masterReader = masterCommand.ExecuteReader();
+                                OdbcCommand clientCommand = clientConnection.CreateCommand();
+                                clientCommand.CommandText = clientQuery;
+                                clientCommand.Connection = clientConnection;
+                                OdbcDataReader clientReader = clientCommand.ExecuteReader();
                                 LogExtension.LogInfo("ORACLE server connected successfully", MethodBase.GetCurrentMethod(), "");
                                 // The DBMS name comes from the driver behind the admin DSN, so a
                                 // working DSN that points at another database type is still
                                 // rejected.
-                                string str = OdbcHelper.GetDsnProperties(conn, OdbcHelper.SQL_INFO.SQL_DBMS_NAME);
-                                if (str.ToLower() == "oracle")
+                                string dbmsName = OdbcHelper.GetDsnProperties(masterConnection, OdbcHelper.SQL_INFO.SQL_DBMS_NAME);
+                                if (dbmsName.ToLower() == "oracle")
                                 {
                                     return string.Empty;
                                 }
                                 else
                                 {
-                                    string path3 = "This is not a valid Oracle DataBase DSN. Please select a valid DSN.";
-                                    return path3;
+                                    return "This is not a valid Oracle DataBase DSN. Please select a valid DSN.";
                                 }
                             }
                             catch (Exception connectionfail)
@@ -250,9 +248,9 @@ namespace Syncfusion.Server.Base.Database.Configuration
                             }
                             finally
                             {
-                                conn2.Dispose();
-                                data.Dispose();
-                                data2.Dispose();
+                                clientConnection.Dispose();
+                                masterAdapter.Dispose();
+                                clientAdapter.Dispose();
                             }
                         }
                     }
@@ -277,44 +275,44 @@ namespace Syncfusion.Server.Base.Database.Configuration
         {
             BackgroundWorker backgroundWorker = sender as BackgroundWorker;
             OracleDatabaseConfiguration arguments = e.Argument as OracleDatabaseConfiguration;
-            string constringmaster = string.Empty;
-            string constringclient = string.Empty;
-            string constring = string.Empty;
+            string connectionStringMaster = string.Empty;
+            string connectionStringClient = string.Empty;
+            string connectionString = string.Empty;
             // This local copy refers to the same object as the field, so the changes made below
             // also change the form's settings.
             SystemSettings systemSetting = this.systemSetting;
             int progressRate = 0;
             string DatabaseValidate = string.Empty;
             string DSN = arguments.DSN;
-            string Username = arguments.AdminUserName;
-            string Password = arguments.AdminPassword;
+            string adminUserName = arguments.AdminUserName;
+            string adminPassword = arguments.AdminPassword;
             string clientUsername = arguments.ClientUserName;
             string clientPassword = arguments.ClientPassword;
-            DatabaseType server = systemSetting.SqlConfiguration.ServerType;
+            DatabaseType serverType = systemSetting.SqlConfiguration.ServerType;
             LogExtension.LogInfo("Testing connection info of provided SQL server", MethodBase.GetCurrentMethod(), "");
             // The client user name is not checked here, because its text box is disabled and shows
             // the stored value.
-            if (!string.IsNullOrEmpty(Username) && !string.IsNullOrEmpty(Password) && !string.IsNullOrEmpty(clientPassword))
+            if (!string.IsNullOrEmpty(adminUserName) && !string.IsNullOrEmpty(adminPassword) && !string.IsNullOrEmpty(clientPassword))
             {
                
-                    if (server == DatabaseType.Oracle)
+                    if (serverType == DatabaseType.Oracle)
                     {
 
                         // Both passwords are wrapped in quotes, and those in ODBC braces with each
                         // '}' doubled, so that characters such as ';' inside a password do not
                         // split the ODBC string. Example: DSN=X;UID=a;PWD={"p;1"};
-                        constringmaster = "DSN=" + DSN + ";UID=" + Username + ";PWD={\"" + Password.Replace("}", "}}") + "\"};";
-                        constring = "master:" + constringmaster;
-                        constringclient = "DSN=" + DSN + ";UID=" + clientUsername + ";PWD={\"" + clientPassword.Replace("}", "}}") + "\"};";
+                        connectionStringMaster = "DSN=" + DSN + ";UID=" + adminUserName + ";PWD={\"" + adminPassword.Replace("}", "}}") + "\"};";
+                        connectionString = "master:" + connectionStringMaster;
+                        connectionStringClient = "DSN=" + DSN + ";UID=" + clientUsername + ";PWD={\"" + clientPassword.Replace("}", "}}") + "\"};";
                         // The result is "master:DSN=...current:DSN=...", the same layout that Main
                         // splits on the "master:" and "current:" markers.
-                        constring = constring + "current:" + constringclient;
+                        connectionString = connectionString + "current:" + connectionStringClient;
 
 
                     }
               
 
-                DatabaseValidate = DatabaseConfigurationOracle.IsValidConnection(constringmaster, server, constringclient);
+                DatabaseValidate = DatabaseConfigurationOracle.IsValidConnection(connectionStringMaster, serverType, connectionStringClient);
                 if (!string.IsNullOrEmpty(DatabaseValidate))
                 {
                     // Reporting progress hides the marquee on the UI thread; the message box below
@@ -329,7 +327,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 {
                     // The settings file is overwritten only after IsValidConnection returns an
                     // empty string, so credentials that fail are never stored.
-                    systemSetting.SqlConfiguration.ConnectionString = TokenCryptography.DoEncryption(constring, EncryptionKeyLength.Bit128);
+                    systemSetting.SqlConfiguration.ConnectionString = TokenCryptography.DoEncryption(connectionString, EncryptionKeyLength.Bit128);
                     systemSetting.SqlConfiguration.ServerType = this.systemSetting.SqlConfiguration.ServerType;
                     systemSetting.SqlConfiguration.AuthenticationType = this.systemSetting.SqlConfiguration.AuthenticationType;
                     _systemSettingsSerializer.Serialize(systemSetting, RootPath + ServerSetup.Configuration);
@@ -389,7 +387,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
             progressBar.Hide();
         }
 
-        #region keyoard focus implementation
+        #region keyboard focus implementation
         /// <summary>
         /// Sets the keyboard focus
         /// </summary>
