@@ -62,8 +62,8 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 " database in the " + systemSetting.InstallationFolder + " " + APPName;
             // InitializeComponent already sets this, so progress reporting is enabled either way.
             backgroundWorker1.WorkerReportsProgress = true;
-            AuthenticationType authenticationLevel = systemSetting.SqlConfiguration.AuthenticationType;
-            DatabaseType dataBase = systemSettings.SqlConfiguration.ServerType;
+            AuthenticationType storedAuthenticationType = systemSetting.SqlConfiguration.AuthenticationType;
+            DatabaseType storedServerType = systemSettings.SqlConfiguration.ServerType;
             // The connection string is checked after InitializeComponent, so an invalid value
             // throws only after the controls have been built.
             if (string.IsNullOrWhiteSpace(connectionString))
@@ -76,22 +76,22 @@ namespace Syncfusion.Server.Base.Database.Configuration
             {
                 throw new ArgumentNullException("InvalidConnectionString,Key value not found");
             }
-            NpgsqlConnectionStringBuilder sqlConnection = new NpgsqlConnectionStringBuilder(connectionString);
-            if (sqlConnection["Server"] == (object)string.Empty || sqlConnection["Database"] == (object)string.Empty)
+            NpgsqlConnectionStringBuilder builder = new NpgsqlConnectionStringBuilder(connectionString);
+            if (builder["Server"] == (object)string.Empty || builder["Database"] == (object)string.Empty)
             {
                 throw new ArgumentNullException("InvalidConnectionString");
             }
-            object serverName = sqlConnection["Server"];
-            object userName = sqlConnection["User Id"];
-            object portname = sqlConnection["Port"];
-            object databaseNameValue = sqlConnection["Database"];
+            object serverName = builder["Server"];
+            object userName = builder["User Id"];
+            object portname = builder["Port"];
+            object databaseNameValue = builder["Database"];
             // Fields are filled in only for the PostgreSQL server type. For any other type, the
             // form opens with empty fields.
-            if (dataBase == DatabaseType.PostgreSQL)
+            if (storedServerType == DatabaseType.PostgreSQL)
             {
                 string ServerLabelText = "PostgreSQL";
                 serverLabel.Text = "Connect to " + ServerLabelText + " Database";
-                if (authenticationLevel == AuthenticationType.Windows)
+                if (storedAuthenticationType == AuthenticationType.Windows)
                 {
                     servername.Text = serverName.ToString();
                     // Setting SelectedIndex raises AuthenticationType_SelectedIndexChanged, which
@@ -150,8 +150,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 {
                     sqlConnection = new NpgsqlConnection(connectionTest);
                     sqlConnection.Open();
-                    string entityFailedPublicMessage = "PostgreSQL server connected successfully";
-                    LogExtension.LogInfo(entityFailedPublicMessage, MethodInfo.GetCurrentMethod(), "");
+                    LogExtension.LogInfo("PostgreSQL server connected successfully", MethodInfo.GetCurrentMethod(), "");
                     return string.Empty;
                 }
                 catch (Exception exception)
@@ -201,19 +200,19 @@ namespace Syncfusion.Server.Base.Database.Configuration
         private void BackgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
             BackgroundWorker bw = sender as BackgroundWorker;
-            DatabaseConfiguration configService = e.Argument as DatabaseConfiguration;
+            DatabaseConfiguration configuration = e.Argument as DatabaseConfiguration;
             String connectionString = string.Empty;
             SystemSettings settingsInformation = systemSetting;
-            int Value = 0;
+            int progressPercentage = 0;
             String testResult = string.Empty;
             String testResultInfo = string.Empty;
-            var sqlLogin = configService.AuthenticationType;
+            var authenticationMode = configuration.AuthenticationType;
             // Password sign-in with an empty user name is rejected before any connection attempt,
             // and nothing is saved.
-            if (sqlLogin == AuthenticationType.SqlServer && string.IsNullOrEmpty(configService.UserName))
+            if (authenticationMode == AuthenticationType.SqlServer && string.IsNullOrEmpty(configuration.UserName))
             {
-                string serverName = configService.ServerName;
-                bw.ReportProgress(Value);
+                string serverName = configuration.ServerName;
+                bw.ReportProgress(progressPercentage);
                 LogExtension.LogInfo("Background Worker - Report Progress called", MethodInfo.GetCurrentMethod(), "");
                 bw.CancelAsync();
                 LogExtension.LogInfo("Background Worker - Cancel Async called", MethodInfo.GetCurrentMethod(), "");
@@ -224,11 +223,11 @@ namespace Syncfusion.Server.Base.Database.Configuration
             else
             {
                 DatabaseType serverType = settingsInformation.SqlConfiguration.ServerType;
-                if (sqlLogin == AuthenticationType.Windows)
+                if (authenticationMode == AuthenticationType.Windows)
                 {
-                    string serverName = configService.ServerName;
-                    string databaseNameText = configService.DatabaseName;
-                    string portText = configService.Port;
+                    string serverName = configuration.ServerName;
+                    string databaseNameText = configuration.DatabaseName;
+                    string portText = configuration.Port;
                     // Windows sign-in leaves out the user and password and sends Integrated
                     // Security=true instead.
                     connectionString = "Server=" + serverName +
@@ -243,23 +242,23 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     }
                     else
                     {
-                        bw.ReportProgress(Value);
+                        bw.ReportProgress(progressPercentage);
                         LogExtension.LogInfo("Background Worker - Report Progress called", MethodInfo.GetCurrentMethod(), "");
                         bw.CancelAsync();
                         LogExtension.LogInfo("Background Worker - Cancel Async called", MethodInfo.GetCurrentMethod(), "");
                         MessageBox.Show(testResultInfo, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
                     }
-                    settingsInformation.SqlConfiguration.AuthenticationType = sqlLogin;
+                    settingsInformation.SqlConfiguration.AuthenticationType = authenticationMode;
                     settingsInformation.SqlConfiguration.IsWindowsAuthentication = true;
                 }
                 else
                 {
-                    string userName = configService.UserName;
-                    string password = configService.Password;
-                    string serverName = configService.ServerName;
-                    string databaseNameText = configService.DatabaseName;
-                    string portText = configService.Port;
+                    string userName = configuration.UserName;
+                    string password = configuration.Password;
+                    string serverName = configuration.ServerName;
+                    string databaseNameText = configuration.DatabaseName;
+                    string portText = configuration.Port;
                     // The password is wrapped in single quotes, each apostrophe in it doubled, so
                     // that characters such as ';' or an apostrophe inside it stay within the
                     // Password value.
@@ -270,14 +269,14 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     testResult = IsValidConnection(serverType, connectionString);
                     if (!string.IsNullOrEmpty(testResult))
                     {
-                        bw.ReportProgress(Value);
+                        bw.ReportProgress(progressPercentage);
                         LogExtension.LogInfo("Background Worker - Report Progress called", MethodInfo.GetCurrentMethod(), "");
                         bw.CancelAsync();
                         LogExtension.LogInfo("Background Worker - Cancel Async called", MethodInfo.GetCurrentMethod(), "");
                         MessageBox.Show(testResult, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
                     }
-                    settingsInformation.SqlConfiguration.AuthenticationType = sqlLogin;
+                    settingsInformation.SqlConfiguration.AuthenticationType = authenticationMode;
                     settingsInformation.SqlConfiguration.IsWindowsAuthentication = false;
                 }
                 // Only the connection string is encrypted, and only after a successful test. A
@@ -291,9 +290,9 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 // The file path is RootPath joined directly to ServerSetup.Configuration, with no
                 // separator added between them.
                 _systemSettingsSerializer.Serialize(systemSetting, RootPath + ServerSetup.Configuration);
-                if (sqlLogin == AuthenticationType.Windows)
+                if (authenticationMode == AuthenticationType.Windows)
                 {
-                    bw.ReportProgress(Value);
+                    bw.ReportProgress(progressPercentage);
                     LogExtension.LogInfo("Background Worker - Report Progress called", MethodInfo.GetCurrentMethod(),
                         "");
                     bw.CancelAsync();
@@ -305,7 +304,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                 }
                 else
                 {
-                    bw.ReportProgress(Value);
+                    bw.ReportProgress(progressPercentage);
                     LogExtension.LogInfo("Background Worker - Report Progress called", MethodInfo.GetCurrentMethod(),
                         "");
                     bw.CancelAsync();
@@ -366,14 +365,14 @@ namespace Syncfusion.Server.Base.Database.Configuration
         private void Save_Click(object sender, EventArgs e)
         {
             LogExtension.LogInfo("Save button clicked to save the credentials", MethodInfo.GetCurrentMethod(), "");
-            AuthenticationType sqlLogin;
+            AuthenticationType authenticationMode;
             if (authenticationType.SelectedIndex == 1)
             {
-                sqlLogin = AuthenticationType.Windows;
+                authenticationMode = AuthenticationType.Windows;
             }
             else
             {
-                sqlLogin = AuthenticationType.SqlServer;
+                authenticationMode = AuthenticationType.SqlServer;
             }
             LogExtension.LogInfo("Background Worker will be called next", MethodInfo.GetCurrentMethod(), "");
             //if background worker is not running, run as async.
@@ -387,7 +386,7 @@ namespace Syncfusion.Server.Base.Database.Configuration
                     new DatabaseConfiguration()
                     {
                         ServerName = servername.Text,
-                        AuthenticationType = sqlLogin,
+                        AuthenticationType = authenticationMode,
                         UserName = username.Text,
                         Password = password.Text,
                         DatabaseName = databaseName.Text,
