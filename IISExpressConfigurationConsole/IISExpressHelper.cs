@@ -29,11 +29,11 @@ namespace IISExpressConfigurationConsole
             {
                 // DomainName and portNumber are joined as given, so an empty port gives a URL
                 // ending in a colon and the check simply fails.
-                HttpWebRequest hwrq = (HttpWebRequest)WebRequest.Create("http://" + DomainName + ":" + portNumber);
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create("http://" + DomainName + ":" + portNumber);
                 // Two seconds per probe keeps startup short; a slow first request to a site that
                 // is still starting will be reported as not alive.
-                hwrq.Timeout = 2000; // Wait for two seconds
-                using (HttpWebResponse hwrp = (HttpWebResponse)hwrq.GetResponse())
+                request.Timeout = 2000; // Wait for two seconds
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {
                     return true;
                 }
@@ -157,7 +157,7 @@ namespace IISExpressConfigurationConsole
             folderPath = folderPath.Remove(folderPath.LastIndexOf('\\'));
 
             folderPath = Path.Combine(folderPath, "Utilities\\InstallInfoGenerator\\InstallInfo.xml");
-            string studioversion = string.Empty;
+            string value = string.Empty;
             if (File.Exists(folderPath))
             {
                 try
@@ -168,7 +168,7 @@ namespace IISExpressConfigurationConsole
                     {
                         // node[configuration] is null when the element is absent, and the
                         // resulting exception is logged below, leaving the empty default.
-                        studioversion = node[configuration].InnerText.Replace("\r\n", "").Trim();
+                        value = node[configuration].InnerText.Replace("\r\n", "").Trim();
                     }
                 }
                 catch (Exception exception)
@@ -181,7 +181,7 @@ namespace IISExpressConfigurationConsole
                         File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: GetStudioVersion() \r\nError Details: " + exception.Message + "\r\n\r\n" + new String('*', 65));
                 }
             }
-            return studioversion;
+            return value;
         }
         #endregion
         #region Update value to xml file

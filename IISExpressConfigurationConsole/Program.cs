@@ -169,16 +169,16 @@ namespace IISExpressConfigurationConsole
                                     }
                                     // The first run also creates a default WebSite1, which is
                                     // deleted here, presumably so its binding does not clash.
-                                    var proc1 = new Process { StartInfo = { FileName = appcmdPath, Arguments = "delete site WebSite1", CreateNoWindow = true } };
+                                    var appcmd = new Process { StartInfo = { FileName = appcmdPath, Arguments = "delete site WebSite1", CreateNoWindow = true } };
                                     Directory.SetCurrentDirectory(programFilesPath + "\\IIS Express");
-                                    proc1.StartInfo.UseShellExecute = false;
-                                    proc1.StartInfo.RedirectStandardError = true;
-                                    proc1.Start();
-                                    proc1.WaitForExit();
+                                    appcmd.StartInfo.UseShellExecute = false;
+                                    appcmd.StartInfo.RedirectStandardError = true;
+                                    appcmd.Start();
+                                    appcmd.WaitForExit();
 
                                     // Reading stderr only after WaitForExit can stall if appcmd
                                     // writes more than the pipe buffer holds.
-                                    var error = proc1.StandardError.ReadToEnd();
+                                    var error = appcmd.StandardError.ReadToEnd();
                                     if (!string.IsNullOrEmpty(error))
                                     {
                                         File.AppendAllText("IISExpressConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now + "\r\n\r\nError Details: Deleting default website.\r\nError: " + error + "\r\n\r\n" + new string('*', 65));
@@ -212,20 +212,20 @@ namespace IISExpressConfigurationConsole
 
                                         if (File.Exists(appcmdPath))
                                         {
-                                            var proc3 = new Process();
-                                            proc3.StartInfo.FileName = appcmdPath;
+                                            var appcmd = new Process();
+                                            appcmd.StartInfo.FileName = appcmdPath;
                                             // Removing any existing site of the same name first
                                             // lets the add below take the current port and host;
                                             // an error when no site exists is just logged.
-                                            proc3.StartInfo.Arguments = "delete site " + siteName;
-                                            proc3.StartInfo.CreateNoWindow = true;
+                                            appcmd.StartInfo.Arguments = "delete site " + siteName;
+                                            appcmd.StartInfo.CreateNoWindow = true;
                                             Directory.SetCurrentDirectory(programFilesPath + "\\IIS Express");
-                                            proc3.StartInfo.UseShellExecute = false;
-                                            proc3.StartInfo.RedirectStandardError = true;
-                                            proc3.Start();
-                                            proc3.WaitForExit();
+                                            appcmd.StartInfo.UseShellExecute = false;
+                                            appcmd.StartInfo.RedirectStandardError = true;
+                                            appcmd.Start();
+                                            appcmd.WaitForExit();
 
-                                            var error = proc3.StandardError.ReadToEnd();
+                                            var error = appcmd.StandardError.ReadToEnd();
                                             if (!string.IsNullOrEmpty(error))
                                             {
                                                 File.AppendAllText("IISExpressConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now + "\r\n\r\nError Details: Deleting existing site.\r\nError: " + error + "\r\n\r\n" + new string('*', 65));
@@ -240,17 +240,17 @@ namespace IISExpressConfigurationConsole
                                             var siteConfig = productType.Equals("UMS") ? "add site /name:" + siteName + " /bindings:http/:" + iisExpPortNo + ":" + localhost + ",http/:" + iisExpPortNo + ":" + localhost + "/WindowsAuthentication,http/:" + iisExpPortNo + ":" + localhost + "/API" : 
                                                                                          "add site /name:" + siteName + " /bindings:http/:" + iisExpPortNo + ":" + localhost + ",http/:" + iisExpPortNo + ":" + localhost + "/" + serviceName + ",http/:" + iisExpPortNo + ":" + localhost + "/WindowsAuthentication,http/:" + iisExpPortNo + ":" + localhost + "/API";
 
-                                            proc3 = new Process();
-                                            proc3.StartInfo.FileName = appcmdPath;
-                                            proc3.StartInfo.Arguments = siteConfig + " /physicalPath:\"" + folderPath + "\"";
-                                            proc3.StartInfo.CreateNoWindow = true;
+                                            appcmd = new Process();
+                                            appcmd.StartInfo.FileName = appcmdPath;
+                                            appcmd.StartInfo.Arguments = siteConfig + " /physicalPath:\"" + folderPath + "\"";
+                                            appcmd.StartInfo.CreateNoWindow = true;
                                             Directory.SetCurrentDirectory(programFilesPath + "\\IIS Express");
-                                            proc3.StartInfo.RedirectStandardError = true;
-                                            proc3.StartInfo.UseShellExecute = false;
-                                            proc3.Start();
-                                            proc3.WaitForExit();
+                                            appcmd.StartInfo.RedirectStandardError = true;
+                                            appcmd.StartInfo.UseShellExecute = false;
+                                            appcmd.Start();
+                                            appcmd.WaitForExit();
 
-                                            error = proc3.StandardError.ReadToEnd();
+                                            error = appcmd.StandardError.ReadToEnd();
                                             if (!string.IsNullOrEmpty(error))
                                             {
                                                 File.AppendAllText("IISExpressConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now + "\r\n\r\nError Details: Adding main application " + siteName + ".\r\nError: " + error + "\r\n\r\n" + new string('*', 65));
@@ -258,52 +258,52 @@ namespace IISExpressConfigurationConsole
 
                                             if (!productType.Equals("UMS"))
                                             {
-                                                proc3 = new Process();
-                                                proc3.StartInfo.FileName = appcmdPath;
+                                                appcmd = new Process();
+                                                appcmd.StartInfo.FileName = appcmdPath;
                                                 // Sub-applications use Clr4IntegratedAppPool, while
                                                 // the root uses the defaults rewritten above.
-                                                proc3.StartInfo.Arguments = "add app /site.name:" + siteName + " /path:/" + serviceName + " /physicalPath:\""+ subFolderPath + "\" /applicationPool:\"Clr4IntegratedAppPool\"";
-                                                proc3.StartInfo.CreateNoWindow = true;
+                                                appcmd.StartInfo.Arguments = "add app /site.name:" + siteName + " /path:/" + serviceName + " /physicalPath:\""+ subFolderPath + "\" /applicationPool:\"Clr4IntegratedAppPool\"";
+                                                appcmd.StartInfo.CreateNoWindow = true;
                                                 Directory.SetCurrentDirectory(programFilesPath + "\\IIS Express");
-                                                proc3.StartInfo.UseShellExecute = false;
-                                                proc3.StartInfo.RedirectStandardError = true;
-                                                proc3.Start();
-                                                proc3.WaitForExit();
+                                                appcmd.StartInfo.UseShellExecute = false;
+                                                appcmd.StartInfo.RedirectStandardError = true;
+                                                appcmd.Start();
+                                                appcmd.WaitForExit();
 
-                                                error = proc3.StandardError.ReadToEnd();
+                                                error = appcmd.StandardError.ReadToEnd();
                                                 if (!string.IsNullOrEmpty(error))
                                                 {
                                                     File.AppendAllText("IISExpressConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now + "\r\n\r\nError Details: Adding sub application " + serviceName + ".\r\nError: " + error + "\r\n\r\n" + new string('*', 65));
                                                 }
                                             }
 
-                                            proc3 = new Process();
-                                            proc3.StartInfo.FileName = appcmdPath;
-                                            proc3.StartInfo.Arguments = "add app /site.name:" + siteName + " /path:/API /physicalPath:\"" + apiSubFolderPath + "\" /applicationPool:\"Clr4IntegratedAppPool\"";
-                                            proc3.StartInfo.CreateNoWindow = true;
+                                            appcmd = new Process();
+                                            appcmd.StartInfo.FileName = appcmdPath;
+                                            appcmd.StartInfo.Arguments = "add app /site.name:" + siteName + " /path:/API /physicalPath:\"" + apiSubFolderPath + "\" /applicationPool:\"Clr4IntegratedAppPool\"";
+                                            appcmd.StartInfo.CreateNoWindow = true;
                                             Directory.SetCurrentDirectory(programFilesPath + "\\IIS Express");
-                                            proc3.StartInfo.UseShellExecute = false;
-                                            proc3.StartInfo.RedirectStandardError = true;
-                                            proc3.Start();
-                                            proc3.WaitForExit();
+                                            appcmd.StartInfo.UseShellExecute = false;
+                                            appcmd.StartInfo.RedirectStandardError = true;
+                                            appcmd.Start();
+                                            appcmd.WaitForExit();
 
-                                            error = proc3.StandardError.ReadToEnd();
+                                            error = appcmd.StandardError.ReadToEnd();
                                             if (!string.IsNullOrEmpty(error))
                                             {
                                                 File.AppendAllText("IISExpressConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now + "\r\n\r\nError Details: Adding sub application API.\r\nError: " + error + "\r\n\r\n" + new string('*', 65));
                                             }
 
-                                            proc3 = new Process();
-                                            proc3.StartInfo.FileName = appcmdPath;
-                                            proc3.StartInfo.Arguments = "add app /site.name:" + siteName + " /path:/WindowsAuthentication /physicalPath:\"" + apiNegotiateSubFolderPath + "\" /applicationPool:\"Clr4IntegratedAppPool\"";
-                                            proc3.StartInfo.CreateNoWindow = true;
+                                            appcmd = new Process();
+                                            appcmd.StartInfo.FileName = appcmdPath;
+                                            appcmd.StartInfo.Arguments = "add app /site.name:" + siteName + " /path:/WindowsAuthentication /physicalPath:\"" + apiNegotiateSubFolderPath + "\" /applicationPool:\"Clr4IntegratedAppPool\"";
+                                            appcmd.StartInfo.CreateNoWindow = true;
                                             Directory.SetCurrentDirectory(programFilesPath + "\\IIS Express");
-                                            proc3.StartInfo.UseShellExecute = false;
-                                            proc3.StartInfo.RedirectStandardError = true;
-                                            proc3.Start();
-                                            proc3.WaitForExit();
+                                            appcmd.StartInfo.UseShellExecute = false;
+                                            appcmd.StartInfo.RedirectStandardError = true;
+                                            appcmd.Start();
+                                            appcmd.WaitForExit();
 
-                                            error = proc3.StandardError.ReadToEnd();
+                                            error = appcmd.StandardError.ReadToEnd();
                                             if (!string.IsNullOrEmpty(error))
                                             {
                                                 File.AppendAllText("IISExpressConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now + "\r\n\r\nError Details: Adding sub application WindowsAuthentication.\r\nError: " + error + "\r\n\r\n" + new string('*', 65));
@@ -318,12 +318,12 @@ namespace IISExpressConfigurationConsole
                                         {
                                             // IIS Express is started without being waited on, so
                                             // it stays running after this console exits.
-                                            var p1 = new Process { StartInfo = { FileName = iisExpPath, Arguments = "/site:" + siteName } };
+                                            var siteRun = new Process { StartInfo = { FileName = iisExpPath, Arguments = "/site:" + siteName } };
                                             Directory.SetCurrentDirectory(programFilesPath + "\\IIS Express");
-                                            p1.StartInfo.CreateNoWindow = true;
-                                            p1.StartInfo.UseShellExecute = false;
-                                            p1.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                                            p1.Start();
+                                            siteRun.StartInfo.CreateNoWindow = true;
+                                            siteRun.StartInfo.UseShellExecute = false;
+                                            siteRun.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                                            siteRun.Start();
                                         }
                                         catch (Exception exception)
                                         {
