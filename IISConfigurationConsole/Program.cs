@@ -31,7 +31,7 @@ namespace IISConfigurationConsole
             string serviceName = string.Empty;
             string ipAddress = "localhost";
             Random random = new Random();
-            IISConfig obj = new IISConfig();
+            IISConfig config = new IISConfig();
             string appDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             string platformName = (Assembly.GetExecutingAssembly().GetName().Name);
             string systemDrive = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
@@ -39,7 +39,7 @@ namespace IISConfigurationConsole
             // The platform is taken from the assembly name, so renaming the executable's assembly
             // changes paths, service names and which scheduler installer runs.
             platform = platformName.Contains("Dashboard") ? "DashboardServer" : (platformName.Contains("Report") ? "ReportServer" : "UMS");
-            string version = obj.GetStudioVersion(platform);
+            string version = config.GetStudioVersion(platform);
             if (platform.Equals("DashboardServer"))
             {
                 serviceName = "Dashboard Server";
@@ -72,12 +72,12 @@ namespace IISConfigurationConsole
                 // below overwrites them from the arguments.
                 if (args.Length == 0 || args[0].ToLower().Equals("hostsubapplication") || invokedFromServerInstaller || retainBindings)
                 {
-                    siteName = string.IsNullOrEmpty(obj.GetSiteDetails("IISSiteName").Trim()) ? "Syncfusion" + platform : obj.GetSiteDetails("IISSiteName").Trim();
+                    siteName = string.IsNullOrEmpty(config.GetSiteDetails("IISSiteName").Trim()) ? "Syncfusion" + platform : config.GetSiteDetails("IISSiteName").Trim();
                     // TrimStart('0') turns a stored "0" or "000" into an empty string, which then
                     // falls back to a random port. Random.Next excludes the upper bound, so the
                     // port is always between 4915 and 65534.
-                    portNumber = string.IsNullOrEmpty(obj.GetSiteDetails("IISPortNo").TrimStart('0').Trim()) ? random.Next(4915, 65535).ToString() : obj.GetSiteDetails("IISPortNo").TrimStart('0').Trim();
-                    ipAddress = string.IsNullOrEmpty(obj.GetSiteDetails("DomainName").Trim()) ? ipAddress : obj.GetSiteDetails("DomainName").Trim();
+                    portNumber = string.IsNullOrEmpty(config.GetSiteDetails("IISPortNo").TrimStart('0').Trim()) ? random.Next(4915, 65535).ToString() : config.GetSiteDetails("IISPortNo").TrimStart('0').Trim();
+                    ipAddress = string.IsNullOrEmpty(config.GetSiteDetails("DomainName").Trim()) ? ipAddress : config.GetSiteDetails("DomainName").Trim();
                 }
                 if (args.Length != 0 && args[0].ToLower().Equals("hostsubapplication"))
                 {
@@ -88,7 +88,7 @@ namespace IISConfigurationConsole
                 {
                     configureIIS = false;
                     configureConfigFile = true;
-                    siteName = obj.GetSiteDetails("IISSiteName").Trim();
+                    siteName = config.GetSiteDetails("IISSiteName").Trim();
                 }
                 // Positional mode needs at least four arguments (mode, port, site, host); fewer
                 // raise IndexOutOfRangeException, which the outer catch writes to the log instead
@@ -126,19 +126,19 @@ namespace IISConfigurationConsole
                             {
                                 if (IsWindows7())
                                 {
-                                    obj.ASPIIS(); 
+                                    config.ASPIIS(); 
                                 }
                                 else
                                 {
-                                    obj.ASPIISWindows8();
+                                    config.ASPIISWindows8();
                                 }
                                 string[] ver = version.Split('.');
                                 if (!platform.Equals("UMS") && int.Parse(ver[0]) == 1 && int.Parse(ver[1]) == 1 && int.Parse(ver[3]) <= 199)
                                 {
-                                    obj.RemoveIISConfig("Syncfusion" + platform);
+                                    config.RemoveIISConfig("Syncfusion" + platform);
                                 }
                                 else                                    
-                                    obj.RemoveIISConfig(siteName); 
+                                    config.RemoveIISConfig(siteName); 
                             }
                             
                             // Site creation and XML updates run only for no arguments, "install",
@@ -147,7 +147,7 @@ namespace IISConfigurationConsole
                             {
                                 if (!hostSubapps || invokedFromServerInstaller)
                                 {
-                                    obj.CreateWebsiteInIIS(portNumber, destinationFolder, siteName, platform, ipAddress);
+                                    config.CreateWebsiteInIIS(portNumber, destinationFolder, siteName, platform, ipAddress);
                                     // CreateWebsiteInIIS may change the working directory, and the
                                     // relative log file name used in catch blocks depends on it,
                                     // so it is reset to the executable's folder here.
@@ -157,13 +157,13 @@ namespace IISConfigurationConsole
                                 }
                                 // Sub-application hosting configures IIS only when the main server
                                 // site already exists in IIS.
-                                if (!hostSubapps || invokedFromServerInstaller || (hostSubapps && obj.IsServerSiteHosted(siteName)))//When user create sub application, the site should be deployed in IIS
+                                if (!hostSubapps || invokedFromServerInstaller || (hostSubapps && config.IsServerSiteHosted(siteName)))//When user create sub application, the site should be deployed in IIS
                                 {
-                                    obj.ConfigIIS(destinationFolder, hostSubapps, siteName, serviceName);
+                                    config.ConfigIIS(destinationFolder, hostSubapps, siteName, serviceName);
                                     // To enable directory browse
                                     if (platform.Equals("ReportServer"))
                                     {
-                                        obj.EnableDirectoryBrowse(siteName);
+                                        config.EnableDirectoryBrowse(siteName);
                                     }
                                 }
 
@@ -172,7 +172,7 @@ namespace IISConfigurationConsole
                             // Skipped for sub-application hosting so that the existing site's
                             // ASP.NET registration is kept.
                             if (!hostSubapps)
-                                obj.ReRegisterASPVersion();
+                                config.ReRegisterASPVersion();
 
                         }
                         // Runs for every configureIIS path, including a plain restart of a stopped
@@ -237,11 +237,11 @@ namespace IISConfigurationConsole
                             {
                                 configDir = configDir + "\\";
                             }
-                            obj.ChangeIISConfigFile(destinationFolder, configDir, serviceName, siteName);
+                            config.ChangeIISConfigFile(destinationFolder, configDir, serviceName, siteName);
                             // To enable directory browse
                             if (platform.Equals("ReportServer"))
                             {
-                                obj.EnableDirectoryBrowse(siteName);
+                                config.EnableDirectoryBrowse(siteName);
                             }
                         }
                     }
