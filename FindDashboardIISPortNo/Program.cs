@@ -27,9 +27,9 @@ namespace FindDashboardIISPortNo
                                     // may be empty, so the port lies between the last two colons.
                                     // For "*:8080:" the last colon is at 6 and start is 2, giving
                                     // "8080".
-                                    int lenght = strPortNo.LastIndexOf(':');
-                                    int start = strPortNo.LastIndexOf(':', lenght - 1) + 1;
-                                    strPortNo = strPortNo.Substring(start, lenght - start);
+                                    int lastColon = strPortNo.LastIndexOf(':');
+                                    int start = strPortNo.LastIndexOf(':', lastColon - 1) + 1;
+                                    strPortNo = strPortNo.Substring(start, lastColon - start);
                                     // Only the first http binding of the site is used.
                                     break;
                                 }
