@@ -12,8 +12,8 @@ namespace StopIISExpress
         {
             try
             {
-                string fp = string.Empty;
-                string url = string.Empty;
+                string productType = string.Empty;
+                string schedulerServiceInstallerFile = string.Empty;
                 string productName = string.Empty;
                 string serviceName = Assembly.GetExecutingAssembly().GetName().Name;
                 // The root keeps its trailing separator, e.g. "C:\", so the product folder is
@@ -21,21 +21,21 @@ namespace StopIISExpress
                 string driveLetter = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
                 // Dashboard is tested before Report, so a name containing both maps to
                 // DashboardServer. Any name containing neither falls back to UMS.
-                fp = serviceName.Contains("Dashboard") ? "DashboardServer" : serviceName.Contains("Report") ? "ReportServer" : "UMS";
-                if (fp.Equals("DashboardServer"))
+                productType = serviceName.Contains("Dashboard") ? "DashboardServer" : serviceName.Contains("Report") ? "ReportServer" : "UMS";
+                if (productType.Equals("DashboardServer"))
                 {
                     productName = "SyncfusionDashboardServer";
-                    url = driveLetter + @"Syncfusion\Dashboard Server" + @"\SchedulerServiceInstaller\Syncfusion.Server.Base.Dashboards.SchedulerService.Installer.exe";
+                    schedulerServiceInstallerFile = driveLetter + @"Syncfusion\Dashboard Server" + @"\SchedulerServiceInstaller\Syncfusion.Server.Base.Dashboards.SchedulerService.Installer.exe";
                 }
-                else if (fp.Equals("ReportServer"))
+                else if (productType.Equals("ReportServer"))
                 {
                     productName = "SyncfusionReportServer";
-                    url = driveLetter + @"Syncfusion\Report Server" + @"\SchedulerServiceInstaller\Syncfusion.Server.Base.Reports.SchedulerService.Installer.exe";
+                    schedulerServiceInstallerFile = driveLetter + @"Syncfusion\Report Server" + @"\SchedulerServiceInstaller\Syncfusion.Server.Base.Reports.SchedulerService.Installer.exe";
                 }
                 else
                 {
                     productName = "SyncfusionUMS";
-                    url = driveLetter + @"Syncfusion\UMS" + @"\SchedulerServiceInstaller\Syncfusion.Server.Base.UMS.SchedulerService.Installer.exe";
+                    schedulerServiceInstallerFile = driveLetter + @"Syncfusion\UMS" + @"\SchedulerServiceInstaller\Syncfusion.Server.Base.UMS.SchedulerService.Installer.exe";
                 }
                 try
                 {
@@ -51,7 +51,7 @@ namespace StopIISExpress
                 {
                     StopServer stopServer = new StopServer();
                     stopServer.StopIISExpress(productName);
-                    stopServer.StopSchedulerService(url);
+                    stopServer.StopSchedulerService(schedulerServiceInstallerFile);
                 }
             }
             catch (Exception ex)
