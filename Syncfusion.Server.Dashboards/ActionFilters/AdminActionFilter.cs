@@ -14,7 +14,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
             {
                 filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "accounts" }, { "action", "login" } });
             }
-            else if (!new GlobalAppSettings().IsAdmin(Convert.ToInt32(((ServerPrincipal)filterContext.HttpContext.User).UserId)))
+            else if (!new GlobalAppSettings().IsAdmin(((ServerPrincipal)filterContext.HttpContext.User).UserId))
             {
                 filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };
             }

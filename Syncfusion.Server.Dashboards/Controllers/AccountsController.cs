@@ -799,8 +799,8 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     && GlobalAppSettings.SystemSettings.SqlConfiguration != null
                     && HttpContext.User.Identity.IsAuthenticated)
                 {
-                    _userManagement.UpdateUserLanguagePreference(langTag, Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId));
-                    UserPreference userPreference = new UserManagement().GetUserPreferenceDetails(Convert.ToInt32((System.Web.HttpContext.Current.User as ServerPrincipal).UserId));
+                    _userManagement.UpdateUserLanguagePreference(langTag, (HttpContext.User as ServerPrincipal).UserId);
+                    UserPreference userPreference = new UserManagement().GetUserPreferenceDetails((System.Web.HttpContext.Current.User as ServerPrincipal).UserId);
 
                     //check whether both local and cookie timestamp are same are not, if not same, set language from the latest one
                     var systemKeyValue =

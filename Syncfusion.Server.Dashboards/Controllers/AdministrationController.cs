@@ -226,7 +226,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         public JsonResult CheckMailSettingsExist()
         {
             ActivationType activation = GlobalAppSettings.SystemSettings.ActivationType;
-            bool isAdmin = GlobalSettings.IsAdmin(Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
+            bool isAdmin = GlobalSettings.IsAdmin(((ServerPrincipal)HttpContext.User).UserId);
             return this.Json(new { result = SystemSettingsModel.MailSettingsExist(), isAdmin, activation});
         }
 
@@ -769,7 +769,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 HttpContext.SetPrincipalAppLanguageForRequest(lang);
 
                 var userManagement = new UserManagement();
-                UserPreference userPreference = userManagement.GetUserPreferenceDetails(Convert.ToInt32(((ServerPrincipal)System.Web.HttpContext.Current.User).UserId));
+                UserPreference userPreference = userManagement.GetUserPreferenceDetails(((ServerPrincipal)System.Web.HttpContext.Current.User).UserId);
 
                 var kvps =
                     GlobalSettings.GetSystemSettings()

@@ -28,7 +28,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             Result result = new Result();
             try
             {
-                int userId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                int userId = (HttpContext.User as ServerPrincipal).UserId;
                 string emptyData = isTwoColumn == true ? "<HomepageInfo Layout=\"11\"><Column /><Column /></HomepageInfo>" : "<HomepageInfo Layout=\"111\"><Column /><Column /><Column /></HomepageInfo>";
                 result = ItemManagement.AddHomepage(homepageName, userId, emptyData, isDashboardHomepage ? ItemType.Dashboard.ToString() : ItemType.Widget.ToString());
                 var homepageItemId = new Guid(result.ReturnValue.ToString());
@@ -51,7 +51,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
         public PartialViewResult PinWidgetToHomepage()
         {
-            int userId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+            int userId = (HttpContext.User as ServerPrincipal).UserId;
             ViewBag.UserHomepage = ItemManagement.GetAllHomepages(userId);
             ViewBag.IsHomepageExists = this.ItemManagement.IsHomepageExists(userId);
             return PartialView("_pinwidget");
@@ -68,7 +68,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             bool isExits = false;
             try
             {
-                int userId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                int userId = (HttpContext.User as ServerPrincipal).UserId;
                 isExits = (ItemManagement.GetAllHomepages(userId).FirstOrDefault(f => f.Name.ToLower().Trim() == homepageName.ToLower().Trim()) == null ? 0 : 1) != 0;
             }
             catch (ApiException ex)
@@ -105,7 +105,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             Result result = new Result();
             try
             {
-                int userId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                int userId = (HttpContext.User as ServerPrincipal).UserId;
                 result = ItemManagement.DuplicateHomepage(homepageName, userId, homepageId);
             }
             catch (ApiException ex)
@@ -143,7 +143,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             HomepageDetail homepageDetail = new HomepageDetail();
             try
             {
-                homepageDetail = ItemManagement.GetHomepageInfo(homepageId, Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId));
+                homepageDetail = ItemManagement.GetHomepageInfo(homepageId, (HttpContext.User as ServerPrincipal).UserId);
             }
             catch (ApiException ex)
             {
@@ -160,7 +160,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                int userId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                int userId = (HttpContext.User as ServerPrincipal).UserId;
 
                 ViewBag.IsHomepageExists = this.ItemManagement.IsHomepageExists(userId);
                 List<HomepageDetail> homepages = ItemManagement.GetAllHomepages(userId);
@@ -286,10 +286,10 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ItemDetail itemDetailsFromItemId = ItemManagement.GetItemDetailsFromItemId(itemId, true);
                 if (!itemDetailsFromItemId.IsPublic || !GlobalAppSettings.SystemSettings.IsMarkItemsPublic)
                 {
-                    var result = ItemManagement.GetItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard, null, null, null, null, null, itemId, false, false, false, false);
+                    var result = ItemManagement.GetItems((HttpContext.User as ServerPrincipal).UserId, ItemType.Dashboard, null, null, null, null, null, itemId, false, false, false, false);
                     // A tab is read as its multi-tab dashboard (its CategoryId) is.
                     if (!result.Result.Any<ItemDetail>(a => a.Id == itemId && a.CanRead)
-                        && !ItemManagement.GetItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard, null, null, null, null, null, itemDetailsFromItemId.CategoryId, false, false, false, false).Result.Any<ItemDetail>(a => a.Id == itemDetailsFromItemId.CategoryId && a.CanRead))
+                        && !ItemManagement.GetItems((HttpContext.User as ServerPrincipal).UserId, ItemType.Dashboard, null, null, null, null, null, itemDetailsFromItemId.CategoryId, false, false, false, false).Result.Any<ItemDetail>(a => a.Id == itemDetailsFromItemId.CategoryId && a.CanRead))
                     {
                         url = "ViewPermissionDenied";
                     }
@@ -318,7 +318,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             bool issuccess = false;
             try
             {
-                issuccess = this.UserManagement.UpdateDefaultHomepage(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), homepageItemId);
+                issuccess = this.UserManagement.UpdateDefaultHomepage((HttpContext.User as ServerPrincipal).UserId, homepageItemId);
             }
             catch (ApiException ex)
             {

@@ -41,7 +41,7 @@ namespace Syncfusion.Server.Dashboards.Models
         public static void UpdateSession(User userInfo)
         {
             var user = userInfo ??
-                       new UserManagement().FindUserByUserId(Convert.ToInt32((HttpContext.Current.User as ServerPrincipal).UserId));
+                       new UserManagement().FindUserByUserId((HttpContext.Current.User as ServerPrincipal).UserId);
             HttpContext.Current.Session["displayname"] = user.DisplayName;
             HttpContext.Current.Session["firstname"] = user.FirstName;
             HttpContext.Current.Session["lastname"] = user.LastName;
