@@ -7,6 +7,7 @@ using Syncfusion.Server.Base.DataClasses;
 using Syncfusion.Server.Base.Item;
 using System.Linq;
 using Syncfusion.Server.Base.Encryption;
+using Syncfusion.Server.Base.Resources.Storage;
 
 namespace Syncfusion.Server.Dashboards.Controllers
 {
@@ -65,11 +66,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
         public JsonResult CheckHomepageNameExist(string homepageName)
         {
-            bool isExits = false;
+            bool isExists = false;
             try
             {
                 int userId = (HttpContext.User as ServerPrincipal).UserId;
-                isExits = (ItemManagement.GetAllHomepages(userId).FirstOrDefault(f => f.Name.ToLower().Trim() == homepageName.ToLower().Trim()) == null ? 0 : 1) != 0;
+                isExists = ItemManagement.GetAllHomepages(userId).FirstOrDefault(f => f.Name.ToLower().Trim() == homepageName.ToLower().Trim()) != null;
             }
             catch (ApiException ex)
             {
@@ -79,7 +80,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 LogExtension.LogError("Exception occured while check homepage name exist", ex, System.Reflection.MethodBase.GetCurrentMethod(), String.Empty);
             }
-            return Json(isExits);
+            return Json(isExists);
         }
 
         public JsonResult DeleteHomepage(Guid homepageId)
@@ -288,21 +289,21 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 {
                     var result = ItemManagement.GetItems((HttpContext.User as ServerPrincipal).UserId, ItemType.Dashboard, null, null, null, null, null, itemId, false, false, false, false);
                     // A tab is read as its multi-tab dashboard (its CategoryId) is.
-                    if (!result.Result.Any<ItemDetail>(a => a.Id == itemId && a.CanRead)
-                        && !ItemManagement.GetItems((HttpContext.User as ServerPrincipal).UserId, ItemType.Dashboard, null, null, null, null, null, itemDetailsFromItemId.CategoryId, false, false, false, false).Result.Any<ItemDetail>(a => a.Id == itemDetailsFromItemId.CategoryId && a.CanRead))
+                    if (!result.Result.Any(a => a.Id == itemId && a.CanRead)
+                        && !ItemManagement.GetItems((HttpContext.User as ServerPrincipal).UserId, ItemType.Dashboard, null, null, null, null, null, itemDetailsFromItemId.CategoryId, false, false, false, false).Result.Any(a => a.Id == itemDetailsFromItemId.CategoryId && a.CanRead))
                     {
                         url = "ViewPermissionDenied";
                     }
                     else
                     {
                         location = ItemManagement.GetItemLocation(itemId, ItemType.Dashboard, 0);
-                        url = ((int)GlobalAppSettings.SystemSettings.StorageType == 1 ? TokenCryptography.DoEncryption(string.Concat(new string[] { GlobalAppSettings.AzureBlob.AzureBlobStorageUri, "/", GlobalAppSettings.AzureBlob.AzureBlobStorageContainerName, "/", location }), EncryptionKeyLength.Big) : TokenCryptography.DoEncryption(location, EncryptionKeyLength.Big));
+                        url = (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob ? TokenCryptography.DoEncryption(GlobalAppSettings.AzureBlob.AzureBlobStorageUri + "/" + GlobalAppSettings.AzureBlob.AzureBlobStorageContainerName + "/" + location, EncryptionKeyLength.Big) : TokenCryptography.DoEncryption(location, EncryptionKeyLength.Big));
                     }
                 }
                 else
                 {
                     location = ItemManagement.GetItemLocation(itemId, ItemType.Dashboard, 0);
-                    url = ((int)GlobalAppSettings.SystemSettings.StorageType == 1 ? TokenCryptography.DoEncryption(string.Concat(new string[] { GlobalAppSettings.AzureBlob.AzureBlobStorageUri, "/", GlobalAppSettings.AzureBlob.AzureBlobStorageContainerName, "/", location }), EncryptionKeyLength.Big) : TokenCryptography.DoEncryption(location, EncryptionKeyLength.Big)); 
+                    url = (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob ? TokenCryptography.DoEncryption(GlobalAppSettings.AzureBlob.AzureBlobStorageUri + "/" + GlobalAppSettings.AzureBlob.AzureBlobStorageContainerName + "/" + location, EncryptionKeyLength.Big) : TokenCryptography.DoEncryption(location, EncryptionKeyLength.Big)); 
                 }
                 return Json(new DataResponse { Success = true, Value = url });
             }
