@@ -140,10 +140,10 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ViewBag.ValidationMessage = "This link is invalid.";
                 return View("ResetPasswordLinkMessage");
             }
-            catch (ApiException y)
+            catch (ApiException exception)
             {
                 //Exceptions in api should be captured here, api exceptions can be enhanced to send more error details and can be logged here
-                Syncfusion.Server.Base.Logger.LogExtension.LogError("error while changing password", y, System.Reflection.MethodBase.GetCurrentMethod(), string.Empty);
+                Syncfusion.Server.Base.Logger.LogExtension.LogError("error while changing password", exception, System.Reflection.MethodBase.GetCurrentMethod(), string.Empty);
                 ViewBag.ValidationMessage = "[[[Internal server error occurs. Please try again.]]]";
                 return View("ResetPasswordLinkMessage");
             }
@@ -254,8 +254,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                             var builder = new TemplateEngine<EmailTemplateModel>();
                             var body = builder.BuildHtmlUsingTemplate(filepath, emailTemplate);
 
-                            var globalsettings = new GlobalAppSettings();
-                            globalsettings.SendCustomMail(user.Email, body, GlobalAppSettings.SystemSettings.OrganizationName + ": Reset password");
+                            new GlobalAppSettings().SendCustomMail(user.Email, body, GlobalAppSettings.SystemSettings.OrganizationName + ": Reset password");
 
                             TempData["message"] = user.Email;
                             return RedirectToAction("CodeConfirmation", "Accounts", new { userId = user.UserId });
@@ -285,8 +284,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 GlobalSettings.SetTimeZone(0);
                 if (Request["returnUrl"] != null && Url.IsLocalUrl(Request["returnUrl"]))
                 {
-                    var urlRedirect = new RedirectResult(Request["returnUrl"]);
-                    return urlRedirect;
+                    return new RedirectResult(Request["returnUrl"]);
                 }
                 return RedirectToAction("homepages", "homepages");
             }
@@ -468,8 +466,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                                                                             lang == null ? null : lang.ToString()).ToString();
                         }
 
-                        var urlRedirect = new RedirectResult(returnUrl);
-                        return urlRedirect;
+                        return new RedirectResult(returnUrl);
                     case "invalidpassword":
                         TempData["currentValue"] = userName;
                         TempData["errorUserName"] = string.Empty;
@@ -541,11 +538,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 claims.Add(new Claim("http://schemas.microsoft.com/ws/2008/06/identity/claims/authenticationmethod", provider));
                 var id = new ClaimsIdentity(claims, "ApplicationCookie");
 
-                string AzureAD_Oid = id.FindFirst("http://schemas.microsoft.com/identity/claims/objectidentifier").Value;
+                string azureADObjectId = id.FindFirst("http://schemas.microsoft.com/identity/claims/objectidentifier").Value;
 
                 owinContext.Authentication.SignIn(id);
-                var userManagamentCsharp = new UserManagement();
-                int userId = userManagamentCsharp.GetUserIdFromAzureAD(Guid.Parse(AzureAD_Oid));
+                var userManagement = new UserManagement();
+                int userId = userManagement.GetUserIdFromAzureAD(Guid.Parse(azureADObjectId));
                 if (userId != 0)
                 {
                     User user = new UserManagement().FindUserByUserId(userId);
@@ -640,8 +637,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                                                                         lang == null ? null : lang.ToString()).ToString();
                     }
 
-                    var urlRedirect = new RedirectResult(returnUrl);
-                    return urlRedirect;
+                    return new RedirectResult(returnUrl);
                 }
             }
 
@@ -659,16 +655,16 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 var owin = HttpContext.Request.GetOwinContext();
                 var authenticationTypes = owin.Authentication.GetAuthenticationTypes().ToList();
-                var x = new List<string>();
+                var authenticationTypeNames = new List<string>();
                 foreach (var item in authenticationTypes)
                 {
-                    if (!x.Contains(item.AuthenticationType))
+                    if (!authenticationTypeNames.Contains(item.AuthenticationType))
                     {
-                        x.Add(item.AuthenticationType);
+                        authenticationTypeNames.Add(item.AuthenticationType);
                     }
                 }
                 // Sign out of all the found services   
-                owin.Authentication.SignOut(x.ToArray());
+                owin.Authentication.SignOut(authenticationTypeNames.ToArray());
             }
             Session.Abandon();
             FormsAuthentication.SignOut();
@@ -710,8 +706,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     var builder = new TemplateEngine<EmailTemplateModel>();
                     var body = builder.BuildHtmlUsingTemplate(filepath, emailTemplate);
 
-                    var globalsettings = new GlobalAppSettings();
-                    globalsettings.SendCustomMail(user.Email, body, GlobalAppSettings.SystemSettings.OrganizationName + ": Reset password");
+                    new GlobalAppSettings().SendCustomMail(user.Email, body, GlobalAppSettings.SystemSettings.OrganizationName + ": Reset password");
 
                     TempData["message"] = "Email resent successfully.";
                     return RedirectToAction("CodeConfirmation", "Accounts", new { userId = userId });
