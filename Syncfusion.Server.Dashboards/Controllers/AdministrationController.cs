@@ -46,12 +46,12 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// <summary>
         ///     UserManagement object for modifying user settings
         /// </summary>
-        readonly UserManagement userDetails = new UserManagement();
+        readonly UserManagement userSettingsManagement = new UserManagement();
 
         /// <summary>
         ///     Instance of UserManagement
         /// </summary>
-        private readonly UserManagement _userDetails = new UserManagement();
+        private readonly UserManagement _userManagement = new UserManagement();
 
         /// <summary>
         ///     Held while the Kerberos script file is written and read back.
@@ -178,14 +178,14 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 // This throws if the stored time zone id is unknown on this machine, which leads
                 // to the error view.
                 ViewBag.SystemTimeZone = TimeZoneInfo.FindSystemTimeZoneById(systemSettings.TimeZone);
-                AzureADDetail azureAdDetail = userDetails.GetAzureADDetails();
+                AzureADDetail azureAdDetail = userSettingsManagement.GetAzureADDetails();
                 // An empty detail object is substituted so the view can read its properties when
                 // Azure AD is not configured.
                 ViewBag.AzureADSetting = azureAdDetail ?? new AzureADDetail();
                 ViewBag.IsEmailSettingsConfigured = SystemSettingsModel.MailSettingsExist() == "success";
                 ViewBag.isAzureApplication = GlobalAppSettings.IsAzureApplication();
                 ViewBag.DsnList = OdbcHelper.GetDsnOfSystem();
-                DatabaseConfiguration databaseSettings = _userDetails.GetDatabaseDetails();
+                DatabaseConfiguration databaseSettings = _userManagement.GetDatabaseDetails();
                 ViewBag.DbSettings = databaseSettings;
 
                 return View();
@@ -845,10 +845,10 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 var adScheduleDetail = JsonConvert.DeserializeObject<Dictionary<string, object>>(scheduleSettingsData);
-                dynamic adSettingsData = adScheduleDetail["ScheduleItem"];
+                dynamic adScheduleData = adScheduleDetail["ScheduleItem"];
                 // GetParseSchedule also computes NextScheduleString, which goes back to the client
                 // as both result and nextSchedule.
-                ScheduleItem scheduleItem = settingsObject.GetParseSchedule(adSettingsData);
+                ScheduleItem scheduleItem = settingsObject.GetParseSchedule(adScheduleData);
                 SystemSettingsModel.UpdateActiveDirectorySchedule(scheduleItem);
                 GlobalSettings.InitializeSystemSettings(new GlobalAppSettings().GetConfigFilePath(false) + ServerSetup.Configuration);
                 ApiHandler.WebClientApiRequest(new object(), "/api/refresh-system-settings");
@@ -881,7 +881,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 // fails, nothing is stored or reloaded.
                 if(response.Status)
                 {
-                    _userDetails.SaveActiveDirectoryCredentials(activeDirectoryDetail);
+                    _userManagement.SaveActiveDirectoryCredentials(activeDirectoryDetail);
                 }
                 else
                 {
@@ -909,8 +909,8 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                var adScheduleDetail = JsonConvert.DeserializeObject<Dictionary<string, object>>(scheduleSettingsData);
-                dynamic azureADScheduleData = adScheduleDetail["ScheduleItem"];
+                var scheduleDetail = JsonConvert.DeserializeObject<Dictionary<string, object>>(scheduleSettingsData);
+                dynamic azureADScheduleData = scheduleDetail["ScheduleItem"];
                 ScheduleItem scheduleItem = settingsObject.GetParseSchedule(azureADScheduleData);
                 SystemSettingsModel.UpdateAzureADSchedule(scheduleItem);
                 GlobalSettings.InitializeSystemSettings(new GlobalAppSettings().GetConfigFilePath(false) + ServerSetup.Configuration);
@@ -936,8 +936,8 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                var adScheduleDetail = JsonConvert.DeserializeObject<Dictionary<string, object>>(scheduleSettingsData);
-                dynamic databaseScheduleData = adScheduleDetail["ScheduleItem"];
+                var scheduleDetail = JsonConvert.DeserializeObject<Dictionary<string, object>>(scheduleSettingsData);
+                dynamic databaseScheduleData = scheduleDetail["ScheduleItem"];
                 ScheduleItem scheduleItem = settingsObject.GetParseSchedule(databaseScheduleData);
                 SystemSettingsModel.UpdateDatabaseSchedule(scheduleItem);
                 GlobalSettings.InitializeSystemSettings(new GlobalAppSettings().GetConfigFilePath(false) + ServerSetup.Configuration);
@@ -967,7 +967,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 if (response.Status)
                 {
                     // Credentials are saved only after the Azure AD test succeeds.
-                    _userDetails.SaveAzureADCredentials(azureADDetail);
+                    _userManagement.SaveAzureADCredentials(azureADDetail);
                 }
                 else
                 {
@@ -1054,8 +1054,8 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 DataResponse response = new ImportUsersFromDatabase().TestDatabaseConnection(dbConfigurations);
                 if (response.Success)
                 {
-                    DbSettings databaseSettings = _userDetails.DatabaseSettingsConfiguration(schemaInformation, dbConfigurations, activeStatus);
-                    if (!_userDetails.SaveDatabaseSettings(databaseSettings))
+                    DbSettings databaseSettings = _userManagement.DatabaseSettingsConfiguration(schemaInformation, dbConfigurations, activeStatus);
+                    if (!_userManagement.SaveDatabaseSettings(databaseSettings))
                     {
                         return Json(new { result = false, message=response.Message });
                     }
