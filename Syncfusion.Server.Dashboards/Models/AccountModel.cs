@@ -137,21 +137,20 @@ namespace Syncfusion.Server.Dashboards.Models
 
         public ApiResponse LogOn(string authHeader, string ipAddress, string requestMode = null)
         {
-            var authHeader1 = authHeader;
             var logOnStatus = true;
             var status = LogOnResponse.InvalidUser;
             var message = string.Empty;
             var userName = string.Empty;
             try
             {
-                if (!string.IsNullOrWhiteSpace(authHeader1))
+                if (!string.IsNullOrWhiteSpace(authHeader))
                 {
                     if (!string.IsNullOrWhiteSpace(requestMode))
                     {
                         string ipAddressAndStatusCode = Encoding.UTF8.GetString(Convert.FromBase64String(requestMode));
                         ipAddress = _tokenCrypto.Decrypt(ipAddressAndStatusCode, EncryptionKeyLength.Default).Split(';')[1];
                     }
-                    var authInfo = Encoding.UTF8.GetString(Convert.FromBase64String(authHeader1));
+                    var authInfo = Encoding.UTF8.GetString(Convert.FromBase64String(authHeader));
 
                     //To handle user names which has ':' from which leads to exception if we use Split method
                     var indexOfFirstColon = authInfo.IndexOf(":");
@@ -225,8 +224,7 @@ namespace Syncfusion.Server.Dashboards.Models
                 {
                     Syncfusion.Server.Base.Logger.LogExtension.LogInfo("Api data is not null from api", MethodBase.GetCurrentMethod(), "");
                 }
-                var apiResponse = new ApiResponse { ApiStatus = true, Data = apiData };
-                return apiResponse;
+                return new ApiResponse { ApiStatus = true, Data = apiData };
             }
             catch (ApiException ex)
             {
@@ -262,8 +260,7 @@ namespace Syncfusion.Server.Dashboards.Models
                     };
                 }
 
-                var apiResponse = new ApiResponse { Data = apiData, ApiStatus = true };
-                return apiResponse;
+                return new ApiResponse { Data = apiData, ApiStatus = true };
             }
             catch (Exception ex)
             {
@@ -274,8 +271,7 @@ namespace Syncfusion.Server.Dashboards.Models
                     StatusText = ex.Message,
                     Success = false
                 };
-                var apiResponse = new ApiResponse { Data = apiData, ApiStatus = false };
-                return apiResponse;
+                return new ApiResponse { Data = apiData, ApiStatus = false };
             }
         }
 
