@@ -76,8 +76,8 @@ namespace Syncfusion.Server.Dashboards.Models
                                 .ToString
                             ()],
                             out
-                                bool isAceEnabled)
-                            ? isAceEnabled
+                                bool isAzureSyncEnabled)
+                            ? isAzureSyncEnabled
                             : int.Parse(settings[
                                 SystemSettingKey.IsSyncAzureWithActiveDirectory.ToString()]) == 1)
                         : false;
@@ -143,8 +143,8 @@ namespace Syncfusion.Server.Dashboards.Models
                                 .ToString
                             ()],
                             out
-                                bool isAceEnabled)
-                            ? isAceEnabled
+                                bool isDatabaseSyncEnabled)
+                            ? isDatabaseSyncEnabled
                             : int.Parse(settings[
                                 SystemSettingKey.IsSyncDb.ToString()]) == 1)
                         : false;
@@ -233,10 +233,10 @@ namespace Syncfusion.Server.Dashboards.Models
                     })
                     .ToDictionary(a => a.Key, a => a.Value);
 
-            // A single discard-like local is shared as the out target for every TryParse below;
+            // A single local, parsedFlag, is shared as the out target for every TryParse below;
             // each ternary reads it straight after its own TryParse, so the order within each
             // expression matters.
-            bool _=false;
+            bool parsedFlag=false;
             var setting = new SystemSettings
                           {
                               OrganizationName = systemSettings[SystemSettingKey.OrganizationName.ToString()],
@@ -274,8 +274,8 @@ namespace Syncfusion.Server.Dashboards.Models
                                   bool.TryParse( systemSettings[
                                           SystemSettingKey
                                               .MailSettingsIsSecureAuthentication.ToString()],
-                                      out _)
-                                      ? _
+                                      out parsedFlag)
+                                      ? parsedFlag
                                       : int.Parse( systemSettings[
                                           SystemSettingKey
                                               .MailSettingsIsSecureAuthentication.ToString()]) == 1,
@@ -293,16 +293,16 @@ namespace Syncfusion.Server.Dashboards.Models
                               IsSecureConnection =
                                   bool.TryParse( systemSettings[
                                           SystemSettingKey.IsSecureConnection.ToString()],
-                                      out _)
-                                      ? _
+                                      out parsedFlag)
+                                      ? parsedFlag
                                       : int.Parse( systemSettings[
                                           SystemSettingKey.IsSecureConnection.ToString()]) == 1,
                               IsEnablePoweredBySyncfusion =
                                   bool.TryParse( systemSettings[
                                           SystemSettingKey
                                               .IsEnablePoweredBySyncfusion.ToString()],
-                                      out _)
-                                      ? _
+                                      out parsedFlag)
+                                      ? parsedFlag
                                       : int.Parse( systemSettings[
                                           SystemSettingKey
                                               .IsEnablePoweredBySyncfusion.ToString()]) == 1,
@@ -310,8 +310,8 @@ namespace Syncfusion.Server.Dashboards.Models
                                   bool.TryParse( systemSettings[
                                           SystemSettingKey
                                               .IsEnableCopyrightInfo.ToString()],
-                                      out _)
-                                      ? _
+                                      out parsedFlag)
+                                      ? parsedFlag
                                       : int.Parse( systemSettings[
                                           SystemSettingKey
                                               .IsEnableCopyrightInfo.ToString()]) == 1,
@@ -324,8 +324,8 @@ namespace Syncfusion.Server.Dashboards.Models
                               IsMarkItemsPublic = bool.TryParse( systemSettings[
                                       SystemSettingKey
                                           .IsMarkItemsPublic.ToString()],
-                                  out _)
-                                  ? _
+                                  out parsedFlag)
+                                  ? parsedFlag
                                   : int.Parse( systemSettings[
                                       SystemSettingKey.IsMarkItemsPublic.ToString()]) == 1,
                               TimeFormat = bool.TryParse(
@@ -333,8 +333,8 @@ namespace Syncfusion.Server.Dashboards.Models
                                           SystemSettingKey
                                               .TimeFormat
                                               .ToString()],
-                                      out _)
-                                  ? _
+                                      out parsedFlag)
+                                  ? parsedFlag
                                   : int.Parse( systemSettings[
                                       SystemSettingKey
                                           .TimeFormat
@@ -566,12 +566,12 @@ namespace Syncfusion.Server.Dashboards.Models
                 var restrictionSettingsXMLSerialize =
                     NotificationSerializer.NotificationRestrictionXmlSerializer(
                         notificationAdministration);
-                var restructionsettingsupdate = systemManagement.UpdateSystemSetting(restrictionSettingsXMLSerialize,
+                var restrictionSettingsUpdated = systemManagement.UpdateSystemSetting(restrictionSettingsXMLSerialize,
                     SystemSettingKey.NotificationAdministration.ToString());
                 // The return value reflects only the restriction write; a failed
                 // notification-settings write still returns true when the restriction write
                 // succeeds.
-                if (restructionsettingsupdate)
+                if (restrictionSettingsUpdated)
                 {
                     GlobalAppSettings.SystemSettings.NotificationAdministration =
                         notificationAdministration;
@@ -579,7 +579,7 @@ namespace Syncfusion.Server.Dashboards.Models
                     // settings are saved.
                     ApiHandler.WebClientApiRequest(new object(), "/api/refresh-system-settings");
                 }
-                return restructionsettingsupdate;
+                return restrictionSettingsUpdated;
             }
             catch (Exception ex)
             {
@@ -811,19 +811,19 @@ namespace Syncfusion.Server.Dashboards.Models
                         item.RecurrenceTypeId = _scheduleManagement.GetRecurrenceTypeId("Yearly");
                         break;
                     case "YearlyDOW":
-                        var dayOWeek = (DayOfTheWeek)ScheduleManagement.ParseEnum<DayOfTheWeek>(scheduleItem["DayOfWeek"].Value);
-                        var weekOMonth = (WeekOfMonth)ScheduleManagement.ParseEnum<WeekOfMonth>(scheduleItem["WeekOfMonth"].Value);
-                        var monthOYear = (MonthOfTheYear)ScheduleManagement.ParseEnum<MonthOfTheYear>
+                        var yearlyDayOfWeek = (DayOfTheWeek)ScheduleManagement.ParseEnum<DayOfTheWeek>(scheduleItem["DayOfWeek"].Value);
+                        var yearlyWeekOfMonth = (WeekOfMonth)ScheduleManagement.ParseEnum<WeekOfMonth>(scheduleItem["WeekOfMonth"].Value);
+                        var yearlyMonthOfYear = (MonthOfTheYear)ScheduleManagement.ParseEnum<MonthOfTheYear>
                                               (scheduleItem["MonthOfYear"].Value);
 
                         schedule.YearlyDowSchedule = new YearlyDowSchedule
                                                      {
-                                                         DayOfWeek = dayOWeek,
-                                                         WeekOfMonth = weekOMonth,
+                                                         DayOfWeek = yearlyDayOfWeek,
+                                                         WeekOfMonth = yearlyWeekOfMonth,
                                                          YearsInterval =
                                                              Convert.ToInt32(
                                                                  scheduleItem["RecurrenceInterval"].Value),
-                                                         MonthOfYear = monthOYear
+                                                         MonthOfYear = yearlyMonthOfYear
                                                      };
 
                         schedule.Type = TaskScheduleType.YearlyDayOfWeek;
