@@ -52,7 +52,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 }
 
                 var comment = filterContext.HttpContext.Request["comment"];
-                var tab = filterContext.HttpContext.Request["tab"] != null ? filterContext.HttpContext.Request["tab"].ToString() : string.Empty;
+                var tab = filterContext.HttpContext.Request["tab"] != null ? filterContext.HttpContext.Request["tab"] : string.Empty;
 
                 // These are system views, not real categories. Matching ignores case, and a match
                 // is routed with "view" instead of "category".
@@ -81,12 +81,12 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                     }
                 }
 
-                var existingViewId = new Guid();
+                var dashBoardOrWidgetId = new Guid();
                 // AbsolutePath drops the query string. Every path test below lowercases it first.
-                var currentRequestUrl = new System.Uri(HttpContext.Current.Request.Url.ToString()).AbsolutePath;
+                var absolutePath = new System.Uri(HttpContext.Current.Request.Url.ToString()).AbsolutePath;
                 // A view URL carries no category, so the category is forced to null there.
-                var category = currentRequestUrl.ToLower().Contains("/dashboards/view") ? null : filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"];
-                var itemName = currentRequestUrl.ToLower().Contains("/dashboards") ? filterContext.HttpContext.Request.RequestContext.RouteData.Values["dashboard"] : filterContext.HttpContext.Request.RequestContext.RouteData.Values["name"];
+                var category = absolutePath.ToLower().Contains("/dashboards/view") ? null : filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"];
+                var itemName = absolutePath.ToLower().Contains("/dashboards") ? filterContext.HttpContext.Request.RequestContext.RouteData.Values["dashboard"] : filterContext.HttpContext.Request.RequestContext.RouteData.Values["name"];
                 // A URL that has a category but no item type is treated as a dashboard.
                 if (itemType == null && category != null)
                 {
@@ -99,10 +99,10 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 }
 
                 // Redirect to the list page when the Id is missing or invalid in a view URL such as /dashboards/view.
-                if (category == null && currentRequestUrl.ToLower().Contains("/dashboards/view"))
+                if (category == null && absolutePath.ToLower().Contains("/dashboards/view"))
                 {
                     // Invalid Id in the URL
-                    if (string.IsNullOrWhiteSpace(id) || !Guid.TryParse(id, out existingViewId))
+                    if (string.IsNullOrWhiteSpace(id) || !Guid.TryParse(id, out dashBoardOrWidgetId))
                     {
                         // The Replace removes "/view" from the path and the query is kept. For
                         // example, /dashboards/view?id=abc becomes /dashboards?id=abc.
@@ -112,7 +112,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 }
 
                 // Do the redirection if Id is null or invalid
-                if (string.IsNullOrWhiteSpace(id) || !Guid.TryParse(id, out existingViewId))
+                if (string.IsNullOrWhiteSpace(id) || !Guid.TryParse(id, out dashBoardOrWidgetId))
                 {
                     // handle if item name is null
                     if (itemName == null)
@@ -150,7 +150,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                         }
 
                         // redirection based on the url segments...
-                        if (filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"] != null || currentRequestUrl.ToLower() == "/dashboards/view")
+                        if (filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"] != null || absolutePath.ToLower() == "/dashboards/view")
                         {
                             filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary { { "controller", "dashboards" }, { "action", "dashboards" } });
                             return;
@@ -162,8 +162,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 }
 
                 {
-                    var itemDetails = itemManagement;
-                    var sgtCategoryname = filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"];
+                    var currentCategory = filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"];
                     string tempitemname = string.Empty;
                     string tempcategoryname = string.Empty;
                     // The re-decoding applies only when StorageType is 1. The temp copies keep the
@@ -178,47 +177,47 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                             itemName = System.Text.Encoding.UTF8.GetString(bytes);
                         }
 
-                        if (sgtCategoryname != null)
+                        if (currentCategory != null)
                         {
-                            tempcategoryname = sgtCategoryname.ToString();
-                            var bytes = System.Text.Encoding.Default.GetBytes(sgtCategoryname.ToString());
-                            sgtCategoryname = System.Text.Encoding.UTF8.GetString(bytes);
+                            tempcategoryname = currentCategory.ToString();
+                            var bytes = System.Text.Encoding.Default.GetBytes(currentCategory.ToString());
+                            currentCategory = System.Text.Encoding.UTF8.GetString(bytes);
                         }
                     }
 
                     var itemDetail = new DataClasses.ItemDetail();
 
                     // if id is not null, get the item details with id.
-                    if (existingViewId != Guid.Empty)
+                    if (dashBoardOrWidgetId != Guid.Empty)
                     {
-                        itemDetail = itemDetails.GetItemDetailsFromItemId(existingViewId, true);
+                        itemDetail = itemManagement.GetItemDetailsFromItemId(dashBoardOrWidgetId, true);
                     }
-                    else if (itemName != null && sgtCategoryname != null)
+                    else if (itemName != null && currentCategory != null)
                     {
-                        itemDetail = itemDetails.GetItemIdWithName(itemName.ToString(), sgtCategoryname.ToString(), true);
+                        itemDetail = itemManagement.GetItemIdWithName(itemName.ToString(), currentCategory.ToString(), true);
                         if (itemDetail == null)
                         {
                             // Retries with the names as received, before re-decoding. When
                             // StorageType is not 1 these are empty strings.
-                            itemDetail = itemDetails.GetItemIdWithName(tempitemname, tempcategoryname, true);
+                            itemDetail = itemManagement.GetItemIdWithName(tempitemname, tempcategoryname, true);
                         }
                     }
                     else if (itemName != null && itemType != null)
                     {
-                        itemDetail = itemDetails.GetItemDetailsFromItemName(itemName.ToString(), (DataClasses.ItemType)Enum.Parse(typeof(DataClasses.ItemType), itemType.ToString(), true));
+                        itemDetail = itemManagement.GetItemDetailsFromItemName(itemName.ToString(), (DataClasses.ItemType)Enum.Parse(typeof(DataClasses.ItemType), itemType.ToString(), true));
                     }
                     else if (itemName != null)
                     {
                         itemType = DataClasses.ItemType.Widget;
                         try
                         {
-                            itemDetail = itemDetails.GetItemDetailsFromItemName(itemName.ToString(), DataClasses.ItemType.Widget);
+                            itemDetail = itemManagement.GetItemDetailsFromItemName(itemName.ToString(), DataClasses.ItemType.Widget);
                         }
                         catch
                         {
                             // When the re-decoded widget name throws, the lookup is retried once
                             // with the name as it came in.
-                            itemDetail = itemDetails.GetItemDetailsFromItemName(tempitemname, DataClasses.ItemType.Widget);
+                            itemDetail = itemManagement.GetItemDetailsFromItemName(tempitemname, DataClasses.ItemType.Widget);
                         }
                     }
 
@@ -232,22 +231,22 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                         // renamed" page. A dashboard view URL has only an id, no name or category:
                         // the item is looked up by its id, the name lookups in the try then fail,
                         // and the catch picks the page.
-                        var itemOldDetails = currentRequestUrl.ToLower().Contains("/dashboards/view") ? itemDetails.GetItemDetailsFromItemId(existingViewId) : itemDetails.GetItemIdWithName(itemName.ToString(), category.ToString(), false);
+                        var itemOldDetails = absolutePath.ToLower().Contains("/dashboards/view") ? itemManagement.GetItemDetailsFromItemId(dashBoardOrWidgetId) : itemManagement.GetItemIdWithName(itemName.ToString(), category.ToString(), false);
 
                         try
                         {
-                            var itemNewdetails = itemDetails.GetItemIdWithName(itemName.ToString(), category.ToString(), true);
+                            var itemNewdetails = itemManagement.GetItemIdWithName(itemName.ToString(), category.ToString(), true);
                             if (itemNewdetails == null)
                             {
-                                List<DataClasses.ItemDetail> itemOldListDetails = itemDetails.GetItemDetailsListFromItemName(itemName.ToString());
+                                List<DataClasses.ItemDetail> itemOldListDetails = itemManagement.GetItemDetailsListFromItemName(itemName.ToString());
 
-                                var defaultCategory = itemDetails.GetItemIdFromItemName(category.ToString(), DataClasses.ItemType.Category);
+                                var defaultCategory = itemManagement.GetItemIdFromItemName(category.ToString(), DataClasses.ItemType.Category);
 
                                 // Asks the model whether the user can reach an item of this name
                                 // in another category. A false Status shows the denied page.
                                 // Otherwise the user is sent to the item under the category name
                                 // that was returned.
-                                var listItemDetails = new Models.ItemModel().GetMovedItemOfUser(itemName.ToString(), itemOldListDetails, defaultCategory, Convert.ToInt32((filterContext.HttpContext.User as ServerPrincipal).UserId));
+                                var listItemDetails = new Models.ItemModel().GetMovedItemOfUser(itemName.ToString(), itemOldListDetails, defaultCategory, (filterContext.HttpContext.User as ServerPrincipal).UserId);
 
                                 if (!listItemDetails.Status)
                                 {
@@ -312,7 +311,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                                     // A viewid that is not a Guid makes the Guid constructor
                                     // throw, and the outer catch handles it.
                                     viewItem = itemManagement.GetItemViewByViewId(new Guid(viewid));
-                                    filterContext.ActionParameters["tab"] = itemManagement.GetChildDashboardDetail(new Guid(viewItem.ItemId.ToString()))?.Name;
+                                    filterContext.ActionParameters["tab"] = itemManagement.GetChildDashboardDetail(viewItem.ItemId)?.Name;
                                 }
 
                                 // When the view belongs to the user for this item, the normal
@@ -352,7 +351,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                             {
                                 // A public item still needs read permission for the signed-in user
                                 // when items are not marked public globally.
-                                if (!itemManagement.GetItemsForPermission(Convert.ToInt32((filterContext.HttpContext.User as ServerPrincipal).UserId), itemDetail.ItemType, itemDetail.Id).Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
+                                if (!itemManagement.GetItemsForPermission((filterContext.HttpContext.User as ServerPrincipal).UserId, itemDetail.ItemType, itemDetail.Id).Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
                                 {
                                     filterContext.Result = new ViewResult { ViewName = "../Home/PublicDashboardViewDenied" };
                                 }
@@ -380,7 +379,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                         {
                             // Fetches every item of this type that the user has permission data
                             // for. The read check below searches this list by item Id.
-                            DataClasses.EntityData<DataClasses.ItemDetail> data = itemManagement.GetItemsForPermission(Convert.ToInt32((filterContext.HttpContext.User as ServerPrincipal).UserId), itemDetail.ItemType, null, true);
+                            DataClasses.EntityData<DataClasses.ItemDetail> itemPermissions = itemManagement.GetItemsForPermission((filterContext.HttpContext.User as ServerPrincipal).UserId, itemDetail.ItemType, null, true);
                             if (!string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.QueryString["viewid"]))
                             {
                                 var viewid = filterContext.HttpContext.Request.QueryString["viewid"];
@@ -388,14 +387,14 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                                 if (!string.IsNullOrWhiteSpace(viewid))
                                 {
                                     viewItem = itemManagement.GetItemViewByViewId(new Guid(viewid));
-                                    filterContext.ActionParameters["tab"] = itemManagement.GetChildDashboardDetail(new Guid(viewItem.ItemId.ToString()))?.Name;
+                                    filterContext.ActionParameters["tab"] = itemManagement.GetChildDashboardDetail(viewItem.ItemId)?.Name;
                                 }
 
                                 // A saved view owned by the user still needs read permission on
                                 // the item itself.
-                                if (itemManagement.GetItemViewByItemId(viewItem.ItemId, Convert.ToInt32((filterContext.HttpContext.User as ServerPrincipal).UserId)).Any(a => a.ViewId == new Guid(viewid)))
+                                if (itemManagement.GetItemViewByItemId(viewItem.ItemId, (filterContext.HttpContext.User as ServerPrincipal).UserId).Any(a => a.ViewId == new Guid(viewid)))
                                 {
-                                    if (data.Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
+                                    if (itemPermissions.Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
                                     {
                                         _filterContext = UpdateQueryParameters(filterContext, itemDetail, id, tab);
                                     }
@@ -404,7 +403,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                                         filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };
                                     }
                                 }
-                                else if (!data.Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
+                                else if (!itemPermissions.Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
                                 {
                                     filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };
                                 }
@@ -416,7 +415,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                                     _filterContext = filterContext;
                                 }
                             }
-                            else if (!data.Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
+                            else if (!itemPermissions.Result.Any(a => a.Id == (itemDetail.Id) && a.CanRead == true))
                             {
                                 filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };
                             }
@@ -472,18 +471,18 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
         {
             var version = string.Empty;
             var tabGuid = Guid.Empty;
-            var itemDetails = new ItemManagement(GlobalAppSettings.QueryBuilder, GlobalAppSettings.DataProvider);
+            var itemManagement = new ItemManagement(GlobalAppSettings.QueryBuilder, GlobalAppSettings.DataProvider);
             var tabName = string.Empty;
             if (!string.IsNullOrWhiteSpace(tab))
             {
                 // A tab given as a Guid is resolved to its child dashboard name. Any other tab
                 // text is used unchanged.
-                tabName = Guid.TryParse(tab, out tabGuid) ? itemDetails.GetChildDashboardDetail(null, tabGuid).Name : tab;
+                tabName = Guid.TryParse(tab, out tabGuid) ? itemManagement.GetChildDashboardDetail(null, tabGuid).Name : tab;
             }
 
             // This route is used for items that have no category name, and it renders them through
             // the widgets action.
-            var routeValues1 = new RouteValueDictionary
+            var widgetSectionDictionary = new RouteValueDictionary
                                {
                                    { "controller", "FileRender" },
                                    { "action", "widgets" },
@@ -491,7 +490,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                                    { "version", version }
                                };
             // This route is used for items that do have a category name.
-            var routeValues = new RouteValueDictionary
+            var dashboardSectionDictionary = new RouteValueDictionary
                               {
                                   { "controller", "FileRender" },
                                   { "action", "Index" },
@@ -503,10 +502,10 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
             if (filterContext.HttpContext.Request.Url != null && !string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.Url.Query))
             {
                 // Substring(1) drops the leading "?". Parts without "=" are ignored.
-                var strings = filterContext.HttpContext.Request.Url.Query.Substring(1).Split('&').ToList();
+                var queryStrings = filterContext.HttpContext.Request.Url.Query.Substring(1).Split('&').ToList();
                 List<string> keyValue = new List<string>();
 
-                foreach (var splittedresult in strings)
+                foreach (var splittedresult in queryStrings)
                 {
                     if (splittedresult.IndexOf('=') != -1)
                     {
@@ -519,14 +518,14 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                         // the value it has there.
                         if ((keyValue[0].ToLower() != "id") && (keyValue[0].ToLower() != "version") && (keyValue[0].ToLower() != "tab") && !string.IsNullOrEmpty(keyValue[0]) && !string.IsNullOrEmpty(keyValue[1]))
                         {
-                            if (!routeValues1.ContainsKey(keyValue[0])) routeValues1.Add(keyValue[0], keyValue[1]);
-                            if (!routeValues.ContainsKey(keyValue[0])) routeValues.Add(keyValue[0], keyValue[1]);
+                            if (!widgetSectionDictionary.ContainsKey(keyValue[0])) widgetSectionDictionary.Add(keyValue[0], keyValue[1]);
+                            if (!dashboardSectionDictionary.ContainsKey(keyValue[0])) dashboardSectionDictionary.Add(keyValue[0], keyValue[1]);
                         }
 
                         if ((keyValue[0].ToLower() == "version") && !string.IsNullOrEmpty(keyValue[1]))
                         {
                             // The requested version goes into both redirects.
-                            routeValues["version"] = routeValues1["version"] = keyValue[1];
+                            dashboardSectionDictionary["version"] = widgetSectionDictionary["version"] = keyValue[1];
                         }
                     }
                 }
@@ -538,11 +537,11 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
             {
                 if (itemDetail.CategoryName == null)
                 {
-                    filterContext.Result = new RedirectToRouteResult(routeValues1);
+                    filterContext.Result = new RedirectToRouteResult(widgetSectionDictionary);
                 }
                 else
                 {
-                    filterContext.Result = new RedirectToRouteResult(routeValues);
+                    filterContext.Result = new RedirectToRouteResult(dashboardSectionDictionary);
                 }
             }
 
