@@ -41,10 +41,10 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 // A route value "id" takes precedence over a query or form "id".
                 var id = filterContext.HttpContext.Request.RequestContext.RouteData.Values["id"] != null ? filterContext.HttpContext.Request.RequestContext.RouteData.Values["id"].ToString() : filterContext.HttpContext.Request["id"];
                 var commentId = filterContext.HttpContext.Request["comment"];
-                var tab = filterContext.HttpContext.Request["tab"] != null ? filterContext.HttpContext.Request["tab"].ToString() : string.Empty;
+                var tab = filterContext.HttpContext.Request["tab"] != null ? filterContext.HttpContext.Request["tab"] : string.Empty;
                 // These category names are list views rather than real categories. A dashboard
                 // request naming one is sent to the list with "view" set instead of "category".
-                var categories = new string[]
+                var predefinedSystemFolders = new string[]
                 {
                     "favorites",
                     "recent",
@@ -58,13 +58,13 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 {
                     // int.Parse throws on a non-numeric comment value, which ends in the
                     // catch-block redirect.
-                    var itemDetails = new CommentManagement().GetItemTypeByCommentId(int.Parse(commentId));
-                    var categoryId = itemManagement.GetItemDetailsFromItemId(itemDetails.ItemId, false).CategoryId;
+                    var commentsResponse = new CommentManagement().GetItemTypeByCommentId(int.Parse(commentId));
+                    var categoryId = itemManagement.GetItemDetailsFromItemId(commentsResponse.ItemId, false).CategoryId;
                     if (categoryId != null)
                     {
-                        if (itemDetails.ItemType == ItemType.Dashboard || itemDetails.ItemType == ItemType.Widget)
+                        if (commentsResponse.ItemType == ItemType.Dashboard || commentsResponse.ItemType == ItemType.Widget)
                         {
-                            if (!itemManagement.GetItemDetailsFromItemId(itemDetails.ItemId, false).IsActive)
+                            if (!itemManagement.GetItemDetailsFromItemId(commentsResponse.ItemId, false).IsActive)
                             {
                                 filterContext.Result = new ViewResult { ViewName = "../Home/CommentNotFound" };
                                 return;
@@ -109,7 +109,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                             {
                                 // If the item type is set but the category is null,
                                 // categoryName.ToString() throws and the catch block redirects.
-                                if (categories.Contains(categoryName.ToString(), StringComparer.OrdinalIgnoreCase))
+                                if (predefinedSystemFolders.Contains(categoryName.ToString(), StringComparer.OrdinalIgnoreCase))
                                 {
                                     filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary {
                                         { "controller", "dashboards" },
@@ -201,11 +201,11 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                     {
                         // If the lookup with the converted name throws, it is retried with the
                         // original name.
-                        itemDetail = itemManagement.GetItemDetailsFromItemName(itemName.ToString(), (ItemType)(ItemType.Widget));
+                        itemDetail = itemManagement.GetItemDetailsFromItemName(itemName.ToString(), ItemType.Widget);
                     }
                     catch
                     {
-                        itemDetail = itemManagement.GetItemDetailsFromItemName(oldName, (ItemType)(ItemType.Widget));
+                        itemDetail = itemManagement.GetItemDetailsFromItemName(oldName, ItemType.Widget);
                     }
                 }
                 // An item that is not found goes back to the dashboard list. Comment links are the
@@ -236,7 +236,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                                 // dashboard of the viewed item. new Guid throws on a malformed
                                 // viewid.
                                 itemView = itemManagement.GetItemViewByViewId(new Guid(viewId));
-                                filterContext.ActionParameters["tab"] = itemManagement.GetChildDashboardDetail(new Guid(itemView.ItemId.ToString()), null)?.Name;
+                                filterContext.ActionParameters["tab"] = itemManagement.GetChildDashboardDetail(itemView.ItemId, null)?.Name;
                             }                            
                             _filterContext = UpdateQueryParameters(filterContext, itemDetail, id, tab);
                         }
@@ -252,22 +252,22 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                             });
                             _filterContext = filterContext;
                         }
-                        else if (filterContext.HttpContext.Request.QueryString != null && !string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.QueryString["hassso"]) && filterContext.HttpContext.Request.QueryString["hassso"].ToString() == "true")
+                        else if (filterContext.HttpContext.Request.QueryString != null && !string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.QueryString["hassso"]) && filterContext.HttpContext.Request.QueryString["hassso"] == "true")
                         {
                             // When hassso is "true", "externallogin" must be present, or ToLower
                             // throws. Azure AD logins are sent through external login once, and
                             // "&loginstatus=success" marks the return so the redirect does not
                             // loop.
                             var externalLoginType = filterContext.HttpContext.Request.QueryString["externallogin"].ToLower();
-                            var loginSucess = filterContext.HttpContext.Request.QueryString["loginstatus"];
-                            if (externalLoginType == "azuread" && loginSucess == null)
+                            var loginStatus = filterContext.HttpContext.Request.QueryString["loginstatus"];
+                            if (externalLoginType == "azuread" && loginStatus == null)
                             {
-                                var returnURl = HttpContext.Current.Request.RawUrl.ToString();
+                                var returnUrl = HttpContext.Current.Request.RawUrl;
                                 filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary {
                                     { "controller", "accounts" },
                                     { "action", "externallogin" },
                                     { "provider", "Azure ADFS" },
-                                    { "returnUrl", returnURl + "&loginstatus=success" }
+                                    { "returnUrl", returnUrl + "&loginstatus=success" }
                                 });
                             }
                         }
@@ -297,7 +297,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                         if (!string.IsNullOrWhiteSpace(viewId))
                         {
                             itemView = itemManagement.GetItemViewByViewId(new Guid(viewId));
-                            filterContext.ActionParameters["tab"] = itemManagement.GetChildDashboardDetail(new Guid(itemView.ItemId.ToString()), null)?.Name;
+                            filterContext.ActionParameters["tab"] = itemManagement.GetChildDashboardDetail(itemView.ItemId, null)?.Name;
                         }                        
                         _filterContext = UpdateQueryParameters(filterContext, itemDetail, id, tab);
                     }
@@ -313,18 +313,18 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                         });
                         _filterContext = filterContext;
                     }
-                    else if (filterContext.HttpContext.Request.QueryString != null && !string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.QueryString["hassso"]) && filterContext.HttpContext.Request.QueryString["hassso"].ToString() == "true")
+                    else if (filterContext.HttpContext.Request.QueryString != null && !string.IsNullOrWhiteSpace(filterContext.HttpContext.Request.QueryString["hassso"]) && filterContext.HttpContext.Request.QueryString["hassso"] == "true")
                     {
                         var externalLoginType = filterContext.HttpContext.Request.QueryString["externallogin"].ToLower();
-                        var loginSucess = filterContext.HttpContext.Request.QueryString["loginstatus"];
-                        if (externalLoginType == "azuread" && loginSucess == null)
+                        var loginStatus = filterContext.HttpContext.Request.QueryString["loginstatus"];
+                        if (externalLoginType == "azuread" && loginStatus == null)
                         {
-                            var returnURl = HttpContext.Current.Request.RawUrl.ToString();
+                            var returnUrl = HttpContext.Current.Request.RawUrl;
                             filterContext.Result = new RedirectToRouteResult(new RouteValueDictionary {
                                 { "controller", "accounts" },
                                 { "action", "externallogin" },
                                 { "provider", "Azure ADFS" },
-                                { "returnUrl", returnURl + "&loginstatus=success" }
+                                { "returnUrl", returnUrl + "&loginstatus=success" }
                             });
                         }
                     }
@@ -368,7 +368,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 // the tab name itself.
                 tabName = Guid.TryParse(tab, out tabId) ? itemManagement.GetChildDashboardDetail(null, tabId).Name : tab;
             }
-            RouteValueDictionary widgetCectionDictionary = new RouteValueDictionary {
+            RouteValueDictionary widgetSectionDictionary = new RouteValueDictionary {
                     { "controller", "FileRender" },
                     { "action", "widgets" },
                     { "name", itemDetail.Name },
@@ -399,13 +399,13 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                         keyValuePair = queryParameter.Split('=').ToList();
                         if (keyValuePair[0].ToLower() != "id" && keyValuePair[0].ToLower() != "version" && keyValuePair[0].ToLower() != "tab" && !string.IsNullOrEmpty(keyValuePair[0]) && !string.IsNullOrEmpty(keyValuePair[1]))
                         {
-                            if (!widgetCectionDictionary.ContainsKey(keyValuePair[0])) widgetCectionDictionary.Add(keyValuePair[0], keyValuePair[1]);
+                            if (!widgetSectionDictionary.ContainsKey(keyValuePair[0])) widgetSectionDictionary.Add(keyValuePair[0], keyValuePair[1]);
                             if (!dashboardSectionDictionary.ContainsKey(keyValuePair[0])) dashboardSectionDictionary.Add(keyValuePair[0], keyValuePair[1]);
                         }
                         if (keyValuePair[0].ToLower() == "version" && !string.IsNullOrEmpty(keyValuePair[1]))
                         {
                             // The requested version goes into both redirects.
-                            widgetCectionDictionary["version"] = dashboardSectionDictionary["version"] = keyValuePair[1];
+                            widgetSectionDictionary["version"] = dashboardSectionDictionary["version"] = keyValuePair[1];
                         }
                     }
 
@@ -423,7 +423,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 // dashboard route with category and tab.
                 if (itemDetail.CategoryName == null)
                 {
-                    filterContext.Result = new RedirectToRouteResult(widgetCectionDictionary);
+                    filterContext.Result = new RedirectToRouteResult(widgetSectionDictionary);
                 }
                 else
                 {
