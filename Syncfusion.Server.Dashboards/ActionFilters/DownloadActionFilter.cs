@@ -29,7 +29,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
             {
                 // Throws if the user is not a ServerPrincipal; the catch below then shows the
                 // error page.
-                int loggedInUserId = Convert.ToInt32((filterContext.HttpContext.User as ServerPrincipal).UserId);
+                int loggedInUserId = (filterContext.HttpContext.User as ServerPrincipal).UserId;
                 var name = filterContext.HttpContext.Request.RequestContext.RouteData.Values["name"];
                 var category = filterContext.HttpContext.Request.RequestContext.RouteData.Values["category"];
                 var itemType = filterContext.HttpContext.Request.RequestContext.RouteData.Values["itemType"];
