@@ -56,12 +56,12 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 if (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob && name != null)
                 {
-                    var itemnamebytearray = System.Text.Encoding.Default.GetBytes(name.ToString());
+                    var itemnamebytearray = System.Text.Encoding.Default.GetBytes(name);
                     name = System.Text.Encoding.UTF8.GetString(itemnamebytearray);
                     if (category != null)
                     {
-                        var categfnamebytearray = System.Text.Encoding.Default.GetBytes((category.ToString()));
-                        category = System.Text.Encoding.UTF8.GetString(categfnamebytearray);
+                        var categorynamebytearray = System.Text.Encoding.Default.GetBytes(category);
+                        category = System.Text.Encoding.UTF8.GetString(categorynamebytearray);
 
                     }
                 }
@@ -97,13 +97,13 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 if (itemDetail.ItemType == ItemType.Dashboard)
                 {
-                    var tempDownladFileLocation = Path.Combine(new GlobalAppSettings()
+                    var tempDownloadFileLocation = Path.Combine(new GlobalAppSettings()
                     .GetItemsPath() + "Temporary_Files");
 
-                    if (!Directory.Exists(tempDownladFileLocation))
-                        Directory.CreateDirectory(tempDownladFileLocation);
+                    if (!Directory.Exists(tempDownloadFileLocation))
+                        Directory.CreateDirectory(tempDownloadFileLocation);
 
-                    var downloadFolderTemp = Path.Combine(tempDownladFileLocation +
+                    var downloadFolderTemp = Path.Combine(tempDownloadFileLocation +
                     "\\Item_download_" + ((ServerPrincipal)HttpContext.User).UserId +
                     "_" + itemDetail.Id + "_" + DateTime.UtcNow.ToString("ddMMyyyyhhmmss") + ".zip");
 
@@ -143,13 +143,13 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 }
                 else if (itemDetail.ItemType == ItemType.Widget)
                 {
-                    var tempDownladFileLocation = Path.Combine(new GlobalAppSettings()
+                    var tempDownloadFileLocation = Path.Combine(new GlobalAppSettings()
                     .GetItemsPath() + "Temporary_Files");
 
-                    if (!Directory.Exists(tempDownladFileLocation))
-                        Directory.CreateDirectory(tempDownladFileLocation);
+                    if (!Directory.Exists(tempDownloadFileLocation))
+                        Directory.CreateDirectory(tempDownloadFileLocation);
 
-                    var downloadFolderTemp = Path.Combine(tempDownladFileLocation +
+                    var downloadFolderTemp = Path.Combine(tempDownloadFileLocation +
                     "\\Item_download_" + ((ServerPrincipal)HttpContext.User).UserId +
                     "_" + itemDetail.Id + "_" + DateTime.UtcNow.ToString("ddMMyyyyhhmmss") + ".zip");
 
@@ -179,13 +179,13 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 }
                 else
                 {
-                    var tempDownladFileLocation = Path.Combine(new GlobalAppSettings()
+                    var tempDownloadFileLocation = Path.Combine(new GlobalAppSettings()
                     .GetItemsPath() + "Temporary_Files");
 
-                    if (!Directory.Exists(tempDownladFileLocation))
-                        Directory.CreateDirectory(tempDownladFileLocation);
+                    if (!Directory.Exists(tempDownloadFileLocation))
+                        Directory.CreateDirectory(tempDownloadFileLocation);
 
-                    var downloadFolderTemp = Path.Combine(tempDownladFileLocation +
+                    var downloadFolderTemp = Path.Combine(tempDownloadFileLocation +
                     "\\Item_download_" + ((ServerPrincipal)HttpContext.User).UserId + "_" + itemDetail.Id + "_" + DateTime.UtcNow.ToString("ddMMyyyyhhmmss") + ".zip");
 
                     if (FileSystem.File.Exists(downloadFolderTemp))
@@ -235,13 +235,13 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 var categoryname = category;
                 if (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob && id == null && dashboard != null && category != null)
                 {
-                    var controlfilebytearray = System.Text.Encoding.Default.GetBytes(dashboard.ToString());
-                    dashboard = System.Text.Encoding.UTF8.GetString(controlfilebytearray);
-                    var categfnamebytearray = System.Text.Encoding.Default.GetBytes((category.ToString()));
-                    category = System.Text.Encoding.UTF8.GetString(categfnamebytearray);
+                    var itemnamebytearray = System.Text.Encoding.Default.GetBytes(dashboard);
+                    dashboard = System.Text.Encoding.UTF8.GetString(itemnamebytearray);
+                    var categorynamebytearray = System.Text.Encoding.Default.GetBytes(category);
+                    category = System.Text.Encoding.UTF8.GetString(categorynamebytearray);
                 }
-                var itemId = new ItemDetail();
-                var designerId = new ItemDetail();
+                var tabDetail = new ItemDetail();
+                var designerTabDetail = new ItemDetail();
                 var item = new ItemDetail();
                 if (dashboard != null && category != null)
                 {
@@ -272,11 +272,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 if (!string.IsNullOrWhiteSpace(tab))
                 {
-                    itemId = ItemManagement.GetItemIdFromItemName(tab, null, cloneItemId);
-                    designerId = ItemManagement.GetItemIdFromItemName(tab, null, item.Id);
-                    ViewBag.ChildDesignerId = ItemManagement.IsChildDashboard(itemId.Id) ? ItemManagement.GetChildDashboardDetail(itemId.Id).DesignerId : Guid.Empty;
+                    tabDetail = ItemManagement.GetItemIdFromItemName(tab, null, cloneItemId);
+                    designerTabDetail = ItemManagement.GetItemIdFromItemName(tab, null, item.Id);
+                    ViewBag.ChildDesignerId = ItemManagement.IsChildDashboard(tabDetail.Id) ? ItemManagement.GetChildDashboardDetail(tabDetail.Id).DesignerId : Guid.Empty;
                     ViewBag.ItemId = item.Id;
-                    cloneItemId = itemId.Id;
+                    cloneItemId = tabDetail.Id;
                 }
 
                 ViewBag.IsMultiDashboard = isMultiDashboard;
@@ -284,13 +284,13 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 if (HttpContext.User.Identity.IsAuthenticated)
                 {
-                    var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
+                    var userId = ((ServerPrincipal)HttpContext.User).UserId;
                     ViewBag.Culture = UserManagement.GetUserPreferenceDetails(userId).LanguageSettings.Language;
                     if (isMultiDashboard)
                     {
-                        Guid itemIdValue = !string.IsNullOrWhiteSpace(tab) ? itemId.Id : currentView.DashboardId;
+                        Guid itemIdValue = !string.IsNullOrWhiteSpace(tab) ? tabDetail.Id : currentView.DashboardId;
                         ViewBag.ChildId = itemIdValue;
-                        Guid dashValue = !string.IsNullOrWhiteSpace(tab) ? designerId.Id : designerInfo.DashboardId;
+                        Guid dashValue = !string.IsNullOrWhiteSpace(tab) ? designerTabDetail.Id : designerInfo.DashboardId;
                         dataResponse = ItemManagement.CheckFavoriteItem(userId, dashValue);
                     }
                     else
@@ -334,7 +334,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                             if (HttpContext.User.Identity.IsAuthenticated)
                             {
-                                var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
+                                var userId = ((ServerPrincipal)HttpContext.User).UserId;
                                 dataResponse = ItemManagement.CheckFavoriteItem(userId, dbItem.DashboardId);
                             }
                         }
@@ -372,9 +372,9 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     {
                         var comment = Convert.ToInt32(commentValue);
                         var commentRequest = new CommentRequest() { CommentId = comment, CurrentDate = DateTime.UtcNow };
-                        var arg = _javaScriptSerializer.Deserialize<CommentResponse>(ApiHandler.WebClientApiRequest(commentRequest, "/api/comments/get-item-type-by-id"));
-                        ViewBag.ItemType = arg.ItemType;
-                        ViewBag.DataItemId = arg.ItemId;
+                        var commentResponse = _javaScriptSerializer.Deserialize<CommentResponse>(ApiHandler.WebClientApiRequest(commentRequest, "/api/comments/get-item-type-by-id"));
+                        ViewBag.ItemType = commentResponse.ItemType;
+                        ViewBag.DataItemId = commentResponse.ItemId;
                     }
                 }
                 queryString = !string.IsNullOrWhiteSpace(queryString) ? queryString.Substring(0, queryString.Length - 1) : queryString;
@@ -391,9 +391,9 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         {
                             var commentResponse = (new CommentManagement().GetItemTypeByCommentId(int.Parse(HttpContext.Request.QueryString["comment"])));
                             var itemDetail = ItemManagement.GetItemDetailsFromItemId(commentResponse.ItemId, false);
-                            var categoryId = new ItemManagement();
-                            var categoryDetail = itemDetail.ItemType != ItemType.Dashboard ? itemDetail.CategoryId.Value : itemDetail.Id;
-                            var childDesignerId = categoryId.GetChildDashboardDesignerId(categoryDetail);
+                            var itemManagement = new ItemManagement();
+                            var commentedDashboardId = itemDetail.ItemType != ItemType.Dashboard ? itemDetail.CategoryId.Value : itemDetail.Id;
+                            var childDesignerId = itemManagement.GetChildDashboardDesignerId(commentedDashboardId);
                             ViewBag.ChildDesignerId = childDesignerId;
                             ViewBag.ItemId = childDesignerId;
                             cloneItemId = itemDetail.ItemType != ItemType.Dashboard ? itemDetail.CategoryId.Value : itemDetail.Id;
@@ -408,11 +408,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 if (HttpContext.User.Identity.IsAuthenticated)
                 {
-                    var agsection = (MachineKeySection)ConfigurationManager.GetSection("system.web/machineKey");
+                    var machineKeySection = (MachineKeySection)ConfigurationManager.GetSection("system.web/machineKey");
                     var userToken = new UserToken()
                     {
-                        DecryptionKey = agsection.DecryptionKey,
-                        ValidationKey = agsection.ValidationKey,
+                        DecryptionKey = machineKeySection.DecryptionKey,
+                        ValidationKey = machineKeySection.ValidationKey,
                         UserId = Convert.ToString(((ServerPrincipal)HttpContext.User).UserId)
                     };
                     if (item.IsPublic != true || (item.IsPublic && !GlobalAppSettings.SystemSettings.IsMarkItemsPublic))
@@ -447,11 +447,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
             var token = string.Empty;
             try
             {
-                var controlfilename = name;
+                var widgetname = name;
                 if (GlobalAppSettings.SystemSettings.StorageType == (int)StorageType.AzureBlob && name != null)
                 {
-                    var controlfilebytearray = System.Text.Encoding.Default.GetBytes(name.ToString());
-                    name = System.Text.Encoding.UTF8.GetString(controlfilebytearray);
+                    var itemnamebytearray = System.Text.Encoding.Default.GetBytes(name);
+                    name = System.Text.Encoding.UTF8.GetString(itemnamebytearray);
                 }
                 var itemId = new Guid();
                 if (name != null)
@@ -462,7 +462,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     }
                     catch
                     {
-                        itemId = ItemManagement.GetItemDetailsFromItemName(controlfilename, ItemType.Widget).Id;
+                        itemId = ItemManagement.GetItemDetailsFromItemName(widgetname, ItemType.Widget).Id;
                     }
                 }
                 else if (id != null)
@@ -515,7 +515,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 if (HttpContext.User.Identity.IsAuthenticated)
                 {
-                    var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
+                    var userId = ((ServerPrincipal)HttpContext.User).UserId;
                     ViewBag.Culture = UserManagement.GetUserPreferenceDetails(userId).LanguageSettings.Language;
                 }
                 else
@@ -534,11 +534,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ViewBag.isWidgetCommented = (commentResponseDetail.ToList().Where(x => x.ItemId == itemId && x.ActiveCommentsCount > 0).ToList().Count > 0).ToString().ToLower();
                 if (HttpContext.User.Identity.IsAuthenticated)
                 {
-                    var agsection = (MachineKeySection)ConfigurationManager.GetSection("system.web/machineKey");
+                    var machineKeySection = (MachineKeySection)ConfigurationManager.GetSection("system.web/machineKey");
                     var userToken = new UserToken()
                     {
-                        DecryptionKey = agsection.DecryptionKey,
-                        ValidationKey = agsection.ValidationKey,
+                        DecryptionKey = machineKeySection.DecryptionKey,
+                        ValidationKey = machineKeySection.ValidationKey,
                         UserId = Convert.ToString(((ServerPrincipal)HttpContext.User).UserId)
                     };
                     if (itemDetail.IsPublic != true)
