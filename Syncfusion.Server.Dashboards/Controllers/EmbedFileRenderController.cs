@@ -70,9 +70,9 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     // Re-reads the route values as UTF-8 when they came through in the system
                     // default encoding. Only done for Azure storage without an id; the original
                     // values stay in dashboardName and categoryName as a fallback.
-                    var bytes = Encoding.Default.GetBytes(dashboard.ToString());
+                    var bytes = Encoding.Default.GetBytes(dashboard);
                     dashboard = Encoding.UTF8.GetString(bytes);
-                    var bytesCategory = Encoding.Default.GetBytes(category.ToString());
+                    var bytesCategory = Encoding.Default.GetBytes(category);
                     category = Encoding.UTF8.GetString(bytesCategory);
                 }
 
@@ -105,15 +105,15 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 var cloneItemId = _itemManagement.GetCloneOfItem(dashboardDetail.Id).Value;
                 var isMultidashboard = _itemManagement.IsMultiDashboard(cloneItemId);
 
-                var children = new DashboardItem();
+                var currentView = new DashboardItem();
                 var designerId = Guid.Empty;
 
                 if (isMultidashboard)
                 {
                     // A multi-tab dashboard opens on its first child tab. If there are no
                     // children, FirstOrDefault returns null and the DesignerId read throws.
-                    children = _itemManagement.GetAllChildDashboardDetail(cloneItemId).FirstOrDefault();
-                    designerId = children.DesignerId;
+                    currentView = _itemManagement.GetAllChildDashboardDetail(cloneItemId).FirstOrDefault();
+                    designerId = currentView.DesignerId;
                     ViewBag.ParentId = dashboardDetail.Id;
                 }
                 else
@@ -140,13 +140,13 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 var dataResponse = new DataResponse();
                 if (HttpContext.User.Identity.IsAuthenticated)
                 {
-                    var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
+                    var userId = ((ServerPrincipal)HttpContext.User).UserId;
                     ViewBag.Culture = _userManagement.GetUserPreferenceDetails(userId).LanguageSettings.Language;
                     if (isMultidashboard)
                     {
                         var availableTab = !string.IsNullOrWhiteSpace(tab)
                             ? tabDetail.Id
-                            : children.DashboardId;
+                            : currentView.DashboardId;
                         ViewBag.ChildId = availableTab;
                         dataResponse = _itemManagement.CheckFavoriteItem(userId, availableTab);
                     }
@@ -205,7 +205,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         ViewBag.ItemId = child.DesignerId;
                         if (HttpContext.User.Identity.IsAuthenticated)
                         {
-                            var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
+                            var userId = ((ServerPrincipal)HttpContext.User).UserId;
                             dataResponse = _itemManagement.CheckFavoriteItem(userId, child.DashboardId);
                         }
                     }
@@ -283,7 +283,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 // first child tab.
                 if (isMultidashboard && string.IsNullOrWhiteSpace(tab))
                 {
-                    cloneItemId = children.DashboardId;
+                    cloneItemId = currentView.DashboardId;
                 }
 
                 if (HttpContext.Request.QueryString != null && (HttpContext.Request.QueryString.Count > 0 &&
@@ -296,11 +296,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         // the owning dashboard and assumed to be non-null.
                         var comment = new CommentManagement().GetItemTypeByCommentId(int.Parse(HttpContext.Request.QueryString["comment"]));
                         var itemDetails = _itemManagement.GetItemDetailsFromItemId(comment.ItemId, false);
-                        var childDesigerId = new ItemManagement().GetChildDashboardDesignerId(itemDetails.ItemType != ItemType.Dashboard
+                        var childDesignerId = new ItemManagement().GetChildDashboardDesignerId(itemDetails.ItemType != ItemType.Dashboard
                            ? itemDetails.CategoryId.Value
                            : itemDetails.Id);
-                        ViewBag.ChildDesignerId = childDesigerId;
-                        ViewBag.ItemId = childDesigerId;
+                        ViewBag.ChildDesignerId = childDesignerId;
+                        ViewBag.ItemId = childDesignerId;
                         cloneItemId = itemDetails.ItemType != ItemType.Dashboard
                            ? itemDetails.CategoryId.Value
                            : itemDetails.Id;
@@ -383,7 +383,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     (int)StorageType.AzureBlob && name != null)
                 {
                     // Same UTF-8 re-decoding as for dashboards, for a widget requested by name.
-                    var bytes = Encoding.Default.GetBytes(name.ToString());
+                    var bytes = Encoding.Default.GetBytes(name);
                     name = Encoding.UTF8.GetString(bytes);
                 }
 
@@ -463,7 +463,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ViewBag.FilterQuery = filterQuery;
                 if (HttpContext.User.Identity.IsAuthenticated)
                 {
-                    var userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
+                    var userId = ((ServerPrincipal)HttpContext.User).UserId;
                     ViewBag.Culture = _userManagement.GetUserPreferenceDetails(userId).LanguageSettings.Language;
                 }
                 else
