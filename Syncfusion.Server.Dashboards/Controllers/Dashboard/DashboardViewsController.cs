@@ -268,14 +268,14 @@ namespace Syncfusion.Server.Dashboards.Controllers.Dashboard
             var itemId = childItem.DashboardId;
             var rtnResult = new DataResponse();
             var result = string.Empty;
-            var ievisible = string.Empty;
+            var isDashboardCommented = string.Empty;
 
             if (HttpContext.User.Identity.IsAuthenticated)
             {
                 // To check whether the item is marked as favorite
                 var channelItem = this._itemManagement.GetChildDashboardId(Guid.Parse(Request["parentId"]), widgetId);
                 rtnResult = this._itemManagement.CheckFavoriteItem(
-                    Convert.ToInt32(((ServerPrincipal)this.HttpContext.User).UserId),
+                    ((ServerPrincipal)this.HttpContext.User).UserId,
                     channelItem.DashboardId);
             }
 
@@ -285,9 +285,9 @@ namespace Syncfusion.Server.Dashboards.Controllers.Dashboard
             Guid[] commentedWidgets =
                 commentCounts.Where(x => x.ItemId != itemId && x.ActiveCommentsCount > 0).Select(a => a.ItemId).ToArray();
             var parentComment = commentCounts.Where(x => x.ItemId == itemId).ToList();
-            ievisible = parentComment.Count > 0 ? parentComment.Where(x => x.ActiveCommentsCount > 0).ToList().Count > 0 ? "true" : "false" : "false";
+            isDashboardCommented = parentComment.Count > 0 ? parentComment.Where(x => x.ActiveCommentsCount > 0).ToList().Count > 0 ? "true" : "false" : "false";
 
-            return Json(new Success<Guid[], string, string>(commentedWidgets, result, ievisible));
+            return Json(new Success<Guid[], string, string>(commentedWidgets, result, isDashboardCommented));
         }
 
         public PartialViewResult SaveView(string itemId, string isMultidashboardId, string parentId)
@@ -304,7 +304,6 @@ namespace Syncfusion.Server.Dashboards.Controllers.Dashboard
             {
                 var item = this._itemManagement.GetChildDashboardId(pid, id);
                 var parent = item.ParentId;
-                var child = item.DashboardId;
                 var itm = this._itemManagement.GetItemDetailsFromItemId(parent, true);
                 ViewBag.CategoryName = itm.CategoryName;
                 ViewBag.Name = itm.Name;
