@@ -112,10 +112,10 @@ namespace IISConfigurationConsole
                         {
                             using (var serverManager = new ServerManager())
                             {
-                                var existsingSite = serverManager.Sites[siteName];
-                                if (existsingSite != null && existsingSite.State == ObjectState.Stopped)
+                                var existingSite = serverManager.Sites[siteName];
+                                if (existingSite != null && existingSite.State == ObjectState.Stopped)
                                 {
-                                    existsingSite.Start();
+                                    existingSite.Start();
                                     serverManager.CommitChanges();
                                 }
                             }
@@ -153,7 +153,7 @@ namespace IISConfigurationConsole
                                     // so it is reset to the executable's folder here.
                                     Directory.SetCurrentDirectory(appDirectory);
                                     // IIS 10 to enable anonyomous authentication after creating the website
-                                    EnableAnonyomousAuthentication(siteName);
+                                    EnableAnonymousAuthentication(siteName);
                                 }
                                 // Sub-application hosting configures IIS only when the main server
                                 // site already exists in IIS.
@@ -201,11 +201,11 @@ namespace IISConfigurationConsole
                                 // To handle the Install Issue
                                 if (File.Exists("IISConfigurationConsole.log"))
                                 {
-                                    File.AppendAllText("IISConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: RunSchedulerService \r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                                    File.AppendAllText("IISConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: RunSchedulerService \r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                                 }
                                 else
                                 {
-                                    File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: RunSchedulerService \r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                                    File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: RunSchedulerService \r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                                 }
                             }
                         }
@@ -258,15 +258,15 @@ namespace IISConfigurationConsole
             {
                 if (File.Exists("IISConfigurationConsole.log"))
                 {
-                    File.AppendAllText("IISConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("IISConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
                 else
                 {
-                    File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
             }
         }
-        private static void EnableAnonyomousAuthentication(string siteName)
+        private static void EnableAnonymousAuthentication(string siteName)
         {
             try
             {
@@ -285,11 +285,11 @@ namespace IISConfigurationConsole
             {
                 if (File.Exists("IISConfigurationConsole.log"))
                 {
-                    File.AppendAllText("IISConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: EnableAnonyomousAuthentication() \r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("IISConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: EnableAnonymousAuthentication() \r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
                 else
                 {
-                    File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: EnableAnonyomousAuthentication() \r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: EnableAnonymousAuthentication() \r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
             }
         }
@@ -311,11 +311,11 @@ namespace IISConfigurationConsole
             {
                 if (File.Exists("IISConfigurationConsole.log"))
                 {
-                    File.AppendAllText("IISConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("IISConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
                 else
                 {
-                    File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nError Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
             }
         }
@@ -427,11 +427,11 @@ namespace IISConfigurationConsole
             {
                 if (File.Exists("IISConfigurationConsole.log"))
                 {
-                    File.AppendAllText("IISConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: StartIISSite() \r\nError Details: " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("IISConfigurationConsole.log", "\r\n\r\nDate Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: StartIISSite() \r\nError Details: " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
                 else
                 {
-                    File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: StartIISSite() \r\nError Details: " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.WriteAllText("IISConfigurationConsole.log", "Date Time : " + DateTime.Now.ToString() + "\r\n\r\nMethod: StartIISSite() \r\nError Details: " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
             }
         }

@@ -47,7 +47,7 @@ namespace IISConfigurationConsole.Tests
             CreateSite();
             // Hosting the sub-applications again replaces them.
             config.ConfigIIS(folder, true, "Dashboards", "Dashboard Server");
-            typeof(Program).GetMethod("EnableAnonyomousAuthentication", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "Dashboards" });
+            typeof(Program).GetMethod("EnableAnonymousAuthentication", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { "Dashboards" });
 
             Assert.True(config.IsServerSiteHosted("Dashboards"));
             Assert.Equal("Running", Program.GetSiteState("Dashboards", "8080"));
