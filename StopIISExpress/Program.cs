@@ -56,7 +56,7 @@ namespace StopIISExpress
             }
             catch (Exception ex)
             {
-                File.AppendAllText("StopIISExpress.log", "\r\n\r\n" + "Date Time : " + DateTime.Now.ToString() + "\r\n\r\n" + "Error Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                File.AppendAllText("StopIISExpress.log", "\r\n\r\n" + "Date Time : " + DateTime.Now.ToString() + "\r\n\r\n" + "Error Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
             }
         }
 
@@ -109,7 +109,7 @@ namespace StopIISExpress
             }
             catch (Exception ex)
             {
-                File.AppendAllText("StopIISExpress.log", "\r\n\r\n" + "Date Time : " + DateTime.Now.ToString() + "\r\n\r\n" + "Error Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                File.AppendAllText("StopIISExpress.log", "\r\n\r\n" + "Date Time : " + DateTime.Now.ToString() + "\r\n\r\n" + "Error Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
             }
         }
 
@@ -141,7 +141,7 @@ namespace StopIISExpress
                 }
                 catch (Exception ex)
                 {
-                    File.AppendAllText("StopIISExpress.log", "\r\n\r\n" + "Date Time : " + DateTime.Now.ToString() + "\r\n\r\n" + "Error Details : " + ex.Message.ToString() + "\r\n\r\n" + new string('*', 65));
+                    File.AppendAllText("StopIISExpress.log", "\r\n\r\n" + "Date Time : " + DateTime.Now.ToString() + "\r\n\r\n" + "Error Details : " + ex.Message + "\r\n\r\n" + new string('*', 65));
                 }
             }
         }
