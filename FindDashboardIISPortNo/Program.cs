@@ -22,7 +22,7 @@ namespace FindDashboardIISPortNo
                                 //Protocal can be http,https,ftp,etc.
                                 if (binding.Protocol == "http")
                                 {
-                                    strPortNo = binding.BindingInformation.ToString();
+                                    strPortNo = binding.BindingInformation;
                                     // Binding information reads "address:port:host", and the host
                                     // may be empty, so the port lies between the last two colons.
                                     // For "*:8080:" the last colon is at 6 and start is 2, giving
