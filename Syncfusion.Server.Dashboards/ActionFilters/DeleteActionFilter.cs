@@ -31,7 +31,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 Guid itemId = new Guid();
                 // The user must be a ServerPrincipal with a numeric UserId. Anything else throws
                 // here and the request gets the error view.
-                int userId = Convert.ToInt32(((ServerPrincipal)filterContext.HttpContext.User).UserId);
+                int userId = ((ServerPrincipal)filterContext.HttpContext.User).UserId;
                 // A missing or malformed itemId throws here, so a bad request never reaches the
                 // delete action.
                 itemId = Guid.Parse(filterContext.HttpContext.Request.Params["itemId"]);

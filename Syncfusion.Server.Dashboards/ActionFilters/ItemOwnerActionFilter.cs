@@ -40,7 +40,7 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 {
                     filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };
                 }
-                else if (itemDetail.CreatedById != Convert.ToInt32(((ServerPrincipal)filterContext.HttpContext.User).UserId))
+                else if (itemDetail.CreatedById != ((ServerPrincipal)filterContext.HttpContext.User).UserId)
                 {
                     filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };
                 }

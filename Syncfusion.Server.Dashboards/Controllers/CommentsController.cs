@@ -80,7 +80,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 LogExtension.LogInfo("AddComment action has been intiated", (System.Reflection.MethodBase.GetCurrentMethod()), "ItemId - " + itemId);
                 var commentRequest = new CommentRequest();
-                var currentUserId = (Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
+                var currentUserId = ((ServerPrincipal)HttpContext.User).UserId;
                 var uniqueUserIds = new List<int>();
                 uniqueUserIds = _userManagementModel.GetUniqueUserIdAndUniqueGroupId(Guid.Parse(itemId), uniqueUsersValue, uniqueGroupValue, mentionedAll, currentUserId);
                 if (uniqueUserIds != null)
@@ -101,7 +101,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         ParentId = Convert.ToInt32(parentId),
                         ItemType = ((itemType.ToLower() == "dashboard" ? ItemType.Dashboard : ItemType.Widget)),
                         DashboardItemId = Guid.Parse(dashboardItemId),
-                        UserName = (Convert.ToString(((ServerPrincipal)HttpContext.User).UserName)),
+                        UserName = ((ServerPrincipal)HttpContext.User).UserName,
                         CommentAction = CommentAction.Add,
                         CurrentDate = DateTime.UtcNow,
                         EncryptedString = TokenCryptography.DoEncryption("{\"validationKey\":\"" + validationKey + "\",\"decryptionKey\":\"" + decryptionKey + "\"}"),
@@ -117,7 +117,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         Comment = commentText,
                         ItemType = itemType.ToLower() == "dashboard" ? ItemType.Dashboard : ItemType.Widget,
                         DashboardItemId = Guid.Parse(dashboardItemId),
-                        UserName = (Convert.ToString(((ServerPrincipal)HttpContext.User).UserName)),
+                        UserName = ((ServerPrincipal)HttpContext.User).UserName,
                         CommentAction = CommentAction.Add,
                         CurrentDate = DateTime.UtcNow,
                         Url = url,
@@ -257,7 +257,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// <returns>The partial view</returns>
         public PartialViewResult CommentPartialView(string itemId)
         {
-            var tempUserId = (Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
+            var tempUserId = ((ServerPrincipal)HttpContext.User).UserId;
             ViewBag.isAdmin = GlobalSettings.IsAdmin(tempUserId);
             DashboardItem isChildDashboard = _itemManagement.GetChildDashboardDetail(null, Guid.Parse(itemId));
             if (isChildDashboard != null)
@@ -294,7 +294,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     ItemId = Guid.Parse(itemId),
                     ItemType = (itemType.ToLower() == "dashboard" ? ItemType.Dashboard : ItemType.Widget),
                     DashboardItemId = Guid.Parse(dashboardItemId),
-                    UserName = (Convert.ToString(((ServerPrincipal)HttpContext.User).UserName)),
+                    UserName = ((ServerPrincipal)HttpContext.User).UserName,
                     CommentAction = CommentAction.Delete,
                     CurrentDate = DateTime.UtcNow,
                     EncryptedString = TokenCryptography.DoEncryption("{\"validationKey\":\"" + validationKey + "\",\"decryptionKey\":\"" + decryptionKey + "\"}"),
@@ -350,7 +350,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 LogExtension.LogInfo("EditComment action has been intiated", (System.Reflection.MethodBase.GetCurrentMethod()), "commentId - " + commentId);
-                var currentUserId = (Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
+                var currentUserId = ((ServerPrincipal)HttpContext.User).UserId;
                 var uniqueUserIds = new List<int>();
                 uniqueUserIds = _userManagementModel.GetUniqueUserIdAndUniqueGroupId(Guid.Parse(itemId), uniqueUsersValue, uniqueGroupValue, mentionedAll, currentUserId);
                 if (uniqueUserIds != null)
@@ -368,7 +368,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     Comment = commentText,
                     ItemType = itemType.ToLower() == "dashboard" ? ItemType.Dashboard : ItemType.Widget,
                     DashboardItemId = Guid.Parse(dashboardItemId),
-                    UserName = (Convert.ToString(((ServerPrincipal)HttpContext.User).UserName)),
+                    UserName = ((ServerPrincipal)HttpContext.User).UserName,
                     CommentAction = CommentAction.Edit,
                     CurrentDate = DateTime.UtcNow,
                     EncryptedString = TokenCryptography.DoEncryption("{\"validationKey\":\"" + validationKey + "\",\"decryptionKey\":\"" + decryptionKey + "\"}"),
@@ -433,7 +433,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     ItemId = Guid.Parse(itemId),
                     ItemType = (itemType.ToLower() == "dashboard" ? ItemType.Dashboard : ItemType.Widget),
                     DashboardItemId = Guid.Parse(dashboardItemId),
-                    UserName = (Convert.ToString(((ServerPrincipal)HttpContext.User).UserName)),
+                    UserName = ((ServerPrincipal)HttpContext.User).UserName,
                     CommentAction = CommentAction.Fetch,
                     OrderBy = (orderBy.ToLower() == "desc" ? ListSortDirection.Descending : ListSortDirection.Ascending),
                     CurrentDate = DateTime.UtcNow,
@@ -509,13 +509,13 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ItemDetail item = _itemManagement.GetItemDetailsFromItemId(itemId, true);
                 if (item.IsPublic)
                 {
-                    List<User> userList = _userManagement.GetAllUsers().AsEnumerable().Where(r => (r.UserName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString()) || (r.FirstName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString()) || (r.LastName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString()) || (r.Email ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString())).GroupBy(a => a.UserName).Select(r => new User
+                    List<User> userList = _userManagement.GetAllUsers().AsEnumerable().Where(r => (r.UserName ?? string.Empty).ToLower().StartsWith(searchWord.ToLower()) || (r.FirstName ?? string.Empty).ToLower().StartsWith(searchWord.ToLower()) || (r.LastName ?? string.Empty).ToLower().StartsWith(searchWord.ToLower()) || (r.Email ?? string.Empty).ToLower().StartsWith(searchWord.ToLower())).GroupBy(a => a.UserName).Select(r => new User
                     {
                         FirstName = r.FirstOrDefault().FirstName,
                         LastName = r.FirstOrDefault().LastName,
                         UserName = r.FirstOrDefault().UserName
                     }).ToList();
-                    List<ItemUsers> groupList = _groupManagement.GetAllActiveGroups().AsEnumerable().Where(r => (r.GroupName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString())).GroupBy(a => a.GroupName).Select(r => new ItemUsers
+                    List<ItemUsers> groupList = _groupManagement.GetAllActiveGroups().AsEnumerable().Where(r => (r.GroupName ?? string.Empty).ToLower().StartsWith(searchWord.ToLower())).GroupBy(a => a.GroupName).Select(r => new ItemUsers
                     {
                         TargetGroupName = r.FirstOrDefault().GroupName
                     }
@@ -531,16 +531,16 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 }
                 else
                 {
-                    List<ItemUsers> users = _itemManagement.GetAllAccessibleUsersOfItem(item, Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
-                    List<ItemUsers> groups = _itemManagement.GetAllAccessibleGroupsOfItem(item, Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
-                    List<ItemUsers> userList = users.AsEnumerable().Where(r => (r.UserName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString()) || (r.FirstName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString()) || (r.LastName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString()) || (r.Email ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString())).GroupBy(a => a.UserName).Select(r => new ItemUsers
+                    List<ItemUsers> users = _itemManagement.GetAllAccessibleUsersOfItem(item, ((ServerPrincipal)HttpContext.User).UserId);
+                    List<ItemUsers> groups = _itemManagement.GetAllAccessibleGroupsOfItem(item, ((ServerPrincipal)HttpContext.User).UserId);
+                    List<ItemUsers> userList = users.AsEnumerable().Where(r => (r.UserName ?? string.Empty).ToLower().StartsWith(searchWord.ToLower()) || (r.FirstName ?? string.Empty).ToLower().StartsWith(searchWord.ToLower()) || (r.LastName ?? string.Empty).ToLower().StartsWith(searchWord.ToLower()) || (r.Email ?? string.Empty).ToLower().StartsWith(searchWord.ToLower())).GroupBy(a => a.UserName).Select(r => new ItemUsers
                     {
                         FirstName = r.FirstOrDefault().FirstName,
                         LastName = r.FirstOrDefault().LastName,
                         UserName = r.FirstOrDefault().UserName
                     }
                        ).ToList();
-                    List<ItemUsers> groupList = groups.AsEnumerable().Where(r => (r.TargetGroupName ?? string.Empty).ToLower().ToString().StartsWith(searchWord.ToLower().ToString())).GroupBy(a => a.TargetGroupName).Select(r => new ItemUsers
+                    List<ItemUsers> groupList = groups.AsEnumerable().Where(r => (r.TargetGroupName ?? string.Empty).ToLower().StartsWith(searchWord.ToLower())).GroupBy(a => a.TargetGroupName).Select(r => new ItemUsers
                     {
                         TargetGroupName = r.FirstOrDefault().TargetGroupName,
                         TargetGroupId = r.FirstOrDefault().TargetGroupId
@@ -576,7 +576,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// <returns>The partial view</returns>
         public PartialViewResult IndividualWidgetCommentPartialView(string itemId)
         {
-            var tempUserId = (Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
+            var tempUserId = ((ServerPrincipal)HttpContext.User).UserId;
             ViewBag.isAdmin = GlobalSettings.IsAdmin(tempUserId);
             ViewBag.IsWatched = _commentLogManagement.IsUserWatchedTheItem(tempUserId, new Guid(itemId), ItemType.Widget);
             ViewBag.ItemType = "individual-widget";
@@ -590,7 +590,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// <returns>The partial view</returns>
         public PartialViewResult WidgetCommentPartialView(string itemId)
         {
-            var tempUserId = (Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
+            var tempUserId = ((ServerPrincipal)HttpContext.User).UserId;
             ViewBag.isAdmin = GlobalSettings.IsAdmin(tempUserId);
             return PartialView("_WidgetComments", itemId);
         }

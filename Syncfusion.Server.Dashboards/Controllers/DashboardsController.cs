@@ -55,7 +55,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             List<ItemDetail> itemDetails = new List<ItemDetail>();
             try
             {
-                itemDetails = this.ItemManagement.CreateAccessCategoriesOfItem(Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId), ItemType.Dashboard);
+                itemDetails = this.ItemManagement.CreateAccessCategoriesOfItem(((ServerPrincipal)HttpContext.User).UserId, ItemType.Dashboard);
                 return PartialView("_AddDashboard", itemDetails.OrderBy(r => r.Name).ToList());
             }
             catch (Exception ex)
@@ -78,7 +78,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 Guid itemId = Guid.Empty;
-                itemDetails = this.ItemManagement.CreateAccessCategoriesOfItem(Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId), ItemType.Dashboard);
+                itemDetails = this.ItemManagement.CreateAccessCategoriesOfItem(((ServerPrincipal)HttpContext.User).UserId, ItemType.Dashboard);
                 Stream fileStream = new MemoryStream();
                 ViewBag.CategoryId = Guid.Parse(HttpContext.Request["categoryId"]);
                 var categoryId = Guid.Parse(HttpContext.Request["categoryId"]);
@@ -97,17 +97,17 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         }
                     }
                     itemDetail.ItemType = ItemType.Dashboard;
-                    itemId = this.Items.PublishFile(itemDetail, Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId), fileStream).PublishedItemId;
+                    itemId = this.Items.PublishFile(itemDetail, ((ServerPrincipal)HttpContext.User).UserId, fileStream).PublishedItemId;
                     Permission permission = new Permission
                     {
                         IsUserPermission = true,
                         ItemId = itemId,
                         PermissionAccess = PermissionAccess.Add | PermissionAccess.Edit | PermissionAccess.Delete,
                         PermissionEntity = PermissionEntity.Personal,
-                        TargetId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId)
+                        TargetId = ((ServerPrincipal)HttpContext.User).UserId
                     };
                     this.PermissionBase.AddPermissionToUser(permission);
-                    Items.AddMultiDashboardItems(itemId, fileName, Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
+                    Items.AddMultiDashboardItems(itemId, fileName, ((ServerPrincipal)HttpContext.User).UserId);
                 }
 
                 ViewBag.IsSuccess = true;
@@ -210,7 +210,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                                 if (!itemDetail.IsPublic)
                                 {
-                                    var availableAccess = ItemManagement.GetItemsForPermission(Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId), ItemType.Dashboard, null, true).Result.Any(a => a.Id == itemDetail.Id && a.CanRead);
+                                    var availableAccess = ItemManagement.GetItemsForPermission(((ServerPrincipal)HttpContext.User).UserId, ItemType.Dashboard, null, true).Result.Any(a => a.Id == itemDetail.Id && a.CanRead);
                                     if (!availableAccess)
                                     {
                                         return this.View("../Home/PermissionDenied");
@@ -242,9 +242,9 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 this.ViewBag.category = category;
                 this.ViewBag.itemName = dashboard;
                 this.ViewBag.IsViewRequest = true;
-                this.ViewBag.Culture = this.UserManagement.GetUserPreferenceDetails(Convert.ToInt32(serverPrincipal.UserId)).LanguageSettings.Language;
+                this.ViewBag.Culture = this.UserManagement.GetUserPreferenceDetails(serverPrincipal.UserId).LanguageSettings.Language;
                 this.ViewBag.currentUserId = serverPrincipal.UserId;
-                var itemTypes = ItemManagement.GetItemTypesWithCreateAccess(Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
+                var itemTypes = ItemManagement.GetItemTypesWithCreateAccess(((ServerPrincipal)HttpContext.User).UserId);
                 this.ViewBag.CanInsertSampleDashboard = itemTypes[ItemType.Dashboard];
                 this.ViewBag.ItemAddOptions = itemTypes;
                 this.ViewBag.HidePageLoader = true;
@@ -274,7 +274,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             ItemDetail itemDetail = new ItemDetail();
             try
             {
-                var updatedValues = new Dictionary<string, object> { { GlobalAppSettings.DBColumns.DB_Item.ModifiedById, Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId) } };
+                var updatedValues = new Dictionary<string, object> { { GlobalAppSettings.DBColumns.DB_Item.ModifiedById, ((ServerPrincipal)HttpContext.User).UserId } };
 
                 if (Convert.ToBoolean(Request["IsNameChanged"]))
                 {
@@ -340,7 +340,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 {
                     ViewData["IsValid"] = false;
                     ViewData["ErrorMessage"] = "Internal server error. Please try again.";
-                    ViewData["CategoryList"] = this.ItemManagement.CreateAccessCategoriesOfItem(Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId), ItemType.Dashboard);
+                    ViewData["CategoryList"] = this.ItemManagement.CreateAccessCategoriesOfItem(((ServerPrincipal)HttpContext.User).UserId, ItemType.Dashboard);
                     itemDetail = this.ItemManagement.GetItemDetailsFromItemId(Guid.Parse(Request["itemId"]), true);
                 }
                 else
@@ -378,7 +378,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 itemDetail.FileName = this.ItemManagement.GetFileName(itemDetail.Id, itemDetail.ItemType);
                 ViewData["IsSuccess"] = false;
                 ViewData["IsValid"] = true;
-                List<ItemDetail> categoryLists = this.ItemManagement.CreateAccessCategoriesOfItem(Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId), ItemType.Dashboard).OrderBy(r => r.Name).ToList();
+                List<ItemDetail> categoryLists = this.ItemManagement.CreateAccessCategoriesOfItem(((ServerPrincipal)HttpContext.User).UserId, ItemType.Dashboard).OrderBy(r => r.Name).ToList();
 
                 if (categoryLists.Find(item => item.Id == categoryId) == null)
                 {
@@ -413,7 +413,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ItemDetail itemDetails = this.ItemManagement.GetItemDetailsFromItemId(itemId, true);
                 List<string> dataSources = Items.GetDashboardDataSource(itemId);
                 this.ViewBag.FullItemName = itemDetails.Name;
-                EntityData<ItemDetail> availableDataSources = this.ItemManagement.GetItems(Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId), ItemType.DataSource, null, null, null, 0, 0, null, false, false, true, false);
+                EntityData<ItemDetail> availableDataSources = this.ItemManagement.GetItems(((ServerPrincipal)HttpContext.User).UserId, ItemType.DataSource, null, null, null, 0, 0, null, false, false, true, false);
                 bool isItemUpdated = this.ItemManagement.IsDashboardWithSharedDataSource(itemId, false);
 
                 if (isItemUpdated)
@@ -450,7 +450,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                int userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
+                int userId = ((ServerPrincipal)HttpContext.User).UserId;
                 EntityData<ItemDetail> availableItems;
                 switch (displayCategory)
                 {
@@ -540,7 +540,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                bool isItemUpdated = this.ItemManagement.UpdateDashboardDataSources(itemId, updatedDataSources, Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId));
+                bool isItemUpdated = this.ItemManagement.UpdateDashboardDataSources(itemId, updatedDataSources, ((ServerPrincipal)HttpContext.User).UserId);
                 return Json(new DataResponse
                 {
                     Success = isItemUpdated

@@ -38,10 +38,10 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 groupsList =
                     _itemManagement.CreateAccessCategoriesOfItem(
-                        Convert.ToInt32(((ServerPrincipal) HttpContext.User).UserId), ItemType.Dashboard);
+                        ((ServerPrincipal) HttpContext.User).UserId, ItemType.Dashboard);
                 var itemTypeCreateAccessItems =
                     _itemManagement.GetItemTypesWithCreateAccess(
-                        Convert.ToInt32(((ServerPrincipal) HttpContext.User).UserId));
+                        ((ServerPrincipal) HttpContext.User).UserId);
                 var create = false;
                 if (itemTypeCreateAccessItems != null && itemTypeCreateAccessItems.ContainsKey(ItemType.DataSource))
                     create = itemTypeCreateAccessItems[ItemType.DataSource];
@@ -85,14 +85,14 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     }
                     itemDetail.ItemType = ItemType.DataSource;
                     var itemResponse = _item.PublishFile(itemDetail,
-                        Convert.ToInt32(((ServerPrincipal) HttpContext.User).UserId), fileStream);
+                        ((ServerPrincipal) HttpContext.User).UserId, fileStream);
                     var addAccess = new Permission
                     {
                         IsUserPermission = true,
                         ItemId = itemResponse.PublishedItemId,
                         PermissionAccess = PermissionAccess.Manage,
                         PermissionEntity = PermissionEntity.UserNameAccess,
-                        TargetId = Convert.ToInt32(((ServerPrincipal) HttpContext.User).UserId)
+                        TargetId = ((ServerPrincipal) HttpContext.User).UserId
                     };
                     _permissionBase.AddPermissionToUser(addAccess);
                     ViewData["ItemId"] = itemResponse.PublishedItemId;
@@ -120,7 +120,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 ViewBag.ItemAddOptions =
                     _itemManagement.GetItemTypesWithCreateAccess(
-                        Convert.ToInt32(((ServerPrincipal) HttpContext.User).UserId));
+                        ((ServerPrincipal) HttpContext.User).UserId);
                 return View();
             }
             catch (ApiException ex)
@@ -141,7 +141,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 var sources = new Dictionary<string, object>
                 {
-                    {GlobalAppSettings.DBColumns.DB_Item.ModifiedById,Convert.ToInt32(((ServerPrincipal) HttpContext.User).UserId)}
+                    {GlobalAppSettings.DBColumns.DB_Item.ModifiedById,((ServerPrincipal) HttpContext.User).UserId}
                 };
                 if (bool.Parse(Request["IsSourceChanged"]))
                 {
@@ -212,7 +212,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                var entityData = _itemManagement.GetItems(Convert.ToInt32(((ServerPrincipal) HttpContext.User).UserId),
+                var entityData = _itemManagement.GetItems(((ServerPrincipal) HttpContext.User).UserId,
                     ItemType.DataSource, sorted, filterCollection, searchKey,
                     skip, take, default(Guid?), false, false, true,
                     true);

@@ -102,7 +102,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 var item = options["IsPublic"];
                 // Only the view's creator or an administrator shares it.
-                var currentUserId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                var currentUserId = (HttpContext.User as ServerPrincipal).UserId;
                 var itemView = ItemManagement.GetItemDetailsFromItemId(Guid.Parse(options["itemViewId"].ToString()));
                 if (itemView == null || (itemView.CreatedById != currentUserId && !GlobalSettings.IsAdmin(currentUserId)))
                 {
@@ -111,7 +111,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 var properties = new Dictionary<string, object>();
                 properties.Add(GlobalAppSettings.DBColumns.DB_Item.IsPublic, Convert.ToInt32(bool.Parse(item.ToString())));
-                properties.Add(GlobalAppSettings.DBColumns.DB_Item.ModifiedById, Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId));
+                properties.Add(GlobalAppSettings.DBColumns.DB_Item.ModifiedById, (HttpContext.User as ServerPrincipal).UserId);
                 properties.Add(GlobalAppSettings.DBColumns.DB_Item.ModifiedDate, DateTime.UtcNow);
                 ItemManagement.UpdateItemFields(properties, Guid.Parse(options["itemViewId"].ToString()));
                 var itemViewId = Guid.Parse(options["itemViewId"].ToString());
@@ -154,7 +154,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                             ItemId = new Guid(options["itemViewId"].ToString()),
                             PermissionAccess = PermissionAccess.ReadOnly,
                             PermissionEntity = PermissionEntity.ItemView,
-                            TargetId = Convert.ToInt32(group.ToString())
+                            TargetId = group
                         };
                         if (!PermissionBase.IsGroupPermissionExist(perm))
                         {
@@ -240,7 +240,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                             {
                                 if (!existUserList.Any(x => x.Equals(user)))
                                 {
-                                    var userId = Convert.ToInt32(new UserManagement().GetUserId(user));
+                                    var userId = new UserManagement().GetUserId(user);
                                     userModel.Add(UserManagement.GetUserByUserId(userId));
                                 }
                             }
@@ -249,7 +249,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         {
                             foreach (var group in groupList)
                             {
-                                var groupId = Convert.ToInt32((int)group);
+                                var groupId = group;
                                 if (!existgroupList.Any(x => x == groupId))
                                 {
                                     int totalCount;
@@ -303,7 +303,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 itemName = itemName.Trim();
-                int userId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                int userId = (HttpContext.User as ServerPrincipal).UserId;
                 var itemIdGuid = Guid.Parse(itemId);
                 var result = ItemManagement.CloneItem(Guid.Parse(itemId), Guid.Parse(toCategoryId), userId, itemName);
                 if (result.Status)
@@ -372,7 +372,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 itemName = itemName.Trim();
-                int currentUserId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                int currentUserId = (HttpContext.User as ServerPrincipal).UserId;
                 var result = ItemManagement.CopyItem(Guid.Parse(itemId), Guid.Parse(toCategoryId), currentUserId, itemName);
                 if (result.Status)
                 {
@@ -436,7 +436,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ViewBag.ItemId = itemDetails.Id;
                 ViewBag.Action = itemAction;
                 ViewBag.CurrentCategoryName = itemDetails.CategoryName;
-                var categories = ItemManagement.CreateAccessCategoriesOfItem(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), itemDetails.ItemType).OrderBy(o => o.Name).ToList();
+                var categories = ItemManagement.CreateAccessCategoriesOfItem((HttpContext.User as ServerPrincipal).UserId, itemDetails.ItemType).OrderBy(o => o.Name).ToList();
                 ViewBag.CategoryDetails = categories;
                 if (!categories.Any())
                 {
@@ -500,9 +500,9 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                var status = ItemManagement.DeleteItem(Guid.Parse(Request["itemId"]), Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId));
-                var itemCount = ItemManagement.GetAllFavoriteItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard).Count;
-                var publicItemCount = ItemManagement.GetAllPublicItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard).Count;
+                var status = ItemManagement.DeleteItem(Guid.Parse(Request["itemId"]), (HttpContext.User as ServerPrincipal).UserId);
+                var itemCount = ItemManagement.GetAllFavoriteItems((HttpContext.User as ServerPrincipal).UserId, ItemType.Dashboard).Count;
+                var publicItemCount = ItemManagement.GetAllPublicItems((HttpContext.User as ServerPrincipal).UserId, ItemType.Dashboard).Count;
 
                 return Json(new
                 {
@@ -531,7 +531,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 var deletelist = new List<Permission>() { new Permission() { PermissionId = Convert.ToInt32(permission) } };
                 // Only the shared view's creator or an administrator removes its permissions.
-                var currentUserId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                var currentUserId = (HttpContext.User as ServerPrincipal).UserId;
                 if (PermissionBase.GetItemViewCreatorOfPermission(deletelist[0].PermissionId, deleteItem.ToLower() == "user") != currentUserId && !GlobalSettings.IsAdmin(currentUserId))
                 {
                     return false;
@@ -596,7 +596,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// <returns>JsonResult</returns>
         public JsonResult GetViewsByItemId(Guid itemId)
         {
-            var itemViewList = ItemManagement.GetItemViewByItemId(itemId, Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId));
+            var itemViewList = ItemManagement.GetItemViewByItemId(itemId, (HttpContext.User as ServerPrincipal).UserId);
             return Json(new { data = itemViewList });
         }
 
@@ -643,7 +643,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             var itemModel = new Dictionary<ItemType, bool>();
             try
             {
-                itemModel = ItemManagement.GetItemTypesWithCreateAccess(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId));
+                itemModel = ItemManagement.GetItemTypesWithCreateAccess((HttpContext.User as ServerPrincipal).UserId);
             }
             catch (ApiException ex)
             {
@@ -663,7 +663,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                var result = ItemManagement.GetAllAccessibleGroupsOfItem(ItemManagement.GetItemDetailsFromItemId(Guid.Parse(itemId), true), Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId));
+                var result = ItemManagement.GetAllAccessibleGroupsOfItem(ItemManagement.GetItemDetailsFromItemId(Guid.Parse(itemId), true), (HttpContext.User as ServerPrincipal).UserId);
                 return Json(result);
             }
             catch (ApiException ex)
@@ -699,7 +699,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                var currentUserId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                var currentUserId = (HttpContext.User as ServerPrincipal).UserId;
                 var itemDetail = ItemManagement.GetItemDetailsFromItemId(Guid.Parse(itemId), true);
                 var users = ItemManagement.GetAllAccessibleUsersOfItem(itemDetail, currentUserId);
                 var groups = ItemManagement.GetAllAccessibleGroupsOfItem(itemDetail, currentUserId);
@@ -763,7 +763,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             var result = new List<ItemUsers>();
             try
             {
-                result = ItemManagement.GetAllAccessibleUsersOfItem(ItemManagement.GetItemDetailsFromItemId(Guid.Parse(itemId), true), Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId));
+                result = ItemManagement.GetAllAccessibleUsersOfItem(ItemManagement.GetItemDetailsFromItemId(Guid.Parse(itemId), true), (HttpContext.User as ServerPrincipal).UserId);
                 return Json(result);
             }
             catch (ApiException ex)
@@ -783,7 +783,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             var itemDetail = new ItemDetail();
             try
             {
-                int currentUserId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                int currentUserId = (HttpContext.User as ServerPrincipal).UserId;
                 itemDetail = ItemManagement.GetItemDetailsFromItemId(Guid.Parse(itemId), true);
                 var canUserDownload = ItemManagement.GetItems(currentUserId, itemDetail.ItemType, null, null, string.Empty, 0, 10, itemDetail.Id, false, false, true, false).Result.ToList().Where(a => a.Id == itemDetail.Id).FirstOrDefault().CanDownload;
                 ViewBag.CanDownload = canUserDownload;
@@ -813,13 +813,13 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
             try
             {
-                int currentUserId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                int currentUserId = (HttpContext.User as ServerPrincipal).UserId;
                 if (!string.IsNullOrWhiteSpace(Request["isMultiDashboard"]) && bool.Parse(Request["isMultiDashboard"]))
                 {
                     itemId = ItemManagement.GetChildDashboardId(Guid.Parse(Request["parentId"]), itemId).DashboardId;
                 }
                 var status = ItemManagement.UpdateFavorite(currentUserId, itemId, value);
-                var itemCount = ItemManagement.GetAllFavoriteItems((int)currentUserId, ItemType.Dashboard).Count;
+                var itemCount = ItemManagement.GetAllFavoriteItems(currentUserId, ItemType.Dashboard).Count;
                 return Json(new { success = status, value = itemCount });
             }
             catch (ApiException ex)
@@ -853,10 +853,10 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ViewBag.ItemName = Request["itemName"];
                 ViewBag.ItemId = Request["itemId"];
                 var status = false;
-                if (ItemManagement.GetItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), itemType, null, null, null, null, null, Guid.Parse(Request["itemId"]), false, false, true, false).Result.FirstOrDefault().CreatedById == Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId))
+                if (ItemManagement.GetItems((HttpContext.User as ServerPrincipal).UserId, itemType, null, null, null, null, null, Guid.Parse(Request["itemId"]), false, false, true, false).Result.FirstOrDefault().CreatedById == (HttpContext.User as ServerPrincipal).UserId)
                 {
-                    status = ItemManagement.ChangePublicAccess(Guid.Parse(Request["itemId"]), Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), true);
-                    var itemCount = ItemManagement.GetAllPublicItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard, null, null, null, null, null, null, false, false, true).Count;
+                    status = ItemManagement.ChangePublicAccess(Guid.Parse(Request["itemId"]), (HttpContext.User as ServerPrincipal).UserId, true);
+                    var itemCount = ItemManagement.GetAllPublicItems((HttpContext.User as ServerPrincipal).UserId, ItemType.Dashboard, null, null, null, null, null, null, false, false, true).Count;
                     return Json(new { success = status, hasPermission = true, publicCount = itemCount });
                 }
 
@@ -864,7 +864,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             }
             catch (Exception ex)
             {
-                Logger.LogExtension.LogError("Cannot Make this item as Public", ex, MethodBase.GetCurrentMethod(), "ItemId - " + Request["itemId"] + " UserId - " + Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId));
+                Logger.LogExtension.LogError("Cannot Make this item as Public", ex, MethodBase.GetCurrentMethod(), "ItemId - " + Request["itemId"] + " UserId - " + (HttpContext.User as ServerPrincipal).UserId);
                 return Json(new { success = false });
             }
         }
@@ -885,7 +885,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 itemName = itemName.Trim();
-                int userId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+                int userId = (HttpContext.User as ServerPrincipal).UserId;
                 var itemIdGuid = Guid.Parse(itemId);
                 var result = ItemManagement.MoveItem(itemIdGuid, Guid.Parse(toCategoryId), userId, itemName);
                 if (result.Status)
@@ -913,7 +913,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     var itemDetails = ItemManagement.GetItemDetailsFromItemId(itemIdGuid, true);
                     if (itemName != itemDetails.Name)
                     {
-                        var updateItemnameProp = new Dictionary<string, object>() { { GlobalAppSettings.DBColumns.DB_Item.ModifiedById, Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId) } };
+                        var updateItemnameProp = new Dictionary<string, object>() { { GlobalAppSettings.DBColumns.DB_Item.ModifiedById, (HttpContext.User as ServerPrincipal).UserId } };
                         updateItemnameProp.Add("isSourceChanged", false);
                         updateItemnameProp.Add("isDataSourceChanged", false);
                         updateItemnameProp.Add(GlobalAppSettings.DBColumns.DB_Item.Name, itemName);
@@ -965,7 +965,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ViewBag.ItemId = itemDetails.Id;
                 ViewBag.Action = itemAction;
                 ViewBag.CurrentCategoryName = itemDetails.CategoryName;
-                var categories = ItemManagement.CreateAccessCategoriesOfItem(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), itemDetails.ItemType).OrderBy(o => o.Name).ToList();
+                var categories = ItemManagement.CreateAccessCategoriesOfItem((HttpContext.User as ServerPrincipal).UserId, itemDetails.ItemType).OrderBy(o => o.Name).ToList();
                 categories.Remove(categories.Find(f => f.Id == itemDetails.CategoryId));
                 ViewBag.CategoryDetails = categories;
                 if (!categories.Any())
@@ -1003,10 +1003,10 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 ViewBag.ItemName = Request["itemName"];
                 ViewBag.ItemId = Request["itemId"];
                 var status = false;
-                if (ItemManagement.GetItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), itemType, null, null, null, null, null, Guid.Parse(Request["itemId"]), false, false, true, false).Result.FirstOrDefault().CreatedById == Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId))
+                if (ItemManagement.GetItems((HttpContext.User as ServerPrincipal).UserId, itemType, null, null, null, null, null, Guid.Parse(Request["itemId"]), false, false, true, false).Result.FirstOrDefault().CreatedById == (HttpContext.User as ServerPrincipal).UserId)
                 {
-                    status = ItemManagement.ChangePublicAccess(Guid.Parse(Request["itemId"]), Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), false);
-                    var itemCount = ItemManagement.GetAllPublicItems(Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId), ItemType.Dashboard, null, null, null, null, null, null, false, false, true).Count;
+                    status = ItemManagement.ChangePublicAccess(Guid.Parse(Request["itemId"]), (HttpContext.User as ServerPrincipal).UserId, false);
+                    var itemCount = ItemManagement.GetAllPublicItems((HttpContext.User as ServerPrincipal).UserId, ItemType.Dashboard, null, null, null, null, null, null, false, false, true).Count;
                     return Json(new { success = status, hasPermission = true, publicCount = itemCount });
                 }
 
@@ -1014,7 +1014,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             }
             catch (Exception ex)
             {
-                Logger.LogExtension.LogError("Cannot Remove the item from Public", ex, MethodBase.GetCurrentMethod(), "ItemId - " + Request["itemId"] + " UserId - " + Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId));
+                Logger.LogExtension.LogError("Cannot Remove the item from Public", ex, MethodBase.GetCurrentMethod(), "ItemId - " + Request["itemId"] + " UserId - " + (HttpContext.User as ServerPrincipal).UserId);
                 return Json(new { success = false });
             }
         }
@@ -1113,7 +1113,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 }
 
                 Logger.LogExtension.LogInfo("UnWatch action has been intiated", MethodBase.GetCurrentMethod(), "itemId - " + itemId);
-                string userName = Convert.ToString((HttpContext.User as ServerPrincipal).UserName);
+                string userName = (HttpContext.User as ServerPrincipal).UserName;
                 var user = UserManagement.FindUserByUserName(userName);
                 var machineKey = (MachineKeySection)ConfigurationManager.GetSection("system.web/machineKey");
                 string validationKey = machineKey.ValidationKey;
@@ -1159,7 +1159,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             var skip1 = skip ?? 0;
             var take1 = take ?? 10;
-            int userId = Convert.ToInt32((HttpContext.User as ServerPrincipal).UserId);
+            int userId = (HttpContext.User as ServerPrincipal).UserId;
             var versionItemLst = new List<ItemVersion>();
             int totalCount;
             try
@@ -1191,7 +1191,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 }
 
                 Logger.LogExtension.LogInfo("Watch action has been intiated", MethodBase.GetCurrentMethod(), "itemId - " + itemId);
-                string userName = Convert.ToString((HttpContext.User as ServerPrincipal).UserName);
+                string userName = (HttpContext.User as ServerPrincipal).UserName;
                 var user = UserManagement.FindUserByUserName(userName);
                 var machineKey = (MachineKeySection)ConfigurationManager.GetSection("system.web/machineKey");
                 string validationKey = machineKey.ValidationKey;

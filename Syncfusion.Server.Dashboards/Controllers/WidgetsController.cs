@@ -29,7 +29,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 widgetsITemDetails = _itemManagement.CreateAccessCategoriesOfItem(
-                    Convert.ToInt32(((ServerPrincipal) HttpContext.User).UserId),
+                    ((ServerPrincipal) HttpContext.User).UserId,
                     ItemType.Widget);
                 return PartialView("_AddWidget", widgetsITemDetails);
             }
@@ -61,7 +61,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     }
                     widgetDetails.ItemType = ItemType.Widget;
 
-                    var widget = _item.PublishFile(widgetDetails, Convert.ToInt32(((ServerPrincipal) HttpContext.User).UserId), stream);
+                    var widget = _item.PublishFile(widgetDetails, ((ServerPrincipal) HttpContext.User).UserId, stream);
 
                     var permissionDetails = new Permission
                     {
@@ -69,7 +69,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         ItemId = widget.PublishedItemId,
                         PermissionAccess = PermissionAccess.AllAccess,
                         PermissionEntity = PermissionEntity.Item,
-                        TargetId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId)
+                        TargetId = ((ServerPrincipal)HttpContext.User).UserId
                     };
                     _permissionBase.AddPermissionToUser(permissionDetails);
                 }
@@ -89,7 +89,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                var args = new Dictionary<string, object> { { GlobalAppSettings.DBColumns.DB_Item.ModifiedById, Convert.ToInt32( ( (ServerPrincipal)HttpContext.User ).UserId) } };
+                var args = new Dictionary<string, object> { { GlobalAppSettings.DBColumns.DB_Item.ModifiedById, ( (ServerPrincipal)HttpContext.User ).UserId } };
 
                 if (bool.Parse(Request["IsSourceChanged"]))
                 {
@@ -149,7 +149,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             try
             {
                 EntityData<ItemDetail> items;
-                int userId = Convert.ToInt32(((ServerPrincipal)HttpContext.User).UserId);
+                int userId = ((ServerPrincipal)HttpContext.User).UserId;
 
                 switch (displayCategory)
                 {
@@ -214,7 +214,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 ViewBag.AbsolutePath = HttpContext.Request.Url.AbsolutePath.ToLower();
                 ViewBag.ItemAddOptions = _itemManagement.GetItemTypesWithCreateAccess
-                    (Convert.ToInt32(((ServerPrincipal) HttpContext.User).UserId));
+                    (((ServerPrincipal) HttpContext.User).UserId);
             }
             catch (ApiException ex)
             {

@@ -52,7 +52,7 @@ namespace Syncfusion.Server.Dashboards.Models
                 // The list is read for the signed-in principal, not for the userId argument, which
                 // is used only for marking read. The cast throws when the user is not a
                 // ServerPrincipal, and the catch below turns that into a failed response.
-                var loggedUserId = Convert.ToInt32(((ServerPrincipal)HttpContext.Current.User).UserId);
+                var loggedUserId = ((ServerPrincipal)HttpContext.Current.User).UserId;
                 return _commentLogManagement.GetAllNotificationsOfUser(loggedUserId, skip, take);
             }
             catch (ApiException ex)
@@ -139,7 +139,7 @@ namespace Syncfusion.Server.Dashboards.Models
                 {
                     var count =
                         _commentLogManagement.GetUnReadNotificationCount(
-                            Convert.ToInt32(((ServerPrincipal)HttpContext.Current.User).UserId));
+                            ((ServerPrincipal)HttpContext.Current.User).UserId);
                     lognotificationCount = count.Success ? Convert.ToInt32(count.Value) : 0;
                 }
                 catch (Exception ex)
