@@ -35,10 +35,10 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 // A missing or malformed itemId throws here, so a bad request never reaches the
                 // delete action.
                 itemId = Guid.Parse(filterContext.HttpContext.Request.Params["itemId"]);
-                var itemsInCategory = _itemManagement.GetItemDetailsFromItemId(itemId, true);
+                var itemDetail = _itemManagement.GetItemDetailsFromItemId(itemId, true);
                 // Permission comes from the user's own item list. An item absent from that list
                 // counts as not deletable, not as an error.
-                var userRolePermission = _itemManagement.GetItems(userId, itemsInCategory.ItemType).Result.ToList().Any(a => a.Id == itemId && a.CanDelete);
+                var userRolePermission = _itemManagement.GetItems(userId, itemDetail.ItemType).Result.ToList().Any(a => a.Id == itemId && a.CanDelete);
                 if (!userRolePermission)
                 {
                     // A JSON reply is used so that script callers can read HasPermission instead

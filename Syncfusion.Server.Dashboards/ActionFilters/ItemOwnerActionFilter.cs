@@ -34,8 +34,8 @@ namespace Syncfusion.Server.Dashboards.ActionFilters
                 // The action's own itemId parameter is the item checked; the request's itemId is
                 // read only when the action has none. If both are missing, or the value is not a
                 // Guid, this throws and the error view is shown.
-                var itemsInCategory = Guid.Parse(filterContext.ActionParameters.ContainsKey("itemId") && filterContext.ActionParameters["itemId"] != null ? filterContext.ActionParameters["itemId"].ToString() : filterContext.HttpContext.Request.Params["itemId"].ToString());
-                var itemDetail = _itemManagement.GetItemDetailsFromItemId(itemsInCategory, true);
+                var itemId = Guid.Parse(filterContext.ActionParameters.ContainsKey("itemId") && filterContext.ActionParameters["itemId"] != null ? filterContext.ActionParameters["itemId"].ToString() : filterContext.HttpContext.Request.Params["itemId"].ToString());
+                var itemDetail = _itemManagement.GetItemDetailsFromItemId(itemId, true);
                 if (itemDetail == null)
                 {
                     filterContext.Result = new ViewResult { ViewName = "../Home/PermissionDenied" };

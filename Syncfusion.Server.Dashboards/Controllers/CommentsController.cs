@@ -257,14 +257,14 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// <returns>The partial view</returns>
         public PartialViewResult CommentPartialView(string itemId)
         {
-            var tempUserId = ((ServerPrincipal)HttpContext.User).UserId;
-            ViewBag.isAdmin = GlobalSettings.IsAdmin(tempUserId);
-            DashboardItem isChildDashboard = _itemManagement.GetChildDashboardDetail(null, Guid.Parse(itemId));
-            if (isChildDashboard != null)
+            var currentUserId = ((ServerPrincipal)HttpContext.User).UserId;
+            ViewBag.isAdmin = GlobalSettings.IsAdmin(currentUserId);
+            DashboardItem childDashboard = _itemManagement.GetChildDashboardDetail(null, Guid.Parse(itemId));
+            if (childDashboard != null)
             {
-                itemId = Convert.ToString(isChildDashboard.ParentId);
+                itemId = Convert.ToString(childDashboard.ParentId);
             }
-            ViewBag.IsWatched = _commentLogManagement.IsUserWatchedTheItem(tempUserId, new Guid(itemId), ItemType.Dashboard);
+            ViewBag.IsWatched = _commentLogManagement.IsUserWatchedTheItem(currentUserId, new Guid(itemId), ItemType.Dashboard);
             ViewBag.ItemType = "dashboard";
             return PartialView("_Comments", itemId);
         }
@@ -524,9 +524,9 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     {
                         userMention.Add(new UserMention { Name = user.FirstName+" "+user.LastName, Type = "User" + "-" + user.UserName });
                     }
-                    foreach (ItemUsers groups in groupList)
+                    foreach (ItemUsers group in groupList)
                     {
-                        userMention.Add(new UserMention { Name = groups.TargetGroupName, Type = "Group" + "-" + groups.TargetGroupName });
+                        userMention.Add(new UserMention { Name = group.TargetGroupName, Type = "Group" + "-" + group.TargetGroupName });
                     }
                 }
                 else
@@ -555,12 +555,12 @@ namespace Syncfusion.Server.Dashboards.Controllers
                         userMention.Add(new UserMention { Name = group.TargetGroupName, Type = "Group" + "-" + group.TargetGroupName });
                     }
                 }
-                List<UserMention> comp1 = userMention.Where(i => (i.Name.StartsWith(searchWord, StringComparison.OrdinalIgnoreCase))).ToList();
-                List<UserMention> comp2 = new List<UserMention>();
-                IEnumerable<UserMention> nonMatching = userMention.Except(comp1);
-                comp2.AddRange(comp1);
-                comp2.AddRange(nonMatching);
-                return _javaScriptSerializer.Serialize(comp2.Take(10).ToList());
+                List<UserMention> matching = userMention.Where(i => (i.Name.StartsWith(searchWord, StringComparison.OrdinalIgnoreCase))).ToList();
+                List<UserMention> orderedMentions = new List<UserMention>();
+                IEnumerable<UserMention> nonMatching = userMention.Except(matching);
+                orderedMentions.AddRange(matching);
+                orderedMentions.AddRange(nonMatching);
+                return _javaScriptSerializer.Serialize(orderedMentions.Take(10).ToList());
             }
             catch (Exception ex)
             {
@@ -576,9 +576,9 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// <returns>The partial view</returns>
         public PartialViewResult IndividualWidgetCommentPartialView(string itemId)
         {
-            var tempUserId = ((ServerPrincipal)HttpContext.User).UserId;
-            ViewBag.isAdmin = GlobalSettings.IsAdmin(tempUserId);
-            ViewBag.IsWatched = _commentLogManagement.IsUserWatchedTheItem(tempUserId, new Guid(itemId), ItemType.Widget);
+            var currentUserId = ((ServerPrincipal)HttpContext.User).UserId;
+            ViewBag.isAdmin = GlobalSettings.IsAdmin(currentUserId);
+            ViewBag.IsWatched = _commentLogManagement.IsUserWatchedTheItem(currentUserId, new Guid(itemId), ItemType.Widget);
             ViewBag.ItemType = "individual-widget";
             return PartialView("_Comments", itemId);
         }
@@ -590,8 +590,8 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// <returns>The partial view</returns>
         public PartialViewResult WidgetCommentPartialView(string itemId)
         {
-            var tempUserId = ((ServerPrincipal)HttpContext.User).UserId;
-            ViewBag.isAdmin = GlobalSettings.IsAdmin(tempUserId);
+            var currentUserId = ((ServerPrincipal)HttpContext.User).UserId;
+            ViewBag.isAdmin = GlobalSettings.IsAdmin(currentUserId);
             return PartialView("_WidgetComments", itemId);
         }
     }

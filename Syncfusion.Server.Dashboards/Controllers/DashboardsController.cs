@@ -142,7 +142,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     return this.RedirectToAction("startup", "ServerConfiguration");
                 }
                 ServerPrincipal serverPrincipal = (ServerPrincipal)HttpContext.User;
-                var getCategory = new List<CategoryDetail>();
+                var categories = new List<CategoryDetail>();
                 var availableDashboards = ItemManagement.GetAllItemsForCount(serverPrincipal.UserId, ItemType.Dashboard);
                 var url = HttpContext.Request.Url.ToString();
                 string categoryName = HttpContext.Request.RequestContext.RouteData.Values["categoryName"] == null ? null: HttpContext.Request.RequestContext.RouteData.Values["categoryName"].ToString();
@@ -185,7 +185,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                                     }
                                 }
 
-                                getCategory = categoryDetails;
+                                categories = categoryDetails;
                             }
 
                             if (!string.IsNullOrWhiteSpace(categoryName) && categoryDetails.Find(s => s.Name == categoryName) == null ||
@@ -234,7 +234,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     }
                 }
 
-                this.ViewBag.Categories = getCategory != null ? getCategory : null;
+                this.ViewBag.Categories = categories != null ? categories : null;
                 this.ViewBag.Url = url;
                 this.ViewBag.CategoryName = categoryName;
                 this.ViewBag.tabName = HttpContext.Request.QueryString["tab"];
@@ -382,8 +382,8 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
                 if (categoryLists.Find(item => item.Id == categoryId) == null)
                 {
-                    ItemDetail categoryLists1 = this.ItemManagement.GetItemDetailsFromItemId(Guid.Parse(categoryId.ToString()), true);
-                    categoryLists.Add(categoryLists1);
+                    ItemDetail currentCategory = this.ItemManagement.GetItemDetailsFromItemId(Guid.Parse(categoryId.ToString()), true);
+                    categoryLists.Add(currentCategory);
                     ViewData["CategoryList"] = categoryLists;
                 }
                 else

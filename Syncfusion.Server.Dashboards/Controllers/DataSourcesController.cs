@@ -33,10 +33,10 @@ namespace Syncfusion.Server.Dashboards.Controllers
         /// </summary>
         public ActionResult AddDataSource()
         {
-            var groupsList = new List<ItemDetail>();
+            var categories = new List<ItemDetail>();
             try
             {
-                groupsList =
+                categories =
                     _itemManagement.CreateAccessCategoriesOfItem(
                         ((ServerPrincipal) HttpContext.User).UserId, ItemType.Dashboard);
                 var itemTypeCreateAccessItems =
@@ -48,12 +48,12 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 else
                     ViewBag.IsSuccess = false;
                 ViewBag.CreateAccess = create;
-                return PartialView("_AddDataSource", groupsList);
+                return PartialView("_AddDataSource", categories);
             }
             catch (Exception ex)
             {
                 LogExtension.LogError("Error in adding datasource", ex, MethodBase.GetCurrentMethod(), "");
-                return PartialView("_AddDataSource", groupsList);
+                return PartialView("_AddDataSource", categories);
             }
         }
 
@@ -78,10 +78,10 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 {
                     for (var i = 0; i < HttpContext.Request.Files.Count; i++)
                     {
-                        var hpf = HttpContext.Request.Files[i];
-                        if (hpf == null) continue;
-                        fileStream = hpf.InputStream;
-                        itemDetail.Extension = Path.GetExtension(hpf.FileName);
+                        var file = HttpContext.Request.Files[i];
+                        if (file == null) continue;
+                        fileStream = file.InputStream;
+                        itemDetail.Extension = Path.GetExtension(file.FileName);
                     }
                     itemDetail.ItemType = ItemType.DataSource;
                     var itemResponse = _item.PublishFile(itemDetail,
@@ -139,7 +139,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
         {
             try
             {
-                var sources = new Dictionary<string, object>
+                var updatedValues = new Dictionary<string, object>
                 {
                     {GlobalAppSettings.DBColumns.DB_Item.ModifiedById,((ServerPrincipal) HttpContext.User).UserId}
                 };
@@ -149,24 +149,24 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     var extension = string.Empty;
                     for (var i = 0; i < HttpContext.Request.Files.Count; i++)
                     {
-                        var hpf = HttpContext.Request.Files[i];
-                        if (hpf == null) continue;
-                        fileStream = hpf.InputStream;
-                        extension = Path.GetExtension(hpf.FileName);
+                        var file = HttpContext.Request.Files[i];
+                        if (file == null) continue;
+                        fileStream = file.InputStream;
+                        extension = Path.GetExtension(file.FileName);
                         if (!string.IsNullOrWhiteSpace(extension))
-                            sources.Add(GlobalAppSettings.DBColumns.DB_Item.Extension, extension);
+                            updatedValues.Add(GlobalAppSettings.DBColumns.DB_Item.Extension, extension);
                     }
-                    sources.Add("fileStream", fileStream);
+                    updatedValues.Add("fileStream", fileStream);
                 }
                 if (bool.Parse(Request["IsNameChanged"]))
-                    sources.Add(GlobalAppSettings.DBColumns.DB_Item.Name, Request["Name"]);
+                    updatedValues.Add(GlobalAppSettings.DBColumns.DB_Item.Name, Request["Name"]);
                 if (bool.Parse(Request["IsDescriptionChanged"]))
-                    sources.Add(GlobalAppSettings.DBColumns.DB_Item.Description,
+                    updatedValues.Add(GlobalAppSettings.DBColumns.DB_Item.Description,
                         Request["Description"].Replace(Environment.NewLine, string.Empty));
-                sources.Add("isSourceChanged", Request["IsSourceChanged"]);
+                updatedValues.Add("isSourceChanged", Request["IsSourceChanged"]);
                 if (Convert.ToBoolean(Request["isSourceChanged"]))
-                    sources.Add("versionComment", Request["versionComment"]);
-                var response = _item.UpdateItem(sources, new Guid(Request["itemId"]), ItemType.DataSource);
+                    updatedValues.Add("versionComment", Request["versionComment"]);
+                var response = _item.UpdateItem(updatedValues, new Guid(Request["itemId"]), ItemType.DataSource);
                 ViewBag.IsSuccess = response.Status;
             }
             catch (Exception ex)

@@ -100,7 +100,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                     groupList = JsonConvert.DeserializeObject<List<int>>(options["GroupList"].ToString());
                 }
 
-                var item = options["IsPublic"];
+                var isPublic = options["IsPublic"];
                 // Only the view's creator or an administrator shares it.
                 var currentUserId = (HttpContext.User as ServerPrincipal).UserId;
                 var itemView = ItemManagement.GetItemDetailsFromItemId(Guid.Parse(options["itemViewId"].ToString()));
@@ -110,7 +110,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 }
 
                 var properties = new Dictionary<string, object>();
-                properties.Add(GlobalAppSettings.DBColumns.DB_Item.IsPublic, Convert.ToInt32(bool.Parse(item.ToString())));
+                properties.Add(GlobalAppSettings.DBColumns.DB_Item.IsPublic, Convert.ToInt32(bool.Parse(isPublic.ToString())));
                 properties.Add(GlobalAppSettings.DBColumns.DB_Item.ModifiedById, (HttpContext.User as ServerPrincipal).UserId);
                 properties.Add(GlobalAppSettings.DBColumns.DB_Item.ModifiedDate, DateTime.UtcNow);
                 ItemManagement.UpdateItemFields(properties, Guid.Parse(options["itemViewId"].ToString()));
@@ -717,11 +717,11 @@ namespace Syncfusion.Server.Dashboards.Controllers
                 {
                     ViewBag.IsOwner = true;
                     string currentUserName = UserManagement.GetUserName(currentUserId);
-                    var users1 = SearchManager.GetAllActiveUsers();
-                    users1.RemoveAll(a => a.Key == currentUserName);
-                    var groups1 = SearchManager.GetAllActiveGroups();
-                    ViewBag.allUser = SearchDropDown.GetDropDownOptions(users1);
-                    ViewBag.allGroup = SearchDropDown.GetDropDownOptions(groups1);
+                    var activeUsers = SearchManager.GetAllActiveUsers();
+                    activeUsers.RemoveAll(a => a.Key == currentUserName);
+                    var activeGroups = SearchManager.GetAllActiveGroups();
+                    ViewBag.allUser = SearchDropDown.GetDropDownOptions(activeUsers);
+                    ViewBag.allGroup = SearchDropDown.GetDropDownOptions(activeGroups);
                 }
 
                 var permissionEntityId = int.Parse(PermissionBase.GetPermissionEntityByTypeId((int)itemDetail.ItemType, 0).AsEnumerable().FirstOrDefault().Field<object>(GlobalAppSettings.DBColumns.DB_PermissionEntity.Id).ToString());

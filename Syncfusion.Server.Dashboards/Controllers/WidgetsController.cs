@@ -25,18 +25,18 @@ namespace Syncfusion.Server.Dashboards.Controllers
 
         public ActionResult AddWidget()
         {
-            List<ItemDetail> widgetsITemDetails = new List<ItemDetail>();
+            List<ItemDetail> categories = new List<ItemDetail>();
             try
             {
-                widgetsITemDetails = _itemManagement.CreateAccessCategoriesOfItem(
+                categories = _itemManagement.CreateAccessCategoriesOfItem(
                     ((ServerPrincipal) HttpContext.User).UserId,
                     ItemType.Widget);
-                return PartialView("_AddWidget", widgetsITemDetails);
+                return PartialView("_AddWidget", categories);
             }
             catch (Exception e)
             {
                 LogExtension.LogError("Error in adding widgets", e, MethodBase.GetCurrentMethod(), "");
-                return PartialView("_AddWidget", widgetsITemDetails);
+                return PartialView("_AddWidget", categories);
             }
         }
 
@@ -179,12 +179,12 @@ namespace Syncfusion.Server.Dashboards.Controllers
             catch (Exception e)
             {
                 LogExtension.LogError("Error in getting widget list", e, MethodBase.GetCurrentMethod(), "");
-                List<ItemDetail> dashboards = new List<ItemDetail>();
+                List<ItemDetail> widgets = new List<ItemDetail>();
 
                 return Json(new
                 {
-                    result = dashboards,
-                    count = dashboards.Count
+                    result = widgets,
+                    count = widgets.Count
                 });
             }
         }

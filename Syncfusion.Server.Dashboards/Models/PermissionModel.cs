@@ -141,9 +141,7 @@ namespace Syncfusion.Server.Dashboards.Models
                 permissionEntities.Remove(
                     permissionEntities.Find(
                         f => f.Name.ToString() == new GlobalAppSettings().GetDescription(PermissionEntity.ReportFormatting).Replace("[[[", string.Empty).Replace("]]]", string.Empty)));
-                var x = _javascriptSerializer.Serialize(permissionEntities);
-
-                return x;
+                return _javascriptSerializer.Serialize(permissionEntities);
             }
             catch (System.Exception ex)
             {
@@ -193,9 +191,7 @@ namespace Syncfusion.Server.Dashboards.Models
                 permissionEntities.Remove(
                     permissionEntities.Find(
                         f => f.Name.ToString() == new GlobalAppSettings().GetDescription(PermissionEntity.ReportFormatting).Replace("[[[", string.Empty).Replace("]]]", string.Empty)));
-                var x = _javascriptSerializer.Serialize(permissionEntities);
-
-                return x;
+                return _javascriptSerializer.Serialize(permissionEntities);
             }
             catch (System.Exception ex)
             {
@@ -223,9 +219,7 @@ namespace Syncfusion.Server.Dashboards.Models
                        .GroupBy(x => x.Name)
                        .Select(g => g.FirstOrDefault());
 
-                var x = _javascriptSerializer.Serialize(query.ToList());
-
-                return x;
+                return _javascriptSerializer.Serialize(query.ToList());
             }
             catch (System.Exception ex)
             {
