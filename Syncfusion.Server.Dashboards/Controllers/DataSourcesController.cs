@@ -222,8 +222,7 @@ namespace Syncfusion.Server.Dashboards.Controllers
             {
                 LogExtension.LogError("Error in getting datasources", ex, MethodBase.GetCurrentMethod(), "");
                 var result = new List<ItemDetail>();
-                var size = result.Count;
-                return Json(new {result, count = size});
+                return Json(new {result, count = result.Count});
             }
         }
 
