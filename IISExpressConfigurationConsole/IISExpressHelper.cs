@@ -112,7 +112,7 @@ namespace IISExpressConfigurationConsole
         /// Returns only the file name of the newest applicationhost*.config in %TEMP%\iisexpress,
         /// not its full path.
         /// </summary>
-        public static string GetconfigFile()
+        public static string GetConfigFile()
         {
             // Directory.GetFiles throws if this folder does not exist; nothing here catches that.
             var filePath = Path.GetTempPath() + "iisexpress\\";

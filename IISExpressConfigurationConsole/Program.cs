@@ -72,7 +72,7 @@ namespace IISExpressConfigurationConsole
 
             #endregion
 
-            var ran = new Random();
+            var random = new Random();
 
             var IISExpObject = new IISExpressHelper();
 
@@ -126,7 +126,7 @@ namespace IISExpressConfigurationConsole
                         // stored.
                         if (args.Length == 0 || isCustomActionCall)
                         {
-                            iisExpPortNo = string.IsNullOrEmpty(IIS.IISExPortNo) ? ran.Next(4915, 65535).ToString() : IIS.IISExPortNo;
+                            iisExpPortNo = string.IsNullOrEmpty(IIS.IISExPortNo) ? random.Next(4915, 65535).ToString() : IIS.IISExPortNo;
                             localhost = string.IsNullOrEmpty(IIS.DomainName) ? localhost : IIS.DomainName;
                         }
 
